@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Records a rectangle's before and after rects; Execute applies the end rect, so recording a
+/// finished drag just reassigns the current value.
+/// </summary>
+public class ModifyRectangularCommand : Command
+{
+    Rectangular rect;
+    
+    Rect startPos;
+    Rect endPos;
+
+    public ModifyRectangularCommand(Rectangular r, Rect from, Rect to)
+    {
+        startPos = from;
+        endPos = to;
+        rect = r;
+    }
+
+    public override void Execute()
+    {
+        rect.rect = endPos;
+    }
+
+    public override void Undo()
+    {
+        rect.rect = startPos;
+    }
+}
