@@ -1005,7 +1005,7 @@ public class CharacterCombatController : CharacterSubSystem
     AnimationState state = character.animation[anim];
 
     state.normalizedTime = 0.0f;
-    character.animation.Blend(anim);
+    character.animation.Blend(anim, 1f);
 
     // block can be allowed before get hit animation ends
     while(character.animation.IsPlaying(anim) && state.normalizedTime < 0.6f)

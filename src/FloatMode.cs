@@ -48,7 +48,7 @@ public class FloatMode : MonoBehaviour {
 
     // Reads the current mode, not m, so with several assignments in one frame all switches use the
     // latest value.
-    var amode = mode == Mode.grounded ? CharacterAnimationSets.AnimationMode.grounded : CharacterAnimationSets.AnimationMode.flying;
+    var amode = mode == Mode.grounded ? CharacterAnimationSets.AnimationMode.standing : CharacterAnimationSets.AnimationMode.flying;
     foreach (var go in GameObject.FindGameObjectsWithTag("Player")) {
       Set(go, amode);
     }

@@ -119,7 +119,7 @@ public class GUIFileFormat {
         b.Append("\n");
         indentLevel -= 1;
         Indent(b);
-        b.Append("]\n");
+        b.Append("],\n");
     }
 
     public static void WriteElements(StringBuilder b) {

@@ -30,74 +30,74 @@ public class PlayerInputController : InputProvider{
 	/// Buttons with no case here, including construct8, construct9 and construct0, always return
 	/// false.
 	/// </summary>
-	public override bool GetButton(InputProvider.GameButton button){
+	public override bool GetButton(GameButton button){
 		bool value=false;
 
 		switch(button){
 			
-			case InputProvider.GameButton.up:
+			case GameButton.up:
 				// Raw axis gives -1, 0 or 1 with no smoothing, so a direction counts as held as
 				// soon as the stick leaves its dead zone.
 				value=Input.GetAxisRaw(verticalAxis)>0;
 			break;
 			
-			case InputProvider.GameButton.down:
+			case GameButton.down:
 				value=Input.GetAxisRaw(verticalAxis)<0;
 			break;
 			
-			case InputProvider.GameButton.left:
+			case GameButton.left:
 				value=Input.GetAxisRaw(horizontalAxis)<0;
 			break;
 			
-			case InputProvider.GameButton.right:
+			case GameButton.right:
 				value=Input.GetAxisRaw(horizontalAxis)>0;
 			break;
 			
-			case InputProvider.GameButton.block:
+			case GameButton.block:
 				value=Input.GetButton(blockButton);
 			break;
 			
-			case InputProvider.GameButton.jump:
+			case GameButton.jump:
 				value=Input.GetButton(jumpButton);
 			break;
 
-			case InputProvider.GameButton.sideStep:
+			case GameButton.sideStep:
 				value=Input.GetButton(sideStepButton);
 			break;
 
-			case InputProvider.GameButton.construct1:
+			case GameButton.construct1:
 				value=Input.GetButton(construct1);
 			break;
 
-			case InputProvider.GameButton.construct2:
+			case GameButton.construct2:
 				value=Input.GetButton(construct2);
 			break;
 
-			case InputProvider.GameButton.construct3:
+			case GameButton.construct3:
 				value=Input.GetButton(construct3);
 			break;
 
-			case InputProvider.GameButton.construct4:
+			case GameButton.construct4:
 				value=Input.GetButton(construct4);
 			break;
 
-			case InputProvider.GameButton.construct5:
+			case GameButton.construct5:
 				value=Input.GetButton(construct5);
 			break;
 
-			case InputProvider.GameButton.construct6:
+			case GameButton.construct6:
 				value=Input.GetButton(construct6);
 			break;
 
-			case InputProvider.GameButton.construct7:
+			case GameButton.construct7:
 				value=Input.GetButton(construct7);
 			break;
 
-			case InputProvider.GameButton.useConstruct:
+			case GameButton.useConstruct:
 				value=Input.GetButton(useConstructButton);
 			break;
 
-			case InputProvider.GameButton.autoSelect:
+			case GameButton.autoSelect:
 				value=Input.GetButton(autoSelect);
 			break;
 

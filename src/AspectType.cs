@@ -1,0 +1,10 @@
+public enum AspectType
+{
+	scaleWithResolution,
+	keepPixelSize,
+	scaleWidth,
+	scaleHeight,
+	scaleHeightOnly,
+	scaleWidthOnly,
+	scaleSmart,
+}

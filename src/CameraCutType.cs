@@ -1,0 +1,5 @@
+public enum CameraCutType
+{
+	hardcut,
+	easing,
+}

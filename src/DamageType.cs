@@ -1,0 +1,8 @@
+public enum DamageType
+{
+	blunt,
+	bullet,
+	hold,
+	projectile,
+	sword,
+}

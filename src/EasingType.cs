@@ -1,0 +1,7 @@
+public enum EasingType
+{
+	easeIn,
+	easeOut,
+	easeInOut,
+	easeInOutMild,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by Facebook of each login and logout.
+/// </summary>
+public interface IFBListener {
+	void OnLogin ();
+	void OnLogout ();
+}

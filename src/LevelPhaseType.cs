@@ -1,0 +1,6 @@
+public enum LevelPhaseType
+{
+	intro,
+	monologue,
+	countdown,
+}

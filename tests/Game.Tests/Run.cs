@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>Starts the game as the example does, on a fresh world and a fresh prefs file.</summary>
+	static class Run
+	{
+		public static void Boot(string scene = null)
+		{
+			Example.Game.Stop();
+			Host.Reset();
+			System.Environment.SetEnvironmentVariable("GAME_PREFS_FILE", Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N") + ".prefs"));
+			Example.Game.Boot(scene);
+		}
+
+		/// <summary>Runs frames until the condition holds; fails after max frames.</summary>
+		public static void Until(Func<bool> condition, int max = 600)
+		{
+			for (int i = 0; i < max; i++)
+			{
+				if (condition()) return;
+				Host.Step();
+			}
+			Assert.True(condition(), "condition not met after " + max + " frames:\n" + string.Join("\n", Host.log));
+		}
+
+		public static bool Logged(string text)
+		{
+			return Host.log.Exists(l => l.Contains(text));
+		}
+	}
+}

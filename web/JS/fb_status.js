@@ -1,0 +1,2 @@
+// Asks for the current session; the game fills in the callback.
+FB_GetStatus(/*callback*/);
