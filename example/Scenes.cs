@@ -9,10 +9,29 @@ namespace Example
 	/// </summary>
 	public static partial class Scenes
 	{
+		/// <summary>The stages that the stage select names, in build order after the menus.</summary>
+		public static readonly string[] stages =
+		{
+			"Stage01 - PlanetOA - Kilowog",
+			"Stage02 - PlanetOA - Sinestro",
+			"Stage03 - Hangar - Dr Hammondv2",
+		};
+
 		public static void Register()
 		{
 			Host.RegisterScene("Setup", Setup);
 			Host.RegisterScene("_Init", Init);
+			Host.RegisterScene("_MainMenu", MainMenu);
+			Host.RegisterScene("_MenuBackground", MenuBackground);
+			Host.RegisterScene("_LoadingScreen", LoadingScreen);
+			Host.RegisterScene("_LevelSelection", LevelSelection);
+			Host.RegisterScene("_LoadingLevelScreen", LoadingLevelScreen);
+			for (int i = 0; i < stages.Length; i++)
+			{
+				int stage = i;
+				Host.RegisterScene(stages[i], () => Stage(stage));
+			}
+			Host.RegisterScene("GUIEditor", Editor);
 		}
 
 		/// <summary>Build index 0: waits for the page's parameters, then loads _Init.</summary>
@@ -44,6 +63,8 @@ namespace Example
 			ExternalJavascript scripts = Child(init, "ExternalJavascript").AddComponent<ExternalJavascript>();
 			foreach (string id in new[] { "fb_status", "fb_login", "fb_logout", "fb_post" })
 				scripts.scriptsToLoad.Add(new ExternalJavascript.Script { identifier = id, path = "JS/" + id + ".js" });
+
+			Sounds(Child(init, "ManagedAudio"));
 
 			init.AddComponent<InitScript>().cam = cam;
 		}

@@ -20,6 +20,8 @@ public class Element : RectangularBehaviour
 	public static Element Create()
 	{
 		GameObject go = new GameObject("GUI Element - *loading*");
+		// Kept with the loader on _Init, so every later scene draws through the loaded layout.
+		DontDestroyOnLoad(go);
 		Element e = go.AddComponent<Element>();
 		return e;
 	}

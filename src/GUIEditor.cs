@@ -31,11 +31,11 @@ public class GUIEditor : RectangularBehaviour {
 
         rect = new Rect(0, 0, Screen.width, Screen.height);
         MouseInteraction.Subscribe(this);
-        // If the loader is missing or has not finished, a single "default" layer is used instead.
-        // currentLayer is only set in that branch, so elements created after a file load get a
-        // null layer.
+        // If the loader is missing or has not finished, a single "default" layer is used instead;
+        // after a file load, new elements go on the first loaded layer.
         if(loader != null && loader.finished) {
             layerDictionary = loader.layers;
+            currentLayer = new List<Layer>(layerDictionary.Values)[0];
         } else {
             currentLayer = Layer.Create("default", 5);
             layerDictionary.Add(currentLayer.layerName, currentLayer);

@@ -22,6 +22,8 @@ public class Layer : MonoBehaviour
 	public static Layer Create(string name, int d)
 	{
 		GameObject go = new GameObject("Layer Camera - " + name);
+		// Kept with the loader on _Init, so every later scene draws through the loaded layout.
+		DontDestroyOnLoad(go);
 		Layer l = go.AddComponent<Layer>();
 		l.Initialize(name, d);
 		return l;

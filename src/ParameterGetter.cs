@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Asks the hosting page once for its parameters ("a=1&amp;b=2"), on the first wait, and keeps them
 /// for the whole session. The answer object is its own persistent host, since Support creates this
-/// from a static initializer.
+/// from a static initializer; it is made on the first wait, when a scene is running.
 /// </summary>
 public class ParameterGetter {
 	public Dictionary<string,string> parameters = new Dictionary<string,string>();
@@ -18,15 +18,14 @@ public class ParameterGetter {
 	private ParameterGetter () {}
 
 	public static ParameterGetter Create () {
-		ParameterGetter getter = new ParameterGetter();
-		getter.host = PageAnswer.Create("ParameterGetter");
-		getter.host.StartCoroutine(getter.Receive());
-		return getter;
+		return new ParameterGetter();
 	}
 
 	public Coroutine WaitForParameters () {
 		if (!asked) {
 			asked = true;
+			host = PageAnswer.Create("ParameterGetter");
+			host.StartCoroutine(Receive());
 			// The page answers by calling SendMessage('ParameterGetter', 'OnAnswer', parameters).
 			Application.ExternalCall("GetParameters", host.gameObject.name, "OnAnswer");
 		}

@@ -57,11 +57,18 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(int index) { Host.RequestLoad(index, true); }
 		public static void LoadLevelAdditive(string name) { Host.RequestLoad(Host.SceneIndex(name, true), true); }
 
-		/// Everything registered is there at once.
-		public static bool CanStreamedLevelBeLoaded(string name) { return Host.SceneIndex(name, false) >= 0; }
-		public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < Host.SceneCount; }
-		public static float GetStreamProgressForLevel(string name) { return CanStreamedLevelBeLoaded(name) ? 1f : 0f; }
-		public static float GetStreamProgressForLevel(int index) { return CanStreamedLevelBeLoaded(index) ? 1f : 0f; }
+		/// The player streams the registered scenes in build order from startup, each taking GAME_STREAM_SECONDS of
+		/// real time (unset or 0: everything is there at once); scene i is there at i times that.
+		public static bool CanStreamedLevelBeLoaded(string name) { return GetStreamProgressForLevel(name) >= 1f; }
+		public static bool CanStreamedLevelBeLoaded(int index) { return GetStreamProgressForLevel(index) >= 1f; }
+		public static float GetStreamProgressForLevel(string name) { return GetStreamProgressForLevel(Host.SceneIndex(name, false)); }
+		public static float GetStreamProgressForLevel(int index)
+		{
+			if (index < 0 || index >= Host.SceneCount) return 0f;
+			float seconds;
+			if (!float.TryParse(System.Environment.GetEnvironmentVariable("GAME_STREAM_SECONDS"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds) || seconds <= 0f) return 1f;
+			return Mathf.Clamp01(Time.realtimeSinceStartup / seconds - (index - 1));
+		}
 
 		/// Runs script in the page.
 		public static void ExternalEval(string script)

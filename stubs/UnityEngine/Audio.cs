@@ -41,6 +41,7 @@ namespace UnityEngine
 		{
 			time = 0f;
 			playing = clip != null;
+			if (playing) Debug.Log("[Audio] play " + clip.name + (loop ? " (loop)" : ""));
 		}
 
 		public void Stop()

@@ -277,6 +277,8 @@ namespace UnityEngine
 				finally { buildDepth--; }
 				if (buildDepth == 0) FlushWake();
 			}
+			// What a loaded scene's Awake destroyed (a duplicate singleton) goes before its first Start, as in the engine.
+			if (loads.Length > 0) ApplyDestroys();
 		}
 	}
 }
