@@ -38,7 +38,7 @@ namespace Example
 				CameraFollowSpline spline = system.AddComponent<CameraFollowSpline>();
 				spline.curve = CamSpline(stage);
 				fight = spline;
-				CamWall(stage, "Pillar", new Vector3(-6.5f, 1.5f, -5), new Vector3(1.5f, 3, 1.5f));
+				CamWall(stage, "Pillar", playerStart + new Vector3(-3.5f, 1.5f, -5), new Vector3(1.5f, 3, 1.5f));
 			}
 			else if (index == 1)
 			{
@@ -61,6 +61,10 @@ namespace Example
 			CameraPanSequence intro;
 			GameObject pans = CamPans(stage, out intro);
 			RoundSettings rounds = stage.GetComponentInChildren<RoundSettings>();
+			// the player's giant fist cuts to a shot over his shoulder while it strikes
+			foreach (ConstructSlot slot in rounds.playerPrefab.GetComponent<CharacterCombatController>().constructSlots)
+				if (slot.prefab is GiantFist)
+					slot.prefab.cameraDirectionPrefab = ConstructCameraPrefab();
 			for (int round = 0; round < rounds.settingsPerRound.Count; round++)
 				if (rounds.settingsPerRound[round].playFlyScenematic)
 					CamFlight(stage, pans, rounds.playerPrefab, round + 1);
@@ -76,10 +80,10 @@ namespace Example
 		{
 			GameObject go = Child(stage, "Camera Spline");
 			CurveObject curve = go.AddComponent<CurveObject>();
-			curve.origin = CamPoint(go, "Origin", new Vector3(-10, 3, -11));
-			curve.controlPoint1 = CamPoint(go, "Control 1", new Vector3(-4, 3, -14));
-			curve.controlPoint2 = CamPoint(go, "Control 2", new Vector3(4, 3, -14));
-			curve.destination = CamPoint(go, "Destination", new Vector3(10, 3, -11));
+			curve.origin = CamPoint(go, "Origin", new Vector3(-16, 3, -11));
+			curve.controlPoint1 = CamPoint(go, "Control 1", new Vector3(-6, 3, -14));
+			curve.controlPoint2 = CamPoint(go, "Control 2", new Vector3(6, 3, -14));
+			curve.destination = CamPoint(go, "Destination", new Vector3(16, 3, -11));
 			return curve;
 		}
 
@@ -189,19 +193,20 @@ namespace Example
 				trail.enabled = false;
 			}
 
+			// The take-off plays under the countdown's shots; the player lands after the countdown, in
+			// front of the flight's chase spot.
 			CameraPanManager manager = pans.GetComponent<CameraPanManager>();
 			CameraPanSequence takeoff = CamSequence(pans, "Countdown Round " + round + " Flight");
 			CameraShot ground = CamShot(CamSpot(takeoff.gameObject, "Flight - Take-off", playerStart + new Vector3(3, 1, -4)),
-				2.5f, CameraCutType.hardcut, 0, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest);
+				2, CameraCutType.hardcut, 0, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest);
 			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 0, messageName = "SwitchToAnimationCamera", targetTag = "Player" });
 			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 0.2f, messageName = "FlyUp", targetTag = "Player" });
+			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 10, messageName = "FlyIn", targetTag = "Player" });
 			takeoff.shots.Add(ground);
 			takeoff.shots.Add(CamShot(CamPan(takeoff.gameObject, "Flight - Sky", playerStart + new Vector3(2, 2, -8), playerStart + new Vector3(1, 6, -9), playerStart + new Vector3(0, 12, 0), 55, 45),
-				2, CameraCutType.easing, 0.5f, EasingType.easeOut, CharacterCameraTargets.CameraSubject.none, TargetLocator.Location.root));
-			CameraShot arrival = CamShot(CamSpot(takeoff.gameObject, "Flight - Arrival", playerStart + new Vector3(2, 3, -5)),
-				2.5f, CameraCutType.easing, 0.5f, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest);
-			arrival.events.Add(new CameraShot.MessageTrigger { triggerTime = 0, messageName = "FlyIn", targetTag = "Player" });
-			takeoff.shots.Add(arrival);
+				1.5f, CameraCutType.easing, 0.5f, EasingType.easeOut, CharacterCameraTargets.CameraSubject.none, TargetLocator.Location.root));
+			takeoff.shots.Add(CamShot(CamSpot(takeoff.gameObject, "Flight - Hover", playerStart + new Vector3(2, 3, -5)),
+				1.5f, CameraCutType.easing, 0.5f, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest));
 			manager.countdownSequences.Add(new CameraPanManager.SequenceForRound { panSequence = takeoff, roundNumber = round });
 		}
 
@@ -214,6 +219,7 @@ namespace Example
 			CharacterCameraTargets.CameraSubject subject, TargetLocator.Location target)
 		{
 			CameraShot shot = new CameraShot();
+			script.duration = duration;
 			shot.cameraScript = script;
 			shot.shotDuration = duration;
 			shot.cutType = cut;

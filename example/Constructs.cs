@@ -19,6 +19,7 @@ namespace Example
 			"construct_aliengun_shoot", "hammond_summon", "hammond_throw", "hammond_debrisfromroof_1",
 			"hammond_debrisfromroof_2", "hammondobjectimpact0", "hammondobjectimpact1", "hammondobjectimpact2",
 			"hammondobjectimpact3", "hammondobjectimpact4", "hammondobjectimpact5", "hectorbeserktophase2",
+			"GUI_construct_unavailable",
 		};
 
 		/// <summary>
@@ -45,7 +46,10 @@ namespace Example
 			if (anim.gameObject != fighter && anim.GetComponent<ForwardMessage>() == null)
 				anim.gameObject.AddComponent<ForwardMessage>().forwardTo = fighter;
 			if (player)
+			{
 				ConstructSoundsObject();
+				combat.playConstructEmptySound = true;
+			}
 
 			if (player)
 			{
@@ -56,8 +60,9 @@ namespace Example
 				Slot(fighter, combat, CageConstruct(), GameButton.construct4, 40f, 5f);
 				Slot(fighter, combat, ChainConstruct(), GameButton.construct5, 40f, 5f);
 				Slot(fighter, combat, GatlingConstruct(), GameButton.construct6, 25f, 10f);
+				Slot(fighter, combat, ChainsawConstruct(), GameButton.construct7, 20f, 10f);
 				combat.shieldConstruct = ShieldSlot(fighter, SphereShieldConstruct());
-				combat.breakFreezeConstruct = BreakFreeSlot(fighter, ChainsawConstruct());
+				combat.breakFreezeConstruct = BreakFreeSlot(fighter, SwordConstruct("breakfree", 35f, true));
 			}
 			else if (stage == 0)
 			{
@@ -87,8 +92,11 @@ namespace Example
 				Slot(fighter, combat, PowerBlastConstruct("powerblast", 8f), GameButton.construct2, 20f, 6f);
 				combat.shieldConstruct = ShieldSlot(fighter, PlainShieldConstruct());
 				combat.breakFreezeConstruct = BreakFreeSlot(fighter, HammondBreakFreezeConstruct());
-				if (fighter.GetComponent<Rage>() == null)
-					fighter.AddComponent<Rage>();
+				// Near the end he hurls only the heaviest things.
+				Rage rage = fighter.GetComponent<Rage>();
+				if (rage == null)
+					rage = fighter.AddComponent<Rage>();
+				rage.endStageObjectType = ThrownObject.ThrownObjectType.heavy;
 				CombatProps();
 			}
 
@@ -200,6 +208,8 @@ namespace Example
 
 		static ConstructSlot BreakFreeSlot(GameObject fighter, Construct prefab)
 		{
+			// Sawing selects and uses at once, so the break-free construct spawns without a selection clip.
+			prefab.selectionAnimations = new string[0];
 			ConstructSlot slot = NewSlot(fighter, prefab, 0f, 10f);
 			slot.consumesEnergy = false;
 			slot.button = GameButton.useConstruct;
@@ -511,6 +521,7 @@ namespace Example
 				// The gun points from the right hand to the left; the barrel fires along -up, which
 				// this turn lays along the gun's right, the fighter's forward.
 				GameObject barrel = Child(go, "Barrel");
+				barrel.transform.localPosition = new Vector3(0f, 0f, 0.5f);
 				barrel.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 				c.barrel = barrel.transform;
 				GameObject flash = Mesh(barrel, "Muzzle Flash", new Vector3(0f, -0.8f, 0f), Color.yellow);

@@ -28,18 +28,14 @@ namespace Example
 			{ "fallDown", "fly_idle" },
 		};
 
-		/// <summary>The action clips, the same in every mode: name, length in seconds, layer.</summary>
+		/// <summary>The action clips, the same in every mode: name, length in seconds, layer. (The
+		/// hit and fall clips come with the fighter's constructs, ArmFighter.)</summary>
 		static readonly object[,] actionClips =
 		{
 			{ "prejump", 0.2f, 1 },
 			{ "land", 0.3f, 1 },
 			{ "stepLeft", 0.4f, 1 },
 			{ "stepRight", 0.4f, 1 },
-			{ "hit1", 0.4f, 2 },
-			{ "hit2", 0.4f, 2 },
-			{ "fallover", 0.8f, 2 },
-			{ "fallover_onground", 1f, 2 },
-			{ "fallover_getup", 0.8f, 2 },
 			{ "jumpscene_prep", 1f, 2 },
 			{ "jumpscene_loop", 1f, 2 },
 			{ "jumpscene_end", 1f, 2 },
@@ -85,7 +81,7 @@ namespace Example
 				root.tag = "Opponent";
 				Fighter(root, key);
 				Character c = root.GetComponent<Character>();
-				c.nameID = key + "_name";
+				c.nameID = key;
 				c.dialogueID = key + "_introtext";
 				c.dialogueRevisitID = key + "_introtext_revisit";
 				c.victoryTextID = key + "_won";
@@ -170,10 +166,8 @@ namespace Example
 			{
 				string name = (string)actionClips[i, 0];
 				AnimationClip clip = new AnimationClip(name, (float)actionClips[i, 1]);
-				clip.wrapMode = name == "fallover_onground" || name == "jumpscene_loop" ? WrapMode.Loop : WrapMode.Once;
+				clip.wrapMode = name == "jumpscene_loop" ? WrapMode.Loop : WrapMode.Once;
 				if (name == "prejump") clip.AddEvent(new AnimationEvent { functionName = "PlayJumpSound", time = 0f });
-				if (name == "fallover") clip.AddEvent(new AnimationEvent { functionName = "PlayFallOverSound", time = 0.1f });
-				if (name.StartsWith("hit")) clip.AddEvent(new AnimationEvent { functionName = "PlayHurtSound", time = 0f });
 				animation.AddClip(clip, name);
 				animation[name].layer = (int)actionClips[i, 2];
 				entries.Add(Entry(name, name, name));
@@ -189,7 +183,6 @@ namespace Example
 			props.clipFades = new[]
 			{
 				Fade("prejump", 0.1f), Fade("land", 0.1f), Fade("stepLeft", 0.1f), Fade("stepRight", 0.1f),
-				Fade("hit1", 0.05f), Fade("hit2", 0.05f),
 			};
 
 			CharacterMovementAnimation moves = root.AddComponent<CharacterMovementAnimation>();

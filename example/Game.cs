@@ -28,6 +28,7 @@ namespace Example
 				if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("GAME_WEB_ROOT")))
 					System.Environment.SetEnvironmentVariable("GAME_WEB_ROOT", WebServer.address);
 			}
+			Host.resources["default_user_pic"] = new Texture2D(50, 50) { name = "default_user_pic" };
 			Scenes.Register();
 			if (firstScene == null) Host.Start(0);
 			else Host.Start(firstScene);

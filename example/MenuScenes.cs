@@ -7,11 +7,12 @@ namespace Example
 	/// <summary>The menu scenes, the sounds and music ids, as their scenes would hold them.</summary>
 	public static partial class Scenes
 	{
-		/// <summary>Sound effect ids that src plays (literals and field defaults).</summary>
+		/// <summary>Sound effect ids that src plays: literals, field defaults and the ids the stages' prefabs set.</summary>
 		static readonly string[] sfxIds =
 		{
 			"mouseover", "mouseclick", "scoreadd", "char_fallover", "GUI_construct_unavailable",
 			"construct_shield_activate_2", "construct_shield_impact_1", "construct_chainsaw", "construct_chainsaw_attack",
+			"construct_gatling_fire", "construct_gatling_spin", "construct_aliengun_shoot",
 			"hammond_summon", "hammond_throw", "hammond_debrisfromroof_1", "hammond_debrisfromroof_2",
 			"hammondobjectimpact0", "hammondobjectimpact1", "hammondobjectimpact2", "hammondobjectimpact3",
 			"hammondobjectimpact4", "hammondobjectimpact5", "hectorbeserktophase2", "flightswoosh", "flightwind",
@@ -54,13 +55,29 @@ namespace Example
 				managed.audioElements.Add(new AudioElement { name = id, clip = new AudioClip(id.StartsWith("music") ? id : "music_" + id, 90f) });
 
 			if (audio.transform.parent != null)
-				Child(audio.transform.parent.gameObject, "GUIPlayer").AddComponent<GUIPlayer>().imageNotFoundTexture = Blank("blank");
+				Kept2D(audio.transform.parent.gameObject);
+		}
+
+		/// <summary>
+		/// The GUI singletons kept on _Init: the GUIPlayer whose blank image Master2D draws for layout
+		/// elements without a texture, and the one MenuButton whose look every RenderButton uses (a
+		/// copy in a scene that comes and goes would clear it when destroyed).
+		/// </summary>
+		static void Kept2D(GameObject init)
+		{
+			Child(init, "GUIPlayer").AddComponent<GUIPlayer>().imageNotFoundTexture = Blank("blank");
+			MenuButton look = Child(init, "MenuButton").AddComponent<MenuButton>();
+			look.normal = Blank("button_normal");
+			look.hover = Blank("button_hover");
+			look.click = Blank("button_click");
+			look.textStyle = TextStyle(18);
 		}
 
 		/// <summary>Build index 2: the title menu; loads _MenuBackground when no ButtonManager is there.</summary>
 		static void MainMenu()
 		{
 			GameObject root = new GameObject("MainMenu");
+			root.AddComponent<CheckForInit>();
 			MainMenu menu = root.AddComponent<MainMenu>();
 			menu.clickSound = "mouseclick";
 			menu.mouseOver = "mouseover";
@@ -87,12 +104,6 @@ namespace Example
 			GameObject buttons = Child(root, "ButtonManager");
 			buttons.tag = "ButtonManager";
 			buttons.AddComponent<ButtonManager>().allowKeyboardSelect = true;
-
-			MenuButton look = Child(root, "MenuButton").AddComponent<MenuButton>();
-			look.normal = Blank("button_normal");
-			look.hover = Blank("button_hover");
-			look.click = Blank("button_click");
-			look.textStyle = TextStyle(18);
 
 			GameObject music = new GameObject("Music");
 			music.tag = "Music";
@@ -134,6 +145,7 @@ namespace Example
 		static void LevelSelection()
 		{
 			GameObject root = new GameObject("LevelSelection");
+			root.AddComponent<CheckForInit>();
 			LevelSelection select = root.AddComponent<LevelSelection>();
 			select.clickSound = "mouseclick";
 			select.mouseOver = "mouseover";

@@ -8,8 +8,8 @@ namespace Example
 	{
 		/// <summary>
 		/// Adds the leaderboard to a loading screen's root object, as a child "LeaderBoard" drawn over
-		/// the LEADERBOARD_* layout elements, and links it to the root's LoadingScreen when that is
-		/// already on it (the screen fades it in and out).
+		/// the LEADERBOARD_* layout elements, and links it to the root's LoadingScreen (already on the
+		/// root), which fades it in and out.
 		/// </summary>
 		public static LeaderBoard LeaderBoardOn(GameObject loadingScreen)
 		{
@@ -24,8 +24,7 @@ namespace Example
 			board.leaderBoardBgColor = new Color(0f, 0f, 0f, 0.6f);
 			board.leaderBoardEntryBg = new[] { new Color(0.15f, 0.15f, 0.15f, 0.6f), new Color(0.3f, 0.3f, 0.3f, 0.6f) };
 
-			LoadingScreen screen = loadingScreen.GetComponent<LoadingScreen>();
-			if (screen != null) screen.leaderboard = board;
+			loadingScreen.GetComponent<LoadingScreen>().leaderboard = board;
 			return board;
 		}
 

@@ -7,9 +7,10 @@ namespace Example
 	/// <summary>A stage: its level, the fighters' prefabs, the camera system, the match.</summary>
 	public static partial class Scenes
 	{
-		/// <summary>Where the fighters start, on the fighting line along x (the camera looks from the side).</summary>
-		public static readonly Vector3 playerStart = new Vector3(-3f, 0f, 0f);
-		public static readonly Vector3 opponentStart = new Vector3(3f, 0f, 0f);
+		/// <summary>Where the fighters start, on the fighting line along x (the camera looks from the
+		/// side), farther apart than any construct's preferred range so the opponent opens by closing in.</summary>
+		public static readonly Vector3 playerStart = new Vector3(-6.5f, 0f, 0f);
+		public static readonly Vector3 opponentStart = new Vector3(6.5f, 0f, 0f);
 
 		/// <summary>Half the arena's width: walls stand this far from its centre.</summary>
 		const float arenaHalfSize = 20f;
@@ -25,7 +26,7 @@ namespace Example
 			GameObject stage = new GameObject(index == 2 ? "Hangar" : "PlanetOA");
 
 			Child(stage, "Initializers").AddComponent<CheckForInit>();
-			Child(stage, "LevelInformation").AddComponent<LevelInformation>().environmentType = Environment.water;
+			Child(stage, "LevelInformation").AddComponent<LevelInformation>();
 
 			int environment = LayerMask.NameToLayer("andEnvironment");
 			Block(stage, "Ground", new Vector3(0f, -0.5f, 0f), new Vector3(2 * arenaHalfSize, 1f, 2 * arenaHalfSize), environment);

@@ -43,6 +43,10 @@ public class CameraFollowSpline : CameraScript
 	//------------------------------------------------------------------------
 	public override void GetPositionAndLookVector(ref Vector3 pos, ref Vector3 forward, ref Vector3 up)
 	{
+		// A new round respawns the fighters: follow the new player.
+		if( player == null )
+			player = GameObject.FindWithTag("Player").transform;
+
 		// find current goal for the camera position:
 		float	frac;
 		targetPosition = curve.curve.ClosestPointOnCurveBinary( player.position, 50, out frac );

@@ -22,6 +22,7 @@ public class CameraShaker : AdditiveCameraScript, Shakable
 	//------------------------------------------------------------------------
 	public void Shake(float power)
 	{
+		Debug.Log("CameraShaker: shake " + power);
 		Shake(power, 1, defaultDuration);
 	}
 

@@ -131,6 +131,8 @@ public class HUD : MonoBehaviour
 
 	public Coroutine Show()
 	{
+		// A shown HUD stays at zero, so each round's countdown does not build up extra shows.
+		if (hide == 0) return null;
 		hide--;
 
 		if (hide == 0)

@@ -10,7 +10,7 @@ public class Logo : MonoBehaviour {
 	public Renderer[] pulse;
 	private float alpha;
 
-	private void Start () { System.Console.WriteLine("LOGO START " + Time.frameCount);
+	private void Start () {
 		all = new List<Renderer>(GetComponentsInChildren<Renderer>());
 
 		// This runs while the pulse renderers are still in the list, so they start transparent as
@@ -30,8 +30,7 @@ public class Logo : MonoBehaviour {
 			StartCoroutine("Pulse", r);
 	}
 
-	public Coroutine FadeTo(float to, float duration) { System.Console.WriteLine("LOGO FADETO " + Time.frameCount + " " + (all == null) + System.Environment.StackTrace); return FadeTo2(to, duration); }
-	public Coroutine FadeTo2(float to, float duration)
+	public Coroutine FadeTo(float to, float duration)
 	{
 
 		// This must be done to avoid clashes with the other types of animation

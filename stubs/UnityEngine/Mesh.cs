@@ -173,7 +173,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public bool useWorldSpace = true;
-		Vector3[] positions = new Vector3[0];
+		/// <summary>Two points, as a new line renderer has.</summary>
+		Vector3[] positions = new Vector3[2];
 
 		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }

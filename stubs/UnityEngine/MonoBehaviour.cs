@@ -160,6 +160,8 @@ namespace UnityEngine
 					co.wait = Coroutine.Wait.Frame;
 					co.readyFrame = Time.frameCount + 1;
 				}
+				// Resumed in the order they yielded, as the engine queues them.
+				if (running.Remove(co)) running.Add(co);
 				return;
 			}
 		}

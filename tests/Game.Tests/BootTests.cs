@@ -6,15 +6,24 @@ namespace Game.Tests
 	public class BootTests
 	{
 		[Fact]
-		public void Boot_goes_from_setup_through_init_and_reads_the_web_table()
+		public void Boot_goes_from_setup_through_init_to_the_main_menu_and_reads_the_web_table()
 		{
 			Run.Boot();
-			Run.Until(() => Run.Logged("LOAD LEVEL 2"));
-			Assert.Equal("_Init", Application.loadedLevelName);
-			Coroutine ready = LevelInitialization.WaitUntilReady();
-			Run.Until(() => Object.FindObjectOfType(typeof(GUIFileLoader)) != null && ((GUIFileLoader)Object.FindObjectOfType(typeof(GUIFileLoader))).finished);
-			Run.Until(() => ExternalSettings.GetSetting("setting_voiceover"));
+			Run.Until(() => Application.loadedLevelName == "_MainMenu");
+			Assert.True(Run.Logged("LOAD LEVEL 2"));
+			Run.Until(() => System.Array.TrueForAll(Object.FindObjectsOfType(typeof(Initializer)), i => ((Initializer)i).finished));
+			Assert.True(ExternalSettings.GetSetting("setting_voiceover"));
 			Assert.False(ExternalSettings.GetSetting("setting_unknown"));
+			Host.Step(60);
+			Assert.DoesNotContain(Host.log, l => l.StartsWith("Error"));
+		}
+
+		[Fact]
+		public void A_scene_started_without_init_loads_it()
+		{
+			Run.Boot("_LevelSelection");
+			Run.Until(() => GameObject.FindWithTag("_Init") != null);
+			Run.Until(() => ((GUIFileLoader)Object.FindObjectOfType(typeof(GUIFileLoader))).finished);
 		}
 	}
 }

@@ -182,7 +182,7 @@ namespace Game.Tests
 				Upload(120, level);
 				Upload(450, level);
 
-				Application.LoadLevel("_LoadingScreen");
+				Application.LoadLevel("_LoadingLevelScreen");
 				Run.Until(() => GUI.draws.Any(d => d.text == "Leaderboard"), 120);
 				Run.Until(() => GUI.draws.Any(d => d.text == "450"), 60);
 
@@ -193,7 +193,7 @@ namespace Game.Tests
 				Assert.Contains(rows, d => d.text == "01" && d.rect.y == high.rect.y);
 				Assert.Contains(rows, d => d.text == "02" && d.rect.y == low.rect.y);
 				Assert.Equal(2, rows.Count(d => d.text == "Test Player"));
-				Assert.Equal(2, rows.Count(d => d.texture == "user"));
+				Assert.True(2 == rows.Count(d => d.kind == "DrawTexture" && d.rect.width == Master2D.Rectangle("LEADERBOARD_PICTURE").width), string.Join("\n", rows));
 			});
 		}
 
@@ -202,7 +202,7 @@ namespace Game.Tests
 		{
 			WithUser(null, () =>
 			{
-				Application.LoadLevel("_LoadingScreen");
+				Application.LoadLevel("_LoadingLevelScreen");
 				Run.Until(() => GUI.draws.Any(d => d.text == "No scores yet"), 180);
 				Wait(Facebook.Post(5, 1));
 				Assert.Equal(0, SignIn.Posts().Count);

@@ -21,25 +21,304 @@ namespace Game.Tests
 			return new GameObject(name).AddComponent<Step>();
 		}
 
+		/// <summary>Stand-ins for parts other areas still owe the stage (see the report); false once they land.</summary>
+		const bool patchOthers = true;
+
 		/// <summary>
-		/// Starts the stage as the stage select leaves it: the menu background (button manager, music,
-		/// option buttons) kept, then the stage, which loads _Init itself.
+		/// Starts the stage as the loading screen leaves it: the menu background (button manager, music,
+		/// option buttons) loaded, the stage added, which loads _Init itself; runs until the fighters stand.
 		/// </summary>
 		static void BootStage(int index = 0)
 		{
 			Run.Boot("_MenuBackground");
+			EncryptedPrefs.SetData(string.Empty);
 			Host.Step();
 			LoadingScreen.menuToLoad = Example.Scenes.stages[index];
 			Application.LoadLevelAdditive(Example.Scenes.stages[index]);
 			Run.Until(() => GameObject.FindWithTag("Player") != null && GameObject.FindWithTag("Opponent") != null, 300);
+			if (patchOthers)
+			{
+				GameObject bm = new GameObject("ButtonManager");
+				bm.tag = "ButtonManager";
+				bm.AddComponent<ButtonManager>();
+				GameObject.FindWithTag("CameraSystem").AddComponent<MonochromeEffect>();
+				Camera.main.gameObject.AddComponent<AudioListener>();
+			}
+		}
+
+		static void Press(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			Host.Step();
+			Input.SetKey(key, false);
+			Host.Step();
+		}
+
+		static T Phase<T>() where T : LevelPhase
+		{
+			return GameObject.FindWithTag("MatchStructure").GetComponentInChildren<T>();
+		}
+
+		/// <summary>Skips the intro and the monologue by key and runs the countdown until the fight is on.</summary>
+		static void ToCombat()
+		{
+			Run.Until(() => Phase<IntroPhase>().running, 120);
+			for (int i = 0; i < 40 && !Phase<CountdownPhase>().running; i++)
+			{
+				Host.Step(20);
+				Press(KeyCode.Return);
+			}
+			Run.Until(() => CombatPhase.inProgress, 900);
+		}
+
+		static GameObject Opponent { get { return GameObject.FindWithTag("Opponent"); } }
+
+		/// <summary>Hits the opponent (blunt, 20) through its combat controller until it is down.</summary>
+		static void WinRound()
+		{
+			GameObject enemy = Opponent;
+			while (enemy.GetComponent<CharacterStats>().alive)
+			{
+				enemy.GetComponent<CharacterCombatController>().DoHarm(20f, DamageType.blunt, 0, true, 1f);
+				Host.Step(8);
+			}
+		}
+
+		static int Count(string text)
+		{
+			return Host.log.FindAll(l => l.Contains(text)).Count;
+		}
+
+		static bool Drawn(string text)
+		{
+			return GUI.draws.Exists(d => d.ToString().Contains(text));
+		}
+
+		static int Frame(GUIVisual v)
+		{
+			return (int)typeof(GUIVisual).GetField("currentFrame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(v);
 		}
 
 		[Fact]
-		public void Scratch()
+		public void The_intro_fades_in_with_controls_off_and_a_key_skips_it_and_the_monologue_types_the_opponents_line()
 		{
 			BootStage();
-			Host.Step(900);
-			System.IO.File.WriteAllLines("/tmp/scratch.log", Host.log);
+			Run.Until(() => Phase<IntroPhase>().running, 120);
+			Assert.Equal(1f, Fader.color.a);
+			Assert.False(GameObject.FindWithTag("Player").GetComponent<Character>().controlAllowed);
+			Host.Step(30);
+			Assert.InRange(Fader.color.a, 0.3f, 0.8f);
+			Run.Until(() => Run.Logged("[Audio] play music_match_inprogress"), 300);
+			// Each press cuts the pan's current shot short.
+			int presses = 0;
+			while (!Phase<IntroTextPhase>().running && presses++ < 12)
+			{
+				Press(KeyCode.Return);
+				Host.Step(10);
+			}
+			Assert.True(Phase<IntroTextPhase>().running);
+			Assert.True(Run.Logged("PHASE Intro END"));
+
+			// The monologue types its line into INTROTEXT after its pan, and plays the voice.
+			string line = Localization.GetTranslator("localization").Translate("kilowog_introtext");
+			Run.Until(() => Drawn("\"" + line.Substring(0, 3)), 300);
+			Assert.True(Run.Logged("voice_kilowog_introtext"));
+			Press(KeyCode.Return);
+			Run.Until(() => Drawn("\"" + line + "\""), 30);
+			Press(KeyCode.Return);
+			Run.Until(() => Phase<CountdownPhase>().running, 30);
+		}
+
+		[Fact]
+		public void The_countdown_shows_the_HUD_holds_the_fighters_shows_each_text_then_hands_over_control()
+		{
+			BootStage();
+			HUD hud = GameObject.FindWithTag("HUD").GetComponent<HUD>();
+			Run.Until(() => hud.enabled, 300);
+			Host.Step(2);
+			Assert.Equal(0f, hud.playerName.alpha);
+			ToCombatStart();
+			CountdownPhase countdown = Phase<CountdownPhase>();
+			Character player = GameObject.FindWithTag("Player").GetComponent<Character>();
+			Assert.False(player.controlAllowed);
+			Run.Until(() => countdown.currentText != null, 300);
+			Texture2D first = countdown.currentText;
+			Assert.False(player.controlAllowed);
+			Run.Until(() => countdown.currentText != first, 90);
+			Host.Step();
+			Assert.True(hud.playerName.alpha > 0.9f);
+			Assert.Same(countdown.currentText, hud.countdown.texture);
+			Run.Until(() => CombatPhase.inProgress, 400);
+			Assert.True(player.controlAllowed);
+			Assert.True(Opponent.GetComponent<Character>().controlAllowed);
+			Assert.True(Run.Logged("PHASE Countdown END") && Run.Logged("PHASE CombatPhase START"));
+		}
+
+		/// <summary>Skips intro and monologue, stopping as the countdown starts.</summary>
+		static void ToCombatStart()
+		{
+			Run.Until(() => Phase<IntroPhase>().running, 120);
+			for (int i = 0; i < 40 && !Phase<CountdownPhase>().running; i++)
+			{
+				Host.Step(20);
+				Press(KeyCode.Return);
+			}
+		}
+
+		[Fact]
+		public void A_won_round_restarts_the_countdown_with_fresh_fighters_and_a_second_win_saves_and_opens_the_result()
+		{
+			BootStage();
+			ToCombat();
+			GameObject first = Opponent;
+			WinRound();
+			Run.Until(() => Run.Logged("PHASE Round Result START"), 400);
+			Run.Until(() => Count("PHASE Countdown START") == 2, 600);
+			Assert.Equal(2, GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>().roundNumber);
+			Assert.NotSame(first, Opponent);
+			Assert.Equal(1f, Opponent.GetComponent<CharacterStats>().healthFrac);
+			Assert.Equal(0, PlayerSaveData.GetMatchesAgainst("kilowog_name"));
+
+			Run.Until(() => CombatPhase.inProgress, 900);
+			WinRound();
+			ResultScreen result = GameObject.FindWithTag("ResultScreen").GetComponent<ResultScreen>();
+			Run.Until(() => result.enabled, 900);
+			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog_name"));
+			Assert.Equal(Scoring.instance.xp, PlayerSaveData.totalXp);
+		}
+
+		[Fact]
+		public void Hits_on_the_opponent_score_by_damage_type_scaled_by_XP_and_a_won_round_adds_the_health_left()
+		{
+			BootStage();
+			PlayerSaveData.AddXP(500);
+			ToCombat();
+			Assert.Equal(0u, Scoring.instance.score);
+			Opponent.GetComponent<CharacterCombatController>().DoHarm(10f, DamageType.blunt, 0, true, 0f);
+			Assert.Equal(180u, Scoring.instance.score);
+			Host.Step(10);
+			Opponent.GetComponent<CharacterCombatController>().DoHarm(10f, DamageType.bullet, 0, true, 0f);
+			Assert.Equal(225u, Scoring.instance.score);
+			// A hit on the player scores nothing.
+			Host.Step(10);
+			GameObject.FindWithTag("Player").GetComponent<CharacterCombatController>().DoHarm(1f, DamageType.blunt, 0, true, 0f);
+			Assert.Equal(225u, Scoring.instance.score);
+
+			WinRound();
+			uint beforeResult = Scoring.instance.score;
+			CharacterStats player = GameObject.FindWithTag("Player").GetComponent<CharacterStats>();
+			float health = player.healthFrac;
+			Run.Until(() => player.health <= 0, 600);
+			// The drain turns the health left into score, 5000 for a full bar, scaled by 1.5.
+			float added = Scoring.instance.score - beforeResult;
+			Assert.InRange(added, 7500f * health - 100f, 7500f * health + 200f);
+			Assert.Equal(10u, Scoring.instance.xp);
+		}
+
+		[Fact]
+		public void The_result_screen_pauses_blurs_and_shows_the_won_title_score_and_saved_XP_and_Skip_returns_to_the_stage_select()
+		{
+			BootStage();
+			for (int round = 0; round < 2; round++)
+			{
+				ToCombatOrRoundTwo();
+				WinRound();
+			}
+			ResultScreen result = GameObject.FindWithTag("ResultScreen").GetComponent<ResultScreen>();
+			Run.Until(() => result.enabled, 900);
+			Host.Step(90);
+			Assert.Equal(0f, Time.timeScale);
+			BlurEffectSubtle blur = Camera.main.GetComponent<BlurEffectSubtle>();
+			Assert.True(blur.power > 0f && blur.power < 1f);
+			Assert.Equal(0f, GameObject.FindWithTag("HUD").GetComponent<HUD>().playerName.alpha);
+			Translator t = Localization.GetTranslator("localization");
+			Assert.True(Drawn(t.Translate("kilowog_result_title_won")));
+			Assert.True(Drawn(t.TranslateReplace("score", Scoring.instance.score.ToString())));
+			Assert.True(Drawn(t.TranslateReplace("total_xp", "20/1000")));
+
+			Rect skip = Master2D.Rectangle("RESULT_SKIP_BUTTON");
+			Example.Game.Click(skip.center.x, skip.center.y, 0);
+			Run.Until(() => Application.loadedLevelName == "_LoadingScreen", 120);
+			Assert.Equal(1f, Time.timeScale);
+			Run.Until(() => GameObject.FindObjectOfType(typeof(LevelSelection)) != null, 900);
+			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog_name"));
+		}
+
+		/// <summary>The first round from the intro, the second from its countdown.</summary>
+		static void ToCombatOrRoundTwo()
+		{
+			if (Count("PHASE CombatPhase START") == 0)
+				ToCombat();
+			else
+				Run.Until(() => Count("PHASE CombatPhase START") == 2 && CombatPhase.inProgress, 1200);
+		}
+
+		[Fact]
+		public void The_HUD_health_bar_and_score_digits_follow_the_fight()
+		{
+			BootStage();
+			ToCombat();
+			HUD hud = GameObject.FindWithTag("HUD").GetComponent<HUD>();
+			Material bar = hud.enemyHealthBar.GetComponent<MeshRenderer>().material;
+			Host.Step();
+			Assert.Equal(1f, bar.GetFloat("_AlphaCut"));
+			Assert.Equal(new[] { 0, 15, 15, 15, 15, 15 }, hud.digits.ConvertAll(Frame).ToArray());
+			Opponent.GetComponent<CharacterCombatController>().DoHarm(25f, DamageType.blunt, 0, true, 0f);
+			Host.Step(2);
+			Assert.Equal(Opponent.GetComponent<CharacterStats>().healthFrac, bar.GetFloat("_AlphaCut"));
+			Assert.True(bar.GetFloat("_AlphaCut") < 1f);
+			// 120 written left-aligned: 1, 2, 0, then blanks.
+			Assert.Equal(new[] { 1, 2, 0, 15, 15, 15 }, hud.digits.ConvertAll(Frame).ToArray());
+		}
+
+		[Fact]
+		public void Pause_stops_time_dims_the_camera_hides_the_HUD_and_Resume_restarts_it()
+		{
+			BootStage();
+			ToCombat();
+			Controls controls = GameObject.FindWithTag("ControlInfo").GetComponent<Controls>();
+			HUD hud = GameObject.FindWithTag("HUD").GetComponent<HUD>();
+			Input.SetButton("Pause", true);
+			Host.Step();
+			Input.SetButton("Pause", false);
+			Host.Step();
+			Assert.True(controls.paused);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(GameObject.FindWithTag("CameraSystem").GetComponentInChildren<MonochromeEffect>().enabled);
+			Vector3 at = Opponent.transform.position;
+			Host.Step(70);
+			Assert.Equal(at, Opponent.transform.position);
+			Assert.Equal(0f, hud.playerName.alpha);
+			Translator t = Localization.GetTranslator("localization");
+			Assert.True(Drawn(t.Translate("paused")) && Drawn(t.Translate("resume")) && Drawn(t.Translate("main_menu")));
+
+			Rect resume = Master2D.Rectangle("PAUSE_RESUME_BUTTON");
+			Example.Game.Click(resume.center.x, resume.center.y, 0);
+			Assert.False(controls.paused);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(GameObject.FindWithTag("CameraSystem").GetComponentInChildren<MonochromeEffect>().enabled);
+			Host.Step(70);
+			Assert.True(hud.playerName.alpha > 0.9f);
+		}
+
+		[Fact]
+		public void Faders_run_in_real_time_so_they_fade_while_paused()
+		{
+			BootStage();
+			ToCombat();
+			GameObject.FindWithTag("ControlInfo").GetComponent<Controls>().SetPause(true);
+			Assert.Equal(0f, Time.timeScale);
+			Fader.FadeOut(0.5f);
+			FaderOnGUI.FadeOut(0.5f);
+			Host.Step(15);
+			Assert.InRange(Fader.color.a, 0.2f, 0.8f);
+			Run.Until(() => !Fader.fading && !FaderOnGUI.fading, 40);
+			Assert.Equal(1f, Fader.color.a);
+			Assert.Equal(1f, FaderOnGUI.color.a);
+			Host.Step();
+			Assert.True(GUI.draws.Exists(d => d.rect.width == Screen.width + 20));
+			Fader.FadeIn(0.5f);
+			Run.Until(() => Fader.color.a == 0f, 40);
 		}
 
 		[Fact]

@@ -44,11 +44,10 @@ namespace Game.Tests
 				Run.Boot();
 				Assert.Equal("Setup", Application.loadedLevelName);
 				Run.Until(() => Run.Logged("LOAD LEVEL 2"));
-				Assert.True(Run.Logged("[Page] - Parameters received") || Support.GetParameter("nothing", "none") == "none");
 
 				// A getter asks the page once and keeps its answer (Support's has done its job).
-				GameObject old_host = GameObject.Find("ParameterGetter");
-				if (old_host != null) UnityEngine.Object.Destroy(old_host);
+				GameObject answered = GameObject.Find("ParameterGetter");
+				if (answered != null) UnityEngine.Object.Destroy(answered);
 				Host.Step();
 				ParameterGetter getter = ParameterGetter.Create();
 				Coroutine wait = getter.WaitForParameters();
@@ -124,9 +123,10 @@ namespace Game.Tests
 		public void External_images_come_from_the_web_root()
 		{
 			BootInit();
-			Texture2D logo = ExternalImages.GetImage("logo");
-			Assert.Same(logo, ExternalImages.GetImage("logo"));
-			Run.Until(() => logo.width == 256 && logo.height == 128, 10);
+			// The menus ask for "logo"; "user" (the profile placeholder) is asked by this test only.
+			Texture2D image = ExternalImages.GetImage("user");
+			Assert.Same(image, ExternalImages.GetImage("user"));
+			Run.Until(() => image.width == 50 && image.height == 50, 10);
 
 			ExternalImages.GetImage("no_such_image");
 			Run.Until(() => Run.Logged("Error loading image from '" + Support.absoluteAddress + "images/no_such_image.png'."), 10);

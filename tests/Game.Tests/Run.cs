@@ -14,6 +14,10 @@ namespace Game.Tests
 		{
 			Example.Game.Stop();
 			Host.Reset();
+			WebHost.SignIn.Reset();
+			GUI.draws.Clear();
+			Screen.width = 800;
+			Screen.height = 600;
 			System.Environment.SetEnvironmentVariable("GAME_PREFS_FILE", Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N") + ".prefs"));
 			Example.Game.Boot(scene);
 		}
