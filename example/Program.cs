@@ -7,7 +7,7 @@ namespace Example
 	/// <summary>
 	/// Starts the game at scene 0 and takes typed commands on standard input, one a line:
 	/// run N | button NAME down|up | axis NAME VALUE | key KEYCODE down|up | mouse X Y |
-	/// click X Y [BUTTON] | press X Y [BUTTON] | release [BUTTON] | draws | where NAME | fighter NAME | quit. X and Y are screen pixels from the top left, as
+	/// click X Y [BUTTON] | press X Y [BUTTON] | release [BUTTON] | draws | where NAME | fighter NAME | combat | quit. X and Y are screen pixels from the top left, as
 	/// the GUI draws print them.
 	/// </summary>
 	public static class Program
@@ -42,6 +42,7 @@ namespace Example
 				case "release": Scenes.Release(w.Length > 1 ? int.Parse(w[1]) : 0); break;
 				case "draws": foreach (GUIDraw d in GUI.draws) Console.WriteLine(d); break;
 				case "fighter": Console.WriteLine(Scenes.FighterState(string.Join(" ", w, 1, w.Length - 1))); break;
+				case "combat": Console.WriteLine(Scenes.CombatState()); break;
 				case "where": Console.WriteLine(Game.Where(string.Join(" ", w, 1, w.Length - 1))); break;
 				default: Console.WriteLine("? unknown command " + w[0]); break;
 			}
