@@ -12,8 +12,8 @@ namespace Example
 	/// </summary>
 	public static partial class Scenes
 	{
-		/// <summary>Stage 0 follows the player along a spline, stage 1 frames both fighters, stage 2
-		/// (the hangar) keeps a side angle on the player and jolts as the hangar shakes.</summary>
+		/// <summary>Stages 0 and 2 follow the player along a spline (the hangar's camera jolts as the
+		/// hangar shakes), stage 1 frames both fighters.</summary>
 		static void CameraRig(GameObject stage, int index)
 		{
 			GameObject system = Child(stage, "CameraSystem");
@@ -33,30 +33,26 @@ namespace Example
 			fading.transparentMaterial.name = "Camera Occluder Faded";
 
 			CameraScript fight;
-			if (index == 0)
+			if (index == 1)
+			{
+				// Side on to the fighting line, swinging toward the player's shoulder as the fighters part.
+				CameraFocusOnFighters focus = system.AddComponent<CameraFocusOnFighters>();
+				focus.offset = new Vector3(0, 3, -12);
+				focus.distanceForShoulderView = 30;
+				fight = focus;
+			}
+			else
 			{
 				CameraFollowSpline spline = system.AddComponent<CameraFollowSpline>();
 				spline.curve = CamSpline(stage);
 				fight = spline;
-				CamWall(stage, "Pillar", playerStart + new Vector3(-3.5f, 1.5f, -5), new Vector3(1.5f, 3, 1.5f));
-			}
-			else if (index == 1)
-			{
-				fight = system.AddComponent<CameraFocusOnFighters>();
-			}
-			else
-			{
-				CameraSingleAngleSideways side = system.AddComponent<CameraSingleAngleSideways>();
-				side.offsetClose = new Vector3(-6, 3, 0);
-				side.offsetFar = new Vector3(-9, 4, 0);
-				side.lookOffset = new Vector3(0, 1.5f, 0);
-				fight = side;
-				system.AddComponent<CameraTrainMover>().movement = 0.05f;
+				if (index == 0)
+					CamWall(stage, "Pillar", playerStart + new Vector3(-3.5f, 1.5f, -5), new Vector3(1.5f, 3, 1.5f));
+				else
+					// the hangar shakes now and then
+					system.AddComponent<CameraTrainMover>().movement = 0.05f;
 			}
 			control.mainScript = fight;
-
-			// the animation camera that the flight cutscene crossfades to
-			system.AddComponent<CameraFollowAnimation>();
 
 			CameraPanSequence intro;
 			GameObject pans = CamPans(stage, out intro);
@@ -67,7 +63,7 @@ namespace Example
 					slot.prefab.cameraDirectionPrefab = ConstructCameraPrefab();
 			for (int round = 0; round < rounds.settingsPerRound.Count; round++)
 				if (rounds.settingsPerRound[round].playFlyScenematic)
-					CamFlight(stage, pans, rounds.playerPrefab, round + 1);
+					CamFlight(stage, system, pans, rounds.playerPrefab, round + 1);
 
 			CameraDirector director = system.AddComponent<CameraDirector>();
 			director.mainScript = fight;
@@ -151,21 +147,18 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The take-off of a flying round: the player's FlightCutscene (its animation camera bone,
-		/// chase spot, trails, ring and speed effects), the spot it lands on, its sounds, and that
+		/// The take-off of a flying round: the animation camera, the player's FlightCutscene (its animation camera bone,
+		/// chase spot, trails, ring and speed effects), the spot it lands on, and that
 		/// round's countdown shots whose events send it SwitchToAnimationCamera, FlyUp and FlyIn.
 		/// </summary>
-		static void CamFlight(GameObject stage, GameObject pans, GameObject player, int round)
+		static void CamFlight(GameObject stage, GameObject system, GameObject pans, GameObject player, int round)
 		{
+			// the animation camera that the cutscene crossfades to
+			system.AddComponent<CameraFollowAnimation>();
 			GameObject landing = Child(stage, "Flight Landing Player");
 			landing.tag = "FlightCutSceneTargetPlayer";
 			landing.transform.position = playerStart + new Vector3(0, 2, 0);
 			landing.transform.LookAt(opponentStart + new Vector3(0, 2, 0));
-
-			List<AudioElement> sounds = new List<AudioElement>();
-			sounds.Add(new AudioElement { name = "flightswoosh", clip = new AudioClip("sfx_flightswoosh", 1.2f) });
-			sounds.Add(new AudioElement { name = "flightwind", clip = new AudioClip("sfx_flightwind", 3f) });
-			Child(stage, "Flight Sounds").AddComponent<ManagedAudio>().audioElements = sounds;
 
 			FlightCutscene flight = player.AddComponent<FlightCutscene>();
 			GameObject bone = Child(player, "Camera Bone");

@@ -61,13 +61,14 @@ namespace Example
 			Host.Step();
 		}
 
-		/// <summary>Where the named object is and which way it faces.</summary>
+		/// <summary>Where the named object is, which way it faces, and its material's alpha if it has a renderer.</summary>
 		public static string Where(string name)
 		{
 			GameObject go = GameObject.Find(name);
 			if (go == null) return name + ": not found";
 			Transform t = go.transform;
-			return name + ": position " + t.position + " forward " + t.forward;
+			Renderer r = go.GetComponent<Renderer>();
+			return name + ": position " + t.position + " forward " + t.forward + (r != null ? " alpha " + r.material.color.a : "");
 		}
 
 		static string FindRoot()

@@ -27,12 +27,6 @@ public class CameraSingleAngleSideways : CameraSingleAngle {
 	//------------------------------------------------------------------------
 	public override void GetPositionAndLookVector(ref Vector3 pos, ref Vector3 forward, ref Vector3 up)
 	{
-		// A new round respawns the fighters: follow the new player.
-		if( player == null )
-		{
-			player = GameObject.FindWithTag("Player").transform;
-			lastPos = player.position;
-		}
 		Vector3 vel = Utils.SafeNormalize(player.position - lastPos);
 		vel = Vector3.Lerp(lastVelocity, vel, Time.deltaTime * speedAdjustment);
 		lastPos = player.position;
