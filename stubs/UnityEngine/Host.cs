@@ -105,6 +105,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			log.Clear();
 			resources.Clear();
+			PlayerPrefs.Forget();
 			Time.Reset();
 			LayerMask.ResetNames();
 			Application.loadedLevel = 0;

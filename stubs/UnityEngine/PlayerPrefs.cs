@@ -43,6 +43,9 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 
+		/// Forgets what was read, so the next read loads the file (a new run of the player).
+		internal static void Forget() { values = null; }
+
 		/// Writes one line a key: kind (i, f or s), key and value, tab separated and escaped.
 		public static void Save()
 		{

@@ -21,9 +21,6 @@ namespace Game.Tests
 			return new GameObject(name).AddComponent<Step>();
 		}
 
-		/// <summary>Stand-ins for parts other areas still owe the stage (see the report); false once they land.</summary>
-		const bool patchOthers = true;
-
 		/// <summary>
 		/// Starts the stage as the loading screen leaves it: the menu background (button manager, music,
 		/// option buttons) loaded, the stage added, which loads _Init itself; runs until the fighters stand.
@@ -36,14 +33,18 @@ namespace Game.Tests
 			LoadingScreen.menuToLoad = Example.Scenes.stages[index];
 			Application.LoadLevelAdditive(Example.Scenes.stages[index]);
 			Run.Until(() => GameObject.FindWithTag("Player") != null && GameObject.FindWithTag("Opponent") != null, 300);
-			if (patchOthers)
+			// Parts the stage still lacks from other areas, each added only while missing: a button
+			// manager that outlives the menu background, the pause dimmer, the stage's audio listener.
+			if (GameObject.FindWithTag("ButtonManager") == null)
 			{
 				GameObject bm = new GameObject("ButtonManager");
 				bm.tag = "ButtonManager";
 				bm.AddComponent<ButtonManager>();
-				GameObject.FindWithTag("CameraSystem").AddComponent<MonochromeEffect>();
-				Camera.main.gameObject.AddComponent<AudioListener>();
 			}
+			if (GameObject.FindWithTag("CameraSystem").GetComponentInChildren<MonochromeEffect>() == null)
+				GameObject.FindWithTag("CameraSystem").AddComponent<MonochromeEffect>();
+			if (UnityEngine.Object.FindObjectOfType(typeof(AudioListener)) == null)
+				Camera.main.gameObject.AddComponent<AudioListener>();
 		}
 
 		static void Press(KeyCode key)
@@ -177,13 +178,13 @@ namespace Game.Tests
 			Assert.Equal(2, GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>().roundNumber);
 			Assert.NotSame(first, Opponent);
 			Assert.Equal(1f, Opponent.GetComponent<CharacterStats>().healthFrac);
-			Assert.Equal(0, PlayerSaveData.GetMatchesAgainst("kilowog_name"));
+			Assert.Equal(0, PlayerSaveData.GetMatchesAgainst("kilowog"));
 
 			Run.Until(() => CombatPhase.inProgress, 900);
 			WinRound();
 			ResultScreen result = GameObject.FindWithTag("ResultScreen").GetComponent<ResultScreen>();
 			Run.Until(() => result.enabled, 900);
-			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog_name"));
+			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog"));
 			Assert.Equal(Scoring.instance.xp, PlayerSaveData.totalXp);
 		}
 
@@ -241,7 +242,7 @@ namespace Game.Tests
 			Run.Until(() => Application.loadedLevelName == "_LoadingScreen", 120);
 			Assert.Equal(1f, Time.timeScale);
 			Run.Until(() => GameObject.FindObjectOfType(typeof(LevelSelection)) != null, 900);
-			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog_name"));
+			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog"));
 		}
 
 		/// <summary>The first round from the intro, the second from its countdown.</summary>

@@ -13,12 +13,14 @@ namespace Game.Tests
 		public static void Boot(string scene = null)
 		{
 			Example.Game.Stop();
+			System.Environment.SetEnvironmentVariable("GAME_PREFS_FILE", Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N") + ".prefs"));
 			Host.Reset();
+			Host.Seed(1);
 			WebHost.SignIn.Reset();
+			EncryptedPrefs.SetData("");
 			GUI.draws.Clear();
 			Screen.width = 800;
 			Screen.height = 600;
-			System.Environment.SetEnvironmentVariable("GAME_PREFS_FILE", Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N") + ".prefs"));
 			Example.Game.Boot(scene);
 		}
 
