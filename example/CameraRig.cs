@@ -25,6 +25,8 @@ namespace Example
 			camObj.transform.LookAt(Vector3.zero);
 			Camera cam = camObj.AddComponent<Camera>();
 			cam.fieldOfView = 50;
+			camObj.AddComponent<AudioListener>();
+			camObj.AddComponent<MonochromeEffect>().shader = Shader.Find("Hidden/Monochrome");
 
 			CameraControl control = system.AddComponent<CameraControl>();
 			system.AddComponent<CameraShaker>();

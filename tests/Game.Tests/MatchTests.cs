@@ -33,18 +33,6 @@ namespace Game.Tests
 			LoadingScreen.menuToLoad = Example.Scenes.stages[index];
 			Application.LoadLevelAdditive(Example.Scenes.stages[index]);
 			Run.Until(() => GameObject.FindWithTag("Player") != null && GameObject.FindWithTag("Opponent") != null, 300);
-			// Parts the stage still lacks from other areas, each added only while missing: a button
-			// manager that outlives the menu background, the pause dimmer, the stage's audio listener.
-			if (GameObject.FindWithTag("ButtonManager") == null)
-			{
-				GameObject bm = new GameObject("ButtonManager");
-				bm.tag = "ButtonManager";
-				bm.AddComponent<ButtonManager>();
-			}
-			if (GameObject.FindWithTag("CameraSystem").GetComponentInChildren<MonochromeEffect>() == null)
-				GameObject.FindWithTag("CameraSystem").AddComponent<MonochromeEffect>();
-			if (UnityEngine.Object.FindObjectOfType(typeof(AudioListener)) == null)
-				Camera.main.gameObject.AddComponent<AudioListener>();
 		}
 
 		static void Press(KeyCode key)
