@@ -71,6 +71,16 @@ namespace Example
 			return name + ": position " + t.position + " forward " + t.forward + (r != null ? " alpha " + r.material.color.a : "");
 		}
 
+		/// <summary>The visuals shown on screen (the HUD's icons, backgrounds): name, rectangle, texture, alpha.</summary>
+		public static string Visuals()
+		{
+			StringBuilder b = new StringBuilder();
+			foreach (GUIVisual v in UnityEngine.Object.FindObjectsOfType(typeof(GUIVisual)))
+				if (v.visible)
+					b.AppendLine(v.name + " " + v.rect + " " + v.texture.name + " alpha " + v.alpha);
+			return b.ToString().TrimEnd();
+		}
+
 		static string FindRoot()
 		{
 			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
