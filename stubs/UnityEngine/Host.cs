@@ -273,6 +273,7 @@ namespace UnityEngine
 					Application.loadedLevelName = scenes[load.Key].Key;
 					Time.LevelLoaded();
 				}
+				Debug.Log("[Engine] - Loading level " + load.Key + " '" + scenes[load.Key].Key + "'" + (load.Value ? " additively" : ""));
 				buildDepth++;
 				try { scenes[load.Key].Value(); }
 				finally { buildDepth--; }
