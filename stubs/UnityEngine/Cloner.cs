@@ -73,6 +73,8 @@ namespace UnityEngine
 					if (v != Keep) f.SetValue(copy, v);
 				}
 			}
+			// A script's switch is kept too (the loop above stops at MonoBehaviour); the copy is not awake yet.
+			if (source is MonoBehaviour) ((Behaviour)copy).enabled = ((Behaviour)source).enabled;
 		}
 
 		static object CloneValue(object v, bool engineType, Dictionary<object, object> map)
