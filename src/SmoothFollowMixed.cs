@@ -4,7 +4,7 @@ using System.Collections;
 // Smooths a camera to follow a character at a distance and offset,
 // but includes the X and Z axis in motion if the main camera is not
 // going to the world up position.
-public class SmoothFollowMixed : MonoBehaviour
+public class SmoothFollowMixed : MonoBehaviour, Shakable
 {
 	# region Properties
 	
