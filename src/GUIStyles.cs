@@ -7,22 +7,19 @@ using UnityEngine;
 /// 4 pixel border (an element's grab band for resizing), made on first request and shared
 /// afterwards, so a name always gives the same object.
 /// </summary>
-public static class GUIStyles
-{
-	static Dictionary<string, GUIStyle> styles = new Dictionary<string, GUIStyle>();
+public static class GUIStyles {
+    static Dictionary<string, GUIStyle> styles = new Dictionary<string, GUIStyle>();
 
-	public static GUIStyle GetStyle(string name)
-	{
-		GUIStyle style;
-		if (!styles.TryGetValue(name, out style))
-		{
-			style = new GUIStyle();
-			style.name = name;
-			style.normal.background = new Texture2D(8, 8);
-			style.normal.background.name = name;
-			style.border = new RectOffset(4, 4, 4, 4);
-			styles.Add(name, style);
-		}
-		return style;
-	}
+    public static GUIStyle GetStyle(string name) {
+        GUIStyle style;
+        if (!styles.TryGetValue(name, out style)) {
+            style = new GUIStyle();
+            style.name = name;
+            style.normal.background = new Texture2D(8, 8);
+            style.normal.background.name = name;
+            style.border = new RectOffset(4, 4, 4, 4);
+            styles.Add(name, style);
+        }
+        return style;
+    }
 }
