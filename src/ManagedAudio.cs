@@ -11,7 +11,6 @@ public class ManagedAudio : MonoBehaviour
 	public List<AudioElement> audioElements = new List<AudioElement>();
 	
 	private static Dictionary<string, ManagedClip> clips = new Dictionary<string, ManagedClip>();
-	private static Dictionary<string, int> playCounts = new Dictionary<string, int>();
 	
 	void Awake()
 	{
@@ -38,12 +37,9 @@ public class ManagedAudio : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Counts one more play of the named clip.
+	/// Called on each play of the named clip; no play counts are kept.
 	/// </summary>
 	public static void TrackClip(string clipName)
 	{
-		int count;
-		playCounts.TryGetValue(clipName, out count);
-		playCounts[clipName] = count + 1;
 	}
 }
