@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace Example
@@ -30,18 +31,19 @@ namespace Example
 
 		/// <summary>
 		/// Adds the logout button to the menus' option buttons' parent: clicks over LOGOUT_BUTTON,
-		/// starting disabled (Facebook's login enables it), and its icon, which fades in at a login
-		/// and out at a logout.
+		/// and its icon on an element holding the layout's LOGOUT_BUTTON entry, which fades in at a
+		/// login and out at a logout.
 		/// </summary>
 		public static LogoutButton LogoutButtonOn(GameObject buttons)
 		{
 			GameObject go = Child(buttons, "LogoutButton");
 			LogoutButton button = go.AddComponent<LogoutButton>();
 			button.element2D = "LOGOUT_BUTTON";
-			button.disabled = true;
 
-			GUIVisual icon = Child(go, "Logout Icon").AddComponent<GUIVisual>();
-			icon._texture = new Texture2D(32, 32) { name = "logout_icon" };
+			Layer layer = go.AddComponent<Layer>();
+			layer.Initialize("Logout", 0);
+			Hashtable layout = (Hashtable)JSON.JsonDecode(Game.Text("gui_layout.txt").text);
+			GUIVisual icon = HudIcon(go, layer, layout, "LOGOUT_BUTTON", new Texture2D(32, 32) { name = "logout_icon" });
 			button.hideOnDisable = new MonoBehaviour[] { icon };
 			return button;
 		}

@@ -25,9 +25,11 @@ public class LogoutButton : HUDIconButton, IFBListener {
 	}
 	
 	/// <summary>
-	/// Logged-out players start with the dependent icons fully transparent, without a fade.
+	/// The button starts clickable only while logged in; logged-out players start with the
+	/// dependent icons fully transparent, without a fade.
 	/// </summary>
 	protected override void Initialize() {
+		disabled = !Facebook.loggedIn;
 		if (!Facebook.loggedIn) {
 			foreach (var mb in hideOnDisable) {
 				HUDIcon icon = mb.gameObject.GetComponent<HUDIcon>();

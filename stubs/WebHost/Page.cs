@@ -27,12 +27,6 @@ namespace WebHost
 			Application.externalCallHandler = Call;
 		}
 
-		public static void Uninstall()
-		{
-			Application.externalEvalHandler = null;
-			Application.externalCallHandler = null;
-		}
-
 		/// <summary>Application.ExternalEval: performs the script's calls of page functions.</summary>
 		public static void Eval(string script)
 		{

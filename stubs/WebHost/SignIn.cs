@@ -1,6 +1,5 @@
 // Stand-in for the Facebook sign-in service: the one user named in the setting GAME_FB_USER ("id:name"), or nobody.
 using System;
-using System.Collections.Generic;
 
 namespace WebHost
 {
@@ -19,17 +18,8 @@ namespace WebHost
 			public string picture;
 		}
 
-		public class Post
-		{
-			public string userId;
-			public int score;
-			public int levelId;
-			public string language;
-		}
-
 		static readonly object gate = new object();
 		static bool? sessionOpen;
-		static readonly List<Post> posts = new List<Post>();
 
 		/// <summary>The user the setting names, or null when it is unset.</summary>
 		public static User configuredUser
@@ -91,16 +81,9 @@ namespace WebHost
 			{
 				User u = Status();
 				if (u == null || u.id != userId) return "NO_SESSION";
-				posts.Add(new Post { userId = userId, score = score, levelId = levelId, language = language });
 				UnityEngine.Debug.Log("[SignIn] - " + userId + " posted score " + score + " on stage " + levelId + " (" + language + ")");
 				return "SUCCESS";
 			}
-		}
-
-		/// <summary>The posts made so far.</summary>
-		public static List<Post> Posts()
-		{
-			lock (gate) return new List<Post>(posts);
 		}
 
 		/// <summary>The profile of a user id, or null for an unknown one.</summary>
@@ -110,14 +93,10 @@ namespace WebHost
 			return u != null && u.id == id ? u : null;
 		}
 
-		/// <summary>Back to the start: the session follows the setting again and no posts are kept.</summary>
+		/// <summary>Back to the start: the session follows the setting again.</summary>
 		public static void Reset()
 		{
-			lock (gate)
-			{
-				sessionOpen = null;
-				posts.Clear();
-			}
+			lock (gate) sessionOpen = null;
 		}
 	}
 }

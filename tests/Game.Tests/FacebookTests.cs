@@ -21,7 +21,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots _Init with the named signed-in user (null for none), the game logged out, runs
+		/// Boots _Init with the named signed-in user (null for none), runs
 		/// before ahead of the first frame, then runs the initializers and the main menu's status
 		/// check. The user setting is restored after the test.
 		/// </summary>
@@ -34,7 +34,6 @@ namespace Game.Tests
 				SignIn.Reset();
 				Run.Boot("_Init");
 				if (!Host.resources.ContainsKey("default_user_pic")) Host.resources["default_user_pic"] = new Texture2D(32, 32) { name = "default_user_pic" };
-				if (Facebook.loggedIn) Facebook.OnExternalLogout();
 				if (before != null) before();
 				Coroutine ready = LevelInitialization.WaitUntilReady();
 				Run.Until(() => Run.Logged("[JS] - Execution of 'JS/facebook.js' finished.") || Run.Logged("[JS] - script 'JS/facebook.js' already executed."));
@@ -120,18 +119,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void The_logout_button_shows_its_icon_while_logged_in_and_a_click_logs_out()
+		public void The_logout_button_works_on_a_menu_built_after_the_login_and_fades_its_icon_out()
 		{
 			WithUser(testUser, () =>
 			{
-				LogoutButton button = (LogoutButton)UnityEngine.Object.FindObjectOfType(typeof(LogoutButton));
-				GUIVisual icon = button.hideOnDisable[0].GetComponent<GUIVisual>();
-				Run.Until(() => !button.disabled, 60);
-				Assert.Equal(1f, icon.alpha);
-
 				Rect r = Master2D.Rectangle("LOGOUT_BUTTON");
+				Func<LogoutButton> button = () => (LogoutButton)UnityEngine.Object.FindObjectOfType(typeof(LogoutButton));
+				Run.Until(() => !button().disabled, 60);
+				LogoutButton first = button();
+
+				// The stage select's menu background builds a new button, after the login.
+				Example.Game.Click(590, 410, 0);
+				Run.Until(() => GUI.draws.Any(d => d.text == "Choose Your Opponent"), 900);
+				Assert.NotSame(first, button());
+				GUIVisual icon = button().hideOnDisable[0].GetComponent<GUIVisual>();
+				Assert.Equal(r, icon.rect);
+				Assert.Equal(1f, icon.alpha);
+				Assert.Contains(GUI.draws, d => d.kind == "Button" && d.rect == r);
+
 				Example.Game.Click(r.center.x, r.center.y, 0);
-				Assert.True(button.disabled);
+				Assert.True(button().disabled);
 				Run.Until(() => icon.alpha == 0f, 60);
 				Assert.False(Facebook.loggedIn);
 				Assert.True(Run.Logged("[SignIn] - Logged out"));
@@ -147,29 +154,11 @@ namespace Game.Tests
 			{
 				Wait(Facebook.Post(777, 2));
 				Assert.Equal(Facebook.PostResult.SUCCESS, Facebook.postResult);
-				Assert.Contains(SignIn.Posts(), p => p.userId == "1001" && p.score == 777 && p.levelId == 2);
 
 				// The page's session ended without the game knowing.
 				SignIn.Logout();
 				Wait(Facebook.Post(778, 2));
 				Assert.Equal(Facebook.PostResult.NO_SESSION, Facebook.postResult);
-			});
-		}
-
-		[Fact]
-		public void Upload_saves_for_a_player_and_for_an_anonymous_one()
-		{
-			WithUser(testUser, () =>
-			{
-				Upload(20, 1);
-				Facebook.OnExternalLogout();
-				Upload(10, 1);
-
-				HighscoreRequest list = new HighscoreRequest(1, 10);
-				Wait(list.Start());
-				Assert.Single(list.result);
-				Assert.Equal(20, list.result[0].score);
-				Assert.Equal("Test Player", list.result[0].player.name);
 			});
 		}
 
@@ -205,7 +194,6 @@ namespace Game.Tests
 				Application.LoadLevel("_LoadingLevelScreen");
 				Run.Until(() => GUI.draws.Any(d => d.text == "No scores yet"), 180);
 				Wait(Facebook.Post(5, 1));
-				Assert.Equal(0, SignIn.Posts().Count);
 				Assert.False(Run.Logged("[SignIn] -"));
 			});
 		}

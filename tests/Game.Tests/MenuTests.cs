@@ -39,7 +39,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Clicks_go_from_the_main_menu_through_the_loading_screen_to_a_stage_loading_screen()
+		public void Clicks_go_from_the_main_menu_through_the_loading_screen_to_a_stage_loading_screen_and_back()
 		{
 			try
 			{
@@ -50,25 +50,18 @@ namespace Game.Tests
 				// The scenes still stream: the loading text and bar show the progress.
 				Run.Until(() => Drawn("Label", new Rect(450, 400, 300, 40)) && GUI.draws.Any(d => d.texture == "loadingbar_fill" && d.rect.width < 360));
 				Run.Until(() => Label("Choose Your Opponent"), 900);
+				// Nobody is logged in: no logout button.
+				Assert.False(Drawn("Button", Master2D.Rectangle("LOGOUT_BUTTON")));
 				Example.Game.Click(160, 270, 0);
 				Run.Until(() => Application.loadedLevelName == "_LoadingLevelScreen");
 				Assert.Equal(Example.Scenes.stages[0], LoadingScreen.menuToLoad);
 				Assert.Equal(1, LevelSelection.lastLevelId);
 				Run.Until(() => Drawn("DrawTexture", new Rect(420, 80, 340, 360)) && Label("Play") && Label("Back"));
+				Example.Game.Click(140, 505, 0);
+				Run.Until(() => UnityEngine.Object.FindObjectOfType(typeof(LevelSelection)) != null && Label("Choose Your Opponent"), 900);
+				Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(LoadingScreen)));
 			}
 			finally { System.Environment.SetEnvironmentVariable("GAME_STREAM_SECONDS", null); }
-		}
-
-		[Fact]
-		public void Back_on_the_stage_loading_screen_returns_to_the_stage_select()
-		{
-			ToMainMenu();
-			ToStageSelect();
-			Example.Game.Click(160, 270, 0);
-			Run.Until(() => Label("Back"));
-			Example.Game.Click(140, 505, 0);
-			Run.Until(() => UnityEngine.Object.FindObjectOfType(typeof(LevelSelection)) != null && Label("Choose Your Opponent"));
-			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(LoadingScreen)));
 		}
 
 		[Fact]

@@ -22,6 +22,8 @@ namespace Game.Tests
 			Screen.width = 800;
 			Screen.height = 600;
 			Example.Game.Boot(scene);
+			// A new game starts logged out, whatever session an earlier test left.
+			if (Facebook.loggedIn) Facebook.OnExternalLogout();
 		}
 
 		/// <summary>Runs frames until the condition holds; fails after max frames.</summary>
