@@ -6,7 +6,7 @@ namespace Example
 {
 	/// <summary>
 	/// A stage's camera system as the scene holds it: the CameraSystem object (control, shaker,
-	/// director, occlusion fading, the fight camera, the animation camera) with the main camera under
+	/// occlusion fading, the fight camera, the animation camera) with the main camera under
 	/// it, the camera pans (intro, monologue, countdown shot sequences) and the stage's camera props
 	/// (the spline, a wall the camera sees through).
 	/// </summary>
@@ -56,8 +56,7 @@ namespace Example
 			}
 			control.mainScript = fight;
 
-			CameraPanSequence intro;
-			GameObject pans = CamPans(stage, out intro);
+			GameObject pans = CamPans(stage);
 			RoundSettings rounds = stage.GetComponentInChildren<RoundSettings>();
 			// the player's giant fist cuts to a shot over his shoulder while it strikes
 			foreach (ConstructSlot slot in rounds.playerPrefab.GetComponent<CharacterCombatController>().constructSlots)
@@ -66,11 +65,6 @@ namespace Example
 			for (int round = 0; round < rounds.settingsPerRound.Count; round++)
 				if (rounds.settingsPerRound[round].playFlyScenematic)
 					CamFlight(stage, system, pans, rounds.playerPrefab, round + 1);
-
-			CameraDirector director = system.AddComponent<CameraDirector>();
-			director.mainScript = fight;
-			// the fly-over that opens the intro: the director cuts to it and fades to the next shot
-			director.introPans.Add((CameraPanToTarget)intro.shots[0].cameraScript);
 		}
 
 		/// <summary>The camera's spline behind the player's side of the arena.</summary>
@@ -116,14 +110,14 @@ namespace Example
 
 		/// <summary>The CameraPans object: a CameraPanManager with the intro, monologue and countdown
 		/// sequences, each shot's camera script on its own object.</summary>
-		static GameObject CamPans(GameObject stage, out CameraPanSequence intro)
+		static GameObject CamPans(GameObject stage)
 		{
 			GameObject pans = Child(stage, "CameraPans");
 			pans.tag = "CameraPans";
 			CameraPanManager manager = pans.AddComponent<CameraPanManager>();
 			Vector3 center = (playerStart + opponentStart) * 0.5f;
 
-			intro = CamSequence(pans, "Intro");
+			CameraPanSequence intro = CamSequence(pans, "Intro");
 			intro.shots.Add(CamShot(CamPan(intro.gameObject, "Intro - Fly-over", new Vector3(-14, 12, -20), new Vector3(10, 5, -10), center, 45, 60),
 				3, CameraCutType.hardcut, 0, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.none, TargetLocator.Location.root));
 			intro.shots.Add(CamShot(CamPan(intro.gameObject, "Intro - Opponent", opponentStart + new Vector3(-2, 2, -4), opponentStart + new Vector3(-1.5f, 1.8f, -2.5f), opponentStart, 50, 50),
@@ -151,7 +145,7 @@ namespace Example
 		/// <summary>
 		/// The take-off of a flying round: the animation camera, the player's FlightCutscene (its animation camera bone,
 		/// chase spot, trails, ring and speed effects), the spot it lands on, and that
-		/// round's countdown shots whose events send it SwitchToAnimationCamera, FlyUp and FlyIn.
+		/// round's countdown shot whose events send it SwitchToAnimationCamera, FlyUp and FlyIn.
 		/// </summary>
 		static void CamFlight(GameObject stage, GameObject system, GameObject pans, GameObject player, int round)
 		{
@@ -188,20 +182,18 @@ namespace Example
 				trail.enabled = false;
 			}
 
-			// The take-off plays under the countdown's shots; the player lands after the countdown, in
-			// front of the flight's chase spot.
+			// The round's countdown opens on the take-off, seen through the cutscene's cameras: the
+			// player climbs for four seconds, flies in onto its spot and lands before the countdown's
+			// texts; the shot can't be skipped, so the landing comes before the fight.
 			CameraPanManager manager = pans.GetComponent<CameraPanManager>();
 			CameraPanSequence takeoff = CamSequence(pans, "Countdown Round " + round + " Flight");
+			takeoff.canSkip = false;
 			CameraShot ground = CamShot(CamSpot(takeoff.gameObject, "Flight - Take-off", playerStart + new Vector3(3, 1, -4)),
-				2, CameraCutType.hardcut, 0, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest);
+				7, CameraCutType.hardcut, 0, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest);
 			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 0, messageName = "SwitchToAnimationCamera", targetTag = "Player" });
 			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 0.2f, messageName = "FlyUp", targetTag = "Player" });
-			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 10, messageName = "FlyIn", targetTag = "Player" });
+			ground.events.Add(new CameraShot.MessageTrigger { triggerTime = 5, messageName = "FlyIn", targetTag = "Player" });
 			takeoff.shots.Add(ground);
-			takeoff.shots.Add(CamShot(CamPan(takeoff.gameObject, "Flight - Sky", playerStart + new Vector3(2, 2, -8), playerStart + new Vector3(1, 6, -9), playerStart + new Vector3(0, 12, 0), 55, 45),
-				1.5f, CameraCutType.easing, 0.5f, EasingType.easeOut, CharacterCameraTargets.CameraSubject.none, TargetLocator.Location.root));
-			takeoff.shots.Add(CamShot(CamSpot(takeoff.gameObject, "Flight - Hover", playerStart + new Vector3(2, 3, -5)),
-				1.5f, CameraCutType.easing, 0.5f, EasingType.easeInOut, CharacterCameraTargets.CameraSubject.player, TargetLocator.Location.chest));
 			manager.countdownSequences.Add(new CameraPanManager.SequenceForRound { panSequence = takeoff, roundNumber = round });
 		}
 

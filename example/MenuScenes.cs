@@ -87,8 +87,7 @@ namespace Example
 
 		/// <summary>
 		/// Build index 3, loaded additively: the kept menu background with the button manager and the
-		/// menu button look (a later copy destroys itself), the music player (kept once it plays) and
-		/// the option buttons.
+		/// menu button look (a later copy destroys itself) and the option buttons.
 		/// </summary>
 		static void MenuBackground()
 		{
@@ -104,10 +103,6 @@ namespace Example
 			GameObject buttons = Child(root, "ButtonManager");
 			buttons.tag = "ButtonManager";
 			buttons.AddComponent<ButtonManager>().allowKeyboardSelect = true;
-
-			GameObject music = new GameObject("Music");
-			music.tag = "Music";
-			music.AddComponent<Music>();
 
 			GameObject options = new GameObject("AudioVideoButtons");
 			options.tag = "AudioVideoButtons";
@@ -138,6 +133,11 @@ namespace Example
 			GameObject root = LoadingRoot("LoadingScreen");
 			LoadingScreen screen = root.GetComponent<LoadingScreen>();
 			screen.waitBeforeFade = 0.5f;
+			// Buttons for the way from a match, whose own go with it; gone before the menus' come.
+			GameObject buttons = Child(root, "ButtonManager");
+			buttons.tag = "ButtonManager";
+			buttons.AddComponent<ButtonManager>();
+			screen.destroyBeforeLoad = new[] { buttons };
 			LeaderBoardOn(root);
 		}
 

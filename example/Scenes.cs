@@ -40,7 +40,7 @@ namespace Example
 			new GameObject("Setup").AddComponent<Setup>();
 		}
 
-		/// <summary>The initializers, kept across loads; InitScript boots the next scene.</summary>
+		/// <summary>The initializers and the music player, kept across loads; InitScript boots the next scene.</summary>
 		static void Init()
 		{
 			GameObject init = new GameObject("_Init");
@@ -65,6 +65,7 @@ namespace Example
 				scripts.scriptsToLoad.Add(new ExternalJavascript.Script { identifier = id, path = "JS/" + id + ".js" });
 
 			Sounds(Child(init, "ManagedAudio"));
+			Child(init, "Music").AddComponent<Music>().tag = "Music";
 
 			init.AddComponent<InitScript>().cam = cam;
 		}

@@ -24,15 +24,13 @@ namespace Example
 		static void Stage(int index)
 		{
 			GameObject stage = new GameObject(index == 2 ? "Hangar" : "PlanetOA");
-			// Started on its own, without the menus' kept objects (music, option buttons).
+			// Started on its own (no _Init with its music yet), without the menus' kept objects (option buttons).
 			if (GameObject.FindWithTag("Music") == null)
 				Application.LoadLevelAdditive("_MenuBackground");
-			// The menus' buttons go with their background when the match starts; the match's own are
-			// kept for the loading screen that follows it.
+			// The menus' buttons go with their background when the match starts, the match's own with it.
 			GameObject buttons = new GameObject("ButtonManager");
 			buttons.tag = "ButtonManager";
 			buttons.AddComponent<ButtonManager>();
-			buttons.AddComponent<DontDestroy>();
 
 			Child(stage, "Initializers").AddComponent<CheckForInit>();
 			Child(stage, "LevelInformation").AddComponent<LevelInformation>();

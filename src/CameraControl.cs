@@ -51,15 +51,21 @@ public class CameraControl : MonoBehaviour
 	//------------------------------------------------------------------------
 	void Start()
 	{
+		// The additive scripts beside it (a shaker, say) offset the camera from the start.
+		foreach( AdditiveCameraScript additive in GetComponentsInChildren<AdditiveCameraScript>() )
+			AddAdditiveCamera(additive);
+
 		// mainScript drives the camera from the start unless a layer was already set.
 		if( SwitchToTopScript() )
 			Debug.Log("CameraControl: cut to " + ScriptName(active));
 	}
 
 	//------------------------------------------------------------------------
+	/// <summary>Adds script's offset to the camera's, once (Start adds those beside this one).</summary>
 	public void AddAdditiveCamera(AdditiveCameraScript script)
 	{
-		additives.Add(script);
+		if( !additives.Contains(script) )
+			additives.Add(script);
 	}
 
 	//------------------------------------------------------------------------

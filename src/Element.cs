@@ -6,6 +6,10 @@ public class Element : RectangularBehaviour
 	public string elementName = "UNNAMED ";
 	public string parentName = string.Empty;
 	public string layerName = string.Empty;
+	/// <summary>
+	/// The columns and rows its visual is split into, e.g. for Master2D.Rectangle's cells.
+	/// </summary>
+	public int horizontalCount = 1, verticalCount = 1;
 	
 	/// <summary>
 	/// Adds the visual and links it back here; visual.rect reads this element's rect.
@@ -15,6 +19,8 @@ public class Element : RectangularBehaviour
 		gameObject.name = "GUI Element - " + elementName;
 		GUIVisual visual = gameObject.AddComponent<GUIVisual>();
 		visual.element = this;
+		visual.horizontalCount = horizontalCount;
+		visual.verticalCount = verticalCount;
 	}
 	
 	public static Element Create()

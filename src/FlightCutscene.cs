@@ -57,7 +57,8 @@ public class FlightCutscene : MonoBehaviour
 		follow.cameraNode = cameraAnimationBone;
 
 		ctrl = go.GetComponent<CameraControl>();
-		ctrl.CrossFade(follow, 0.5f);
+		// The cutscene's cameras take the top layer, over the countdown's shots that play beside it.
+		ctrl.CrossFade(follow, 0.5f, CameraControl.layerCount - 1, EasingType.easeInOut);
 
 		// Started by name so FlyInImpl can stop it with StopCoroutine("Shake"); a direct
 		// IEnumerator start could not be stopped that way.
@@ -95,7 +96,7 @@ public class FlightCutscene : MonoBehaviour
 		// alone.
 		if (ctrl)
 		{
-			ctrl.CrossFade(fixedSpot, 0.3f);
+			ctrl.CrossFade(fixedSpot, 0.3f, CameraControl.layerCount - 1, EasingType.easeInOut);
 		}
 
 		ManagedAudio.GetClip(flightStart).PlayOnce(transform.position);
@@ -255,7 +256,7 @@ public class FlightCutscene : MonoBehaviour
 
 		if (ctrl)
 		{
-			ctrl.HardCut(null);
+			ctrl.HardCut(null, CameraControl.layerCount - 1);
 		}
 
 		// Fades out the landing clip's weight so other animations take over.

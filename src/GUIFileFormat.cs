@@ -26,6 +26,8 @@ public class GUIFileFormat {
     public const string parent = "parent";
     public const string layer = "layer";
     public const string layers = "layers";
+    public const string columns = "columns";
+    public const string rows = "rows";
 
     /// <summary>
     /// Shared nesting depth for Indent; GetJSON resets it to 0, and each writer that raises it must
@@ -166,6 +168,9 @@ public class GUIFileFormat {
             InsertKeyValue(b, parent, ((EditorElement)(elem.parent)).elementName);
             b.Append(",\n");
         }
+        Indent(b);
+        InsertKeyValues(b, columns, elem.horizontalCount.ToString(), rows, elem.verticalCount.ToString());
+        b.Append(",\n");
         WriteRectangularBehaviour(b, elem);
         indentLevel -= 1;
         Indent(b);
@@ -288,6 +293,9 @@ public class GUIFileFormat {
         // This value is overwritten by the next line.
         elem.layerName = (string) JSONReader.SearchValueForKey(json, parent);
         elem.layerName = (string) JSONReader.SearchValueForKey(json, layer);
+        // An entry without columns or rows is one cell.
+        elem.horizontalCount = int.Parse((string) JSONReader.SearchValueForKey(json, columns) ?? "1");
+        elem.verticalCount = int.Parse((string) JSONReader.SearchValueForKey(json, rows) ?? "1");
     }
   
     public static void LoadIntoRectangularBehaviour(object json, RectangularBehaviour rb) {

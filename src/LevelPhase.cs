@@ -66,7 +66,6 @@ public abstract class LevelPhase : MonoBehaviour {
 	/// Activation clears both flags first so a rerun phase can complete or fail again.
 	/// </summary>
 	private void UpdateRunning() {
-		Debug.Log("PHASE " + name + (_running ? " START" : " END"));
 		if(_running) {
 			completed = false;
 			failed = false;
@@ -108,7 +107,6 @@ public abstract class LevelPhase : MonoBehaviour {
 		yield return null;
 		
 		if(_running) {
-			Debug.Log("PHASE " + name + " START");
 			completed = false;
 			failed = false;
 			OnActivate();

@@ -32,14 +32,19 @@ namespace Game.Tests
 			return Time.time;
 		}
 
-		/// <summary>Taps a key through the intro, the monologue and the countdown's shots until the fight starts.</summary>
+		static T Phase<T>() where T : LevelPhase
+		{
+			return GameObject.FindWithTag("MatchStructure").GetComponentInChildren<T>();
+		}
+
+		/// <summary>Taps a key through the intro and the monologue, then runs the countdown until the fight starts.</summary>
 		static void SkipToFight()
 		{
 			int i = 0;
 			Run.Until(() =>
 			{
-				Input.SetKey(KeyCode.Space, i++ % 2 == 0 && !Run.Logged("PHASE Countdown START"));
-				return Run.Logged("PHASE CombatPhase START");
+				Input.SetKey(KeyCode.Space, i++ % 2 == 0 && !Phase<CountdownPhase>().running);
+				return CombatPhase.inProgress;
 			}, 1200);
 			Input.SetKey(KeyCode.Space, false);
 		}
@@ -126,7 +131,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void The_intro_pans_play_for_their_durations_and_the_director_hands_the_camera_to_the_fight_camera()
+		public void The_intro_pans_play_for_their_durations_and_look_at_their_subjects()
 		{
 			BootStage(0);
 			float flyover = WhenLogged("cut to Intro - Fly-over", 300);
@@ -137,11 +142,6 @@ namespace Game.Tests
 			Assert.InRange(Camera.main.fieldOfView, 46f, 59f);
 			float opponent = WhenLogged("cut to Intro - Opponent", 200);
 			Assert.False(pan.playing);
-			// The director fades out after its fly-over, then in again as it hands layer 0 to the fight camera.
-			Host.Step(32);
-			Assert.True(Fader.color.a > 0.9f, "faded out: " + Fader.color.a);
-			Host.Step(32);
-			Assert.True(Fader.color.a < 0.05f, "faded in: " + Fader.color.a);
 			float player = WhenLogged("crossfade to Intro - Player over 1s", 200);
 			float monologue = WhenLogged("crossfade to Monologue - Opponent over 0.5s", 200);
 			Assert.InRange(opponent - flyover, 3f - 2 * frame, 3f + 2 * frame);
@@ -204,42 +204,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void The_flight_round_flies_the_player_up_with_trails_and_shakes_and_lands_it_before_the_chase_camera_hands_back()
+		public void The_flight_round_takes_off_through_the_cutscenes_cameras_and_lands_the_player_on_its_spot_before_the_fight()
 		{
+			// Sinestro's third round is flown: one round won, one lost, through the phases.
 			BootStage(1);
+			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
 			SkipToFight();
+			foreach (string loser in new[] { "Opponent", "Player" })
+			{
+				GameObject down = GameObject.FindWithTag(loser);
+				while (down.GetComponent<CharacterStats>().alive)
+				{
+					down.GetComponent<CharacterCombatController>().DoHarm(20f, DamageType.blunt, 0, true, 1f);
+					Host.Step(8);
+				}
+				int next = rounds.roundNumber + 1;
+				Run.Until(() => rounds.roundNumber == next && Phase<CountdownPhase>().running, 900);
+				if (next == 2)
+					Run.Until(() => CombatPhase.inProgress, 1200);
+			}
 			GameObject player = Player;
-			Vector3 start = player.transform.position;
 			TrailRenderer trail = player.transform.Find("Trail Left").GetComponent<TrailRenderer>();
 			Assert.False(trail.enabled);
 
-			// Sinestro's third round starts with the take-off shots; the countdown would clear their layer.
-			CameraPanSequence takeoff = GameObject.FindWithTag("CameraPans").GetComponent<CameraPanManager>().GetPanSequenceFor(LevelPhaseType.countdown, 3);
-			takeoff.Play();
-			Host.Step(60);
+			// The take-off: the screen's camera is the cutscene's animation camera, on the bone.
+			WhenLogged("cut to Flight - Take-off", 60);
+			Host.Step(40);
+			Transform bone = player.transform.Find("Camera Bone");
+			Assert.True((Cam.position - bone.position).magnitude < 0.01f, "camera " + Cam.position + " bone " + bone.position);
 			Assert.True(trail.enabled);
-			WhenLogged("cut to Flight - Take-off", 1);
 			Host.Step(120);
-			Assert.True(player.transform.position.y > start.y + 0.3f, "rising: " + player.transform.position);
+			Assert.True(player.transform.position.y > 0.3f, "rising: " + player.transform.position);
+			Assert.True(Run.Logged("crossfade to Flight Chase Spot over 0.3s"));
 			Assert.True(player.transform.Find("Flight Speed Lines").GetComponent<ParticleEmitter>().enabled);
 			float shaken = 0;
 			for (int i = 0; i < 20; i++, Host.Step())
 				shaken = Mathf.Max(shaken, AdditiveOffset().magnitude);
 			Assert.True(shaken > 0, "the wind shakes the camera");
 
-			WhenLogged("crossfade to Flight - Hover", 200);
-			Host.Step(90);
-			GameObject.FindWithTag("CameraSystem").GetComponent<CameraControl>().CrossFade(null, 0.5f, 5, EasingType.easeInOut);
-			Assert.True(Run.Logged("crossfade to Flight Chase Spot over 0.5s"));
-
-			// It flies in onto its landing spot (the round's shot sends FlyIn ten seconds after take-off,
-			// once the countdown is over) and the fight camera takes over.
-			player.SendMessage("FlyIn");
+			// It has flown in, landed on its spot and put its effects away when the fight starts.
+			Run.Until(() => CombatPhase.inProgress, 900);
 			Vector3 landing = GameObject.FindWithTag("FlightCutSceneTargetPlayer").transform.position;
-			Run.Until(() => (player.transform.position - landing).magnitude < 0.01f, 90);
-			int from = Host.log.Count;
-			Run.Until(() => Host.log.FindIndex(from, l => l.Contains("cut to CameraSystem")) >= 0, 90);
-			Run.Until(() => !trail.enabled, 60);
+			Assert.True((player.transform.position - landing).magnitude < 0.01f, "at " + player.transform.position + ", spot " + landing);
+			Assert.False(player.transform.Find("Flight Ring").GetComponent<ParticleEmitter>().emit);
+			Assert.False(trail.enabled);
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace Game.Tests
 	/// The fighters of a stage: spawning, input, movement, animation, the AI's moves, the input debug
 	/// bar and flying rounds. The match's phases before the fight (intro, monologue, countdown) are
 	/// the match's own; here the fight phase runs from the scene's start, as the countdown's
-	/// completion would start it, and a held key skips the camera's intro pans, which hand the
-	/// controls back at their end.
+	/// completion would start it.
 	/// </summary>
 	public class FighterTests
 	{
@@ -25,21 +24,9 @@ namespace Game.Tests
 			Run.Boot(Scenes.stages[stage]);
 			foreach (LevelPhase phase in Object.FindObjectsOfType(typeof(LevelPhase)))
 				phase._running = phase is CombatPhase;
-			Input.SetKey(KeyCode.Return, true);
-			// Controls: given by the fight phase, taken by the intro pans, given back after them.
-			int changes = 0;
-			bool last = false;
-			Run.Until(() =>
-			{
-				Character c = player ? player.GetComponent<Character>() : null;
-				if (c != null && c.controlAllowed != last)
-				{
-					last = c.controlAllowed;
-					changes++;
-				}
-				return changes == 3;
-			}, 1200);
-			Input.SetKey(KeyCode.Return, false);
+			// Until the fighters have their controls and the fight camera, which waits for the level, runs.
+			CameraControl control = GameObject.FindWithTag("CameraSystem").GetComponent<CameraControl>();
+			Run.Until(() => player != null && player.GetComponent<Character>().controlAllowed && control.mainScript.enabled, 1200);
 		}
 
 		static void Hold(string axis, float value, int frames)

@@ -73,11 +73,6 @@ namespace Game.Tests
 			}
 		}
 
-		static int Count(string text)
-		{
-			return Host.log.FindAll(l => l.Contains(text)).Count;
-		}
-
 		static bool Drawn(string text)
 		{
 			return GUI.draws.Exists(d => d.ToString().Contains(text));
@@ -94,7 +89,11 @@ namespace Game.Tests
 			BootStage();
 			Run.Until(() => Phase<IntroPhase>().running, 120);
 			Assert.Equal(1f, Fader.color.a);
-			Assert.False(GameObject.FindWithTag("Player").GetComponent<Character>().controlAllowed);
+			Transform player = GameObject.FindWithTag("Player").transform;
+			Assert.False(player.GetComponent<Character>().controlAllowed);
+			// Movement held through the intro and the monologue moves nobody.
+			Vector3 start = player.position;
+			Input.SetAxis("Horizontal", 1);
 			Host.Step(30);
 			Assert.InRange(Fader.color.a, 0.3f, 0.8f);
 			Run.Until(() => Run.Logged("[Audio] play music_match_inprogress"), 300);
@@ -106,7 +105,7 @@ namespace Game.Tests
 				Host.Step(10);
 			}
 			Assert.True(Phase<IntroTextPhase>().running);
-			Assert.True(Run.Logged("PHASE Intro END"));
+			Assert.False(Phase<IntroPhase>().running);
 
 			// The monologue types its line into INTROTEXT after its pan, and plays the voice.
 			string line = Localization.GetTranslator("localization").Translate("kilowog_introtext");
@@ -116,6 +115,8 @@ namespace Game.Tests
 			Run.Until(() => Drawn("\"" + line + "\""), 30);
 			Press(KeyCode.Return);
 			Run.Until(() => Phase<CountdownPhase>().running, 30);
+			Assert.Equal(start, player.position);
+			Input.SetAxis("Horizontal", 0);
 		}
 
 		[Fact]
@@ -140,7 +141,7 @@ namespace Game.Tests
 			Run.Until(() => CombatPhase.inProgress, 400);
 			Assert.True(player.controlAllowed);
 			Assert.True(Opponent.GetComponent<Character>().controlAllowed);
-			Assert.True(Run.Logged("PHASE Countdown END") && Run.Logged("PHASE CombatPhase START"));
+			Assert.True(!countdown.running && Phase<CombatPhase>().running);
 		}
 
 		/// <summary>Skips intro and monologue, stopping as the countdown starts.</summary>
@@ -152,28 +153,6 @@ namespace Game.Tests
 				Host.Step(20);
 				Press(KeyCode.Return);
 			}
-		}
-
-		[Fact]
-		public void A_won_round_restarts_the_countdown_with_fresh_fighters_and_a_second_win_saves_and_opens_the_result()
-		{
-			BootStage();
-			ToCombat();
-			GameObject first = Opponent;
-			WinRound();
-			Run.Until(() => Run.Logged("PHASE Round Result START"), 400);
-			Run.Until(() => Count("PHASE Countdown START") == 2, 600);
-			Assert.Equal(2, GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>().roundNumber);
-			Assert.NotSame(first, Opponent);
-			Assert.Equal(1f, Opponent.GetComponent<CharacterStats>().healthFrac);
-			Assert.Equal(0, PlayerSaveData.GetMatchesAgainst("kilowog"));
-
-			Run.Until(() => CombatPhase.inProgress, 900);
-			WinRound();
-			ResultScreen result = GameObject.FindWithTag("ResultScreen").GetComponent<ResultScreen>();
-			Run.Until(() => result.enabled, 900);
-			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog"));
-			Assert.Equal(Scoring.instance.xp, PlayerSaveData.totalXp);
 		}
 
 		[Fact]
@@ -205,23 +184,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void The_result_screen_pauses_blurs_and_shows_the_won_title_score_and_saved_XP_and_Skip_returns_to_the_stage_select()
+		public void A_won_round_restarts_the_countdown_with_fresh_fighters_and_a_second_opens_the_result_whose_Skip_returns_to_the_stage_select()
 		{
 			BootStage();
-			for (int round = 0; round < 2; round++)
-			{
-				ToCombatOrRoundTwo();
-				WinRound();
-			}
+			ToCombat();
+			GameObject first = Opponent;
+			WinRound();
+			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
+			Run.Until(() => rounds.roundNumber == 2 && Phase<CountdownPhase>().running, 900);
+			Assert.NotSame(first, Opponent);
+			Assert.Equal(1f, Opponent.GetComponent<CharacterStats>().healthFrac);
+			Assert.Equal(0, PlayerSaveData.GetMatchesAgainst("kilowog"));
+
+			Run.Until(() => CombatPhase.inProgress, 900);
+			WinRound();
 			ResultScreen result = GameObject.FindWithTag("ResultScreen").GetComponent<ResultScreen>();
 			Run.Until(() => result.enabled, 900);
+			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog"));
+			Assert.Equal(Scoring.instance.xp, PlayerSaveData.totalXp);
 			Host.Step(90);
 			Assert.Equal(0f, Time.timeScale);
 			BlurEffectSubtle blur = Camera.main.GetComponent<BlurEffectSubtle>();
 			Assert.True(blur.power > 0f && blur.power < 1f);
 			Assert.Equal(0f, GameObject.FindWithTag("HUD").GetComponent<HUD>().playerName.alpha);
+			// The title's two lines, the stage's name over the outcome, in RESULT_TITLE's two rows.
 			Translator t = Localization.GetTranslator("localization");
-			Assert.True(Drawn(t.Translate("kilowog_result_title_won")));
+			Assert.Contains(GUI.draws, d => d.text == t.Translate("kilowog_levelname") && d.rect == new Rect(200, 90, 400, 40));
+			Assert.Contains(GUI.draws, d => d.text == t.Translate("kilowog_result_title_won") && d.rect == new Rect(200, 130, 400, 40));
 			Assert.True(Drawn(t.TranslateReplace("score", Scoring.instance.score.ToString())));
 			Assert.True(Drawn(t.TranslateReplace("total_xp", "20/1000")));
 
@@ -230,16 +219,9 @@ namespace Game.Tests
 			Run.Until(() => Application.loadedLevelName == "_LoadingScreen", 120);
 			Assert.Equal(1f, Time.timeScale);
 			Run.Until(() => GameObject.FindObjectOfType(typeof(LevelSelection)) != null, 900);
-			Assert.Equal(1, PlayerSaveData.GetWinsAgainst("kilowog"));
-		}
-
-		/// <summary>The first round from the intro, the second from its countdown.</summary>
-		static void ToCombatOrRoundTwo()
-		{
-			if (Count("PHASE CombatPhase START") == 0)
-				ToCombat();
-			else
-				Run.Until(() => Count("PHASE CombatPhase START") == 2 && CombatPhase.inProgress, 1200);
+			// One music player and one button manager, the menus', are left.
+			Assert.Single(GameObject.FindGameObjectsWithTag("Music"));
+			Assert.Single(GameObject.FindGameObjectsWithTag("ButtonManager"));
 		}
 
 		[Fact]
@@ -280,6 +262,14 @@ namespace Game.Tests
 			Assert.Equal(0f, hud.playerName.alpha);
 			Translator t = Localization.GetTranslator("localization");
 			Assert.True(Drawn(t.Translate("paused")) && Drawn(t.Translate("resume")) && Drawn(t.Translate("main_menu")));
+			// The controls grid: a column each inside CONTROLS (100, 170, 600, 200), icons above their labels.
+			List<Controls.Control> grid = controls.controls;
+			Assert.Equal(6, grid.Count);
+			for (int i = 0; i < grid.Count; i++)
+			{
+				Assert.Contains(GUI.draws, d => d.texture == grid[i].icon.name && d.rect == new Rect(100 + 100 * i, 170, 100, 100));
+				Assert.Contains(GUI.draws, d => d.text == t.Translate(grid[i].textID) && d.rect == new Rect(100 + 100 * i, 270, 100, 100));
+			}
 
 			Rect resume = Master2D.Rectangle("PAUSE_RESUME_BUTTON");
 			Example.Game.Click(resume.center.x, resume.center.y, 0);
@@ -323,14 +313,12 @@ namespace Game.Tests
 			Host.Step(2);
 			Assert.Equal(1, a.activated);
 			Assert.Equal(1, side.activated);
-			Assert.True(Run.Logged("PHASE A START"));
 
 			a.completed = true;
 			Assert.False(a.running);
 			Assert.True(b.running);
 			Assert.False(side.running);
 			Assert.Equal(1, side.deactivated);
-			Assert.True(Run.Logged("PHASE A END") && Run.Logged("PHASE B START"));
 
 			b.failed = true;
 			Assert.False(b.running);
