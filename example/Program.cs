@@ -7,7 +7,7 @@ namespace Example
 	/// <summary>
 	/// Starts the game at scene 0 and takes typed commands on standard input, one a line:
 	/// run N | button NAME down|up | axis NAME VALUE | key KEYCODE down|up | mouse X Y |
-	/// click X Y [BUTTON] | press X Y [BUTTON] | release [BUTTON] | draws | visuals | where NAME | fighter NAME | combat | quit. X and Y are screen pixels from the top left, as
+	/// click X Y [BUTTON] | press X Y [BUTTON] | release [BUTTON] | type TEXT | draws | visuals | where NAME | fighter NAME | combat | quit. X and Y are screen pixels from the top left, as
 	/// the GUI draws print them.
 	/// </summary>
 	public static class Program
@@ -40,6 +40,7 @@ namespace Example
 				case "click": Game.Click(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
 				case "press": Scenes.Press(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
 				case "release": Scenes.Release(w.Length > 1 ? int.Parse(w[1]) : 0); break;
+				case "type": Input.Type(string.Join(" ", w, 1, w.Length - 1).Replace("\\b", "\b")); Host.Step(); break;
 				case "visuals": Console.WriteLine(Game.Visuals()); break;
 				case "draws": foreach (GUIDraw d in GUI.draws) Console.WriteLine(d); break;
 				case "fighter": Console.WriteLine(Scenes.FighterState(string.Join(" ", w, 1, w.Length - 1))); break;

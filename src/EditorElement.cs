@@ -137,7 +137,7 @@ public class EditorElement : Element
     void OnClickOutsideContext(Vector2 pos)
     {
         // A click inside this element's own open editor panel does not deselect it.
-        if (editor == null || !editor.rect.Contains(pos))
+        if (editor == null || !editor.interactionArea.Contains(pos))
         {
             dragMode = DragMode.none;
             style = normalStyle;
@@ -372,6 +372,13 @@ public class EditorElement : Element
         GUILayout.EndArea();
     }
 
+    // Undoing the element's creation disables it, and its panel goes with it.
+    void OnDisable()
+    {
+        if (editor)
+            editor.Close();
+    }
+
     void OnSafeDestroy()
     {
         MouseInteraction.Unsubscribe(this);
@@ -388,6 +395,14 @@ public class EditorElement : Element
         return result;
     }
 
+    static bool NameTaken(string name)
+    {
+        foreach (GameObject go in GameObject.FindGameObjectsWithTag("EditorElement"))
+            if (go.GetComponent<EditorElement>().elementName == name)
+                return true;
+        return false;
+    }
+
     public static EditorElement Create(Vector2 pos, CommandStack commands, Layer l)
     {
         GameObject g = new GameObject("EditorElement");
@@ -397,7 +412,9 @@ public class EditorElement : Element
         el.rect = new Rect(pos.x, pos.y, 100, 100);
         el.commands = commands;
         // A running static counter makes each new default name unique; it is not reset when
-        // elements are destroyed.
+        // elements are destroyed, and it steps past names already in the layout.
+        while (NameTaken(el.elementName + count))
+            ++count;
         el.elementName += count;
         ++count;
         return el;

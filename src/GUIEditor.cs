@@ -31,9 +31,9 @@ public class GUIEditor : RectangularBehaviour {
 
         rect = new Rect(0, 0, Screen.width, Screen.height);
         MouseInteraction.Subscribe(this);
-        // If the loader is missing or has not finished, a single "default" layer is used instead;
-        // after a file load, new elements go on the first loaded layer.
-        if(loader != null && loader.finished) {
+        // If the loader is missing, has not finished or loaded no layer, a single "default" layer
+        // is used instead; after a file load, new elements go on the first loaded layer.
+        if(loader != null && loader.finished && loader.layers.Count > 0) {
             layerDictionary = loader.layers;
             currentLayer = new List<Layer>(layerDictionary.Values)[0];
         } else {

@@ -16,6 +16,9 @@ public class GUIRectangularEditor : RectangularBehaviour {
         }
     }
     private Rect altRect;
+    public override Rect interactionArea {
+        get { return currentRect; }
+    }
     private void Init(Rectangular c) {
         style = GUIStyles.GetStyle("recteditor");
         caller = c;

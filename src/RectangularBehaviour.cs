@@ -31,7 +31,7 @@ public class RectangularBehaviour : MonoBehaviour, Rectangular {
         get { return _scaled; }
     }
   
-    public Rect interactionArea {
+    public virtual Rect interactionArea {
         // The rect grown by expand on each side; with zero offsets it equals rect.
         get { return new Rect(rect.x - expand.left, rect.y - expand.top, rect.width + expand.left + expand.right, rect.height + expand.top + expand.bottom); }
     }

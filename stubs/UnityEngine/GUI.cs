@@ -261,10 +261,18 @@ namespace UnityEngine
 			return GUI.Clicked(d.rect);
 		}
 
-		/// <summary>Records the field and returns the text unchanged (no typing reaches it).</summary>
+		/// <summary>Where the text field last clicked sits: it has the keyboard focus.</summary>
+		static Vector2 focus = new Vector2(-1f, -1f);
+
+		/// <summary>Records the field; a click inside it takes the focus, and the focused field takes the text
+		/// typed this frame ('\b' deletes the last character).</summary>
 		public static string TextField(string text)
 		{
-			GUI.Record("TextField", Next(Mathf.Max(TextWidth(text), 100f)), text, null, GUI.color);
+			GUIDraw d = GUI.Record("TextField", Next(Mathf.Max(TextWidth(text), 100f)), text, null, GUI.color);
+			if (GUI.Clicked(d.rect)) focus = new Vector2(d.rect.x, d.rect.y);
+			if (focus == new Vector2(d.rect.x, d.rect.y))
+				foreach (char c in Input.inputString)
+					text = c == '\b' ? text.Substring(0, System.Math.Max(0, text.Length - 1)) : text + c;
 			return text;
 		}
 

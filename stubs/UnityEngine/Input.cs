@@ -22,6 +22,9 @@ namespace UnityEngine
 		static bool[] mouseUp = new bool[3];
 		static Vector3 _mousePosition;
 
+		/// <summary>The text typed this frame.</summary>
+		internal static string inputString = "";
+
 		/// <summary>Mouse position in pixels, origin at the bottom left of the screen.</summary>
 		public static Vector3 mousePosition { get { return _mousePosition; } }
 
@@ -59,6 +62,9 @@ namespace UnityEngine
 			mouse[button] = down;
 		}
 
+		/// <summary>Host: types text this frame ('\b' deletes a character); the focused text field takes it.</summary>
+		public static void Type(string text) { inputString += text; }
+
 		/// <summary>Called at the end of every frame: clears the edges and eases the smoothed axes.</summary>
 		internal static void EndFrame()
 		{
@@ -66,6 +72,7 @@ namespace UnityEngine
 			buttonsUp.Clear();
 			keysDown.Clear();
 			keysUp.Clear();
+			inputString = "";
 			for (int i = 0; i < 3; i++)
 				mouseDown[i] = mouseUp[i] = false;
 			foreach (KeyValuePair<string, float> a in rawAxes)

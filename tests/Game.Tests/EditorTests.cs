@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Example;
@@ -9,10 +10,25 @@ namespace Game.Tests
 	/// <summary>The GUI layout editor scene, driven by mouse and keys as typed input would.</summary>
 	public class EditorTests
 	{
-		/// <summary>Starts the editor scene and runs until the editor has taken the loader's layers.</summary>
-		static GUIEditor Open()
+		/// <summary>Starts the editor scene, on the layout text given as GAME_EDITOR_LAYOUT's file, and runs until
+		/// the editor has taken the loader's layers.</summary>
+		static GUIEditor Open(string layout = null)
 		{
-			Run.Boot("GUIEditor");
+			string file = Path.Combine(Path.GetTempPath(), "editor_layout_" + System.Guid.NewGuid().ToString("N") + ".txt");
+			if (layout != null)
+			{
+				File.WriteAllText(file, layout);
+				System.Environment.SetEnvironmentVariable("GAME_EDITOR_LAYOUT", file);
+			}
+			try
+			{
+				Run.Boot("GUIEditor");
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("GAME_EDITOR_LAYOUT", null);
+				File.Delete(file);
+			}
 			GUIEditor editor = (GUIEditor)Object.FindObjectOfType(typeof(GUIEditor));
 			Run.Until(() => editor.rect.width == Screen.width, 60);
 			return editor;
@@ -113,30 +129,26 @@ namespace Game.Tests
 			Assert.False(e.scalingBehaviour.keepAspect);
 			Drag(652, 260, 682, 260, 0);
 			Assert.Equal(new Rect(500, 200, 180, 150), e.rect);
+
+			// Moved over the panel's place, the panel is drawn at the right edge and takes the clicks there.
+			Drag(590, 275, 140, 125, 0);
+			Example.Game.Mouse(610, 30);
+			Host.Step(2);
+			Example.Game.Click(610, 30, 0);
+			Assert.Contains(GUI.draws, d => d.kind == "Toggle" && d.text == "[x] always keep aspect" && d.rect.x == 600);
 		}
 
 		[Fact]
-		public void Ctrl_Z_undoes_the_move_and_Ctrl_Shift_Z_redoes_it()
-		{
-			Open();
-			EditorElement e = Create();
-			Drag(450, 350, 250, 150, 0);
-			Assert.Equal(new Rect(200, 100, 100, 100), e.rect);
-			Keys(KeyCode.LeftControl, KeyCode.Z);
-			Assert.Equal(new Rect(400, 300, 100, 100), e.rect);
-			Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
-			Assert.Equal(new Rect(200, 100, 100, 100), e.rect);
-		}
-
-		[Fact]
-		public void S_logs_both_elements_at_their_new_rects_and_the_JSON_loads_back()
+		public void Ctrl_Z_undoes_a_move_Ctrl_Shift_Z_redoes_it_and_S_logs_JSON_that_loads_back()
 		{
 			Open();
 			EditorElement a = Create();
 			EditorElement b = Create();
 			Drag(450, 350, 250, 150, 0);
 			Keys(KeyCode.LeftControl, KeyCode.Z);
+			Assert.Equal(new Rect(400, 300, 100, 100), b.rect);
 			Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+			Assert.Equal(new Rect(200, 100, 100, 100), b.rect);
 			Drag(302, 202, 352, 252, 0);
 			Assert.Equal(new Rect(200, 100, 150, 150), b.rect);
 
@@ -148,29 +160,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A_loaded_layout_comes_in_as_editor_elements_and_exports_with_new_ones()
+		public void A_loaded_layout_comes_in_as_editor_elements_and_exports_with_new_ones_named_apart()
 		{
-			string file = Path.Combine(Path.GetTempPath(), "editor_layout_" + System.Guid.NewGuid().ToString("N") + ".txt");
-			File.WriteAllText(file, Scenes.blankLayout.Replace("\t[\n\t]", "\t[\n\t\t{\"name\": \"LOGO\", \"layer\": \"Default\", \"rectangle\": {\"rect\": {\"x\": \"100\", \"y\": \"450\", \"w\": \"200\", \"h\": \"80\"}, \"depth\": \"3\", \"aspect\": {\"keep\": \"False\", \"type\": \"dontScale\", \"ignore\": \"normal\", \"scale\": \"1\", \"x\": \"200\", \"y\": \"490\"}}}\n\t]"));
-			System.Environment.SetEnvironmentVariable("GAME_EDITOR_LAYOUT", file);
-			try
-			{
-				Open();
-			}
-			finally
-			{
-				System.Environment.SetEnvironmentVariable("GAME_EDITOR_LAYOUT", null);
-				File.Delete(file);
-			}
-			EditorElement logo = GameObject.Find("GUI Element - LOGO").GetComponent<EditorElement>();
-			Assert.Equal(new Rect(100, 450, 200, 80), logo.rect);
+			// The loaded element has the name the next new element would get.
+			string name = "UNNAMED " + typeof(EditorElement).GetField("count", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Open(Scenes.blankLayout.Replace("\t[\n\t]", "\t[\n\t\t{\"name\": \"" + name + "\", \"layer\": \"Default\", \"rectangle\": {\"rect\": {\"x\": \"100\", \"y\": \"450\", \"w\": \"200\", \"h\": \"80\"}, \"depth\": \"3\", \"aspect\": {\"keep\": \"False\", \"type\": \"dontScale\", \"ignore\": \"normal\", \"scale\": \"1\", \"x\": \"200\", \"y\": \"490\"}}}\n\t]"));
+			EditorElement loaded = GameObject.Find("GUI Element - " + name).GetComponent<EditorElement>();
+			Assert.Equal(new Rect(100, 450, 200, 80), loaded.rect);
 
 			Drag(200, 490, 300, 440, 0);
 			EditorElement added = Create();
-			string json = Export();
-			GUIFileLoader loader = Load(json);
-			Assert.Equal(new Rect(200, 400, 200, 80), loader.elements["LOGO"].rect);
+			Assert.NotEqual(name, added.elementName);
+			GUIFileLoader loader = Load(Export());
+			Assert.Equal(new Rect(200, 400, 200, 80), loader.elements[name].rect);
 			Assert.Equal(added.rect, loader.elements[added.elementName].rect);
+		}
+
+		[Fact]
+		public void A_layout_that_fails_to_load_opens_on_a_default_layer_and_exports()
+		{
+			Open("{ \"screen\": ");
+			EditorElement e = Create();
+			GUIFileLoader loader = Load(Export());
+			Assert.Equal("default", loader.elements[e.elementName].layer.layerName);
 		}
 	}
 }
