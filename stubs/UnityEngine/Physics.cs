@@ -230,23 +230,45 @@ namespace UnityEngine
 
 		internal override Shape WorldShape() { return CapsuleCollider.Capsule(this, center, radius, height, 1); }
 
-		/// <summary>Moves by motion, pushed out of solid colliders. With no collider below, the ground is
-		/// the plane y = 0.</summary>
+		/// <summary>Moves by motion, swept in steps no longer than the radius and pushed out of solid
+		/// colliders after each: first the motion but its downward part, then the downward part, which
+		/// ends at the first contact below. With no collider below, the ground is the plane y = 0.</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
 			Vector3 start = transform.position;
-			transform.position = start + motion;
-			CollisionFlags flags = Physics.PushOut(this, null, null);
-			Shape s = WorldShape();
-			float bottom = Mathf.Min(s.a.y, s.b.y) - s.radius;
-			if ((flags & CollisionFlags.Below) == 0 && bottom <= 0f && !Physics.SolidBelow(this, s.Center))
+			List<Collider> all = Physics.LiveColliders();
+			Vector3 down = new Vector3(0f, Mathf.Min(motion.y, 0f), 0f);
+			CollisionFlags flags = Sweep(motion - down, all, false) | Sweep(down, all, true);
+			if ((flags & CollisionFlags.Below) == 0 && OnPlane())
 			{
-				transform.position += new Vector3(0f, -bottom, 0f);
+				Shape s = WorldShape();
+				transform.position += new Vector3(0f, s.radius - Mathf.Min(s.a.y, s.b.y), 0f);
 				flags |= CollisionFlags.Below;
 			}
 			isGrounded = (flags & CollisionFlags.Below) != 0;
 			velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			return flags;
+		}
+
+		CollisionFlags Sweep(Vector3 motion, List<Collider> all, bool toContact)
+		{
+			CollisionFlags flags = CollisionFlags.None;
+			int steps = (int)Mathf.Ceil(motion.magnitude / Mathf.Max(WorldShape().radius, 0.01f));
+			for (int i = 0; i < steps; i++)
+			{
+				transform.position += motion / steps;
+				flags |= Physics.PushOut(this, null, all);
+				if (toContact && ((flags & CollisionFlags.Below) != 0 || OnPlane()))
+					break;
+			}
+			return flags;
+		}
+
+		/// <summary>True when the bottom has reached the plane y = 0 with no solid collider below.</summary>
+		bool OnPlane()
+		{
+			Shape s = WorldShape();
+			return Mathf.Min(s.a.y, s.b.y) - s.radius <= 0f && !Physics.SolidBelow(this, s.Center);
 		}
 	}
 
@@ -275,7 +297,7 @@ namespace UnityEngine
 
 		static bool Ignored(Collider a, Collider b) { return ignored.Contains((a, b)); }
 
-		static List<Collider> LiveColliders()
+		internal static List<Collider> LiveColliders()
 		{
 			List<Collider> list = new List<Collider>();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
