@@ -611,6 +611,10 @@ namespace Example
 				p.speed = 14f;
 				p.attachedObjectPrefab = chain.gameObject;
 				Trigger(go, 0.3f);
+				// Its body, kinematic until Release launches it.
+				Rigidbody rb = go.AddComponent<Rigidbody>();
+				rb.isKinematic = true;
+				rb.useGravity = false;
 			});
 			return ConstructPrefab<Chain>("Chain", "chain", (go, c) =>
 			{
@@ -752,27 +756,22 @@ namespace Example
 			return go;
 		}
 
-		/// <summary>A projectile's trigger sphere on a kinematic body.</summary>
+		/// <summary>A projectile's trigger sphere, with no body of its own: it meets what moves (the fighters'
+		/// controllers, the shields' bodies), not the bodiless constructs it spawns beside.</summary>
 		static void Trigger(GameObject go, float radius)
 		{
 			SphereCollider s = go.AddComponent<SphereCollider>();
 			s.isTrigger = true;
 			s.radius = radius;
-			Rigidbody rb = go.AddComponent<Rigidbody>();
-			rb.isKinematic = true;
-			rb.useGravity = false;
 		}
 
-		/// <summary>A melee weapon's trigger box on a kinematic body.</summary>
+		/// <summary>A melee weapon's trigger box (no body, as Trigger).</summary>
 		static void BoxTrigger(GameObject go, Vector3 center, Vector3 size)
 		{
 			BoxCollider b = go.AddComponent<BoxCollider>();
 			b.isTrigger = true;
 			b.center = center;
 			b.size = size;
-			Rigidbody rb = go.AddComponent<Rigidbody>();
-			rb.isKinematic = true;
-			rb.useGravity = false;
 		}
 	}
 }
