@@ -64,10 +64,10 @@ namespace Example
 				shoulders.targetRight = Child(root, "Camera Target Right").transform;
 				shoulders.targetRight.localPosition = new Vector3(1.2f, 2f, -2.5f);
 
-				// The debug bar of the held buttons; switched on by hand when needed.
+				// The debug bar of the held buttons; on with the host's setting GAME_INPUT_BAR=on.
 				InputDebugger debug = root.AddComponent<InputDebugger>();
 				debug.controller = input;
-				debug.enabled = false;
+				debug.enabled = System.Environment.GetEnvironmentVariable("GAME_INPUT_BAR") == "on";
 			});
 		}
 
@@ -98,7 +98,7 @@ namespace Example
 				AIInput ai = root.AddComponent<AIInput>();
 				CharacterGameController input = root.AddComponent<CharacterGameController>();
 				input.collectFrom = ai;
-				root.AddComponent<AIGroundedChecker>();
+				root.AddComponent<PlayerGroundedChecker>().controller = root.GetComponent<CharacterController>();
 				Movement(root);
 
 				AIBrain brain = root.AddComponent<AIBrain>();

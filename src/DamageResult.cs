@@ -7,5 +7,5 @@ public enum DamageResult
 	blocked,
 	success,
 	cooldown,
-	Effectful,
+	Effectful = success,
 }

@@ -19,7 +19,7 @@ namespace UnityEngine
 		{
 			return kind + " (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ")"
 				+ (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"")
-				+ (texture == null ? "" : " [" + texture + "]") + " depth " + depth;
+				+ (texture == null ? "" : " [" + texture + "]") + (color == Color.white ? "" : " " + color) + " depth " + depth;
 		}
 	}
 
