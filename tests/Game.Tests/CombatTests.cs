@@ -3,7 +3,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The fight on a stage: constructs, blocking, hits, falls, freezes, rage and the AI.</summary>
+	/// <summary>The fight on a stage, reached through the match's phases: constructs, blocking, hits, falls, freezes, rage,
+	/// the AI, the arena's walls and the thrown gas bottle.</summary>
 	public class CombatTests
 	{
 		static CharacterCombatController Combat(string tag)
@@ -16,17 +17,18 @@ namespace Game.Tests
 			return GameObject.FindWithTag(tag).GetComponent<CharacterStats>();
 		}
 
-		/// <summary>Boots the stage and runs to the fight: both fighters spawned with their default construct.</summary>
+		/// <summary>Boots the stage and runs the match's phases (a key now and then skips the intro's pans
+		/// and the monologue) into the fight: both fighters hold their default construct.</summary>
 		static void Fight(int stage)
 		{
 			Run.Boot(Example.Scenes.stages[stage]);
-			Run.Until(() => CombatPhase.instance != null && CombatPhase.instance.player != null && CombatPhase.instance.enemy != null, 900);
-			// The match's phases lead into the combat phase; if they stop short of it, the combat
-			// phase is started as they would start it.
-			for (int i = 0; i < 400 && !CombatPhase.inProgress; i++)
-				Host.Step();
-			if (!CombatPhase.inProgress)
-				CombatPhase.instance.OnActivate();
+			int frame = 0;
+			Run.Until(() =>
+			{
+				Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
+				return CombatPhase.instance.running;
+			}, 1500);
+			Input.SetKey(KeyCode.Return, false);
 			Run.Until(() => Combat("Player").activeConstructSlot != null && Combat("Opponent").activeConstructSlot != null, 120);
 			Host.Step(20);
 		}
@@ -184,6 +186,59 @@ namespace Game.Tests
 			stats.health = stats.maxHealth * 0.15f;
 			Host.Step(2);
 			Assert.Equal(ThrownObject.ThrownObjectType.heavy, rage.objectType);
+		}
+
+		/// <summary>Holds the axis for the frames, checking each frame.</summary>
+		static void Walk(float axis, int frames, System.Action check)
+		{
+			Input.SetAxis("Horizontal", axis);
+			for (int i = 0; i < frames; i++)
+			{
+				Host.Step();
+				check();
+			}
+			Input.SetAxis("Horizontal", 0);
+		}
+
+		[Fact]
+		public void Fighters_stop_at_the_walls_and_at_each_other_long_into_the_fight_and_a_jump_of_the_opponent_lands()
+		{
+			Fight(1);
+			AIInput ai = Quiet();
+			Transform player = GameObject.FindWithTag("Player").transform, enemy = GameObject.FindWithTag("Opponent").transform;
+			// Gravity keeps adding up while grounded; by the second walk the fall of a frame is longer than the fighter.
+			Walk(-1f, 600, () => Assert.True(player.position.x > -19.7f, "through the wall at " + player.position));
+			Walk(1f, 700, () => Assert.True(player.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.position));
+			Assert.True(player.position.x > enemy.position.x - 0.9f);
+
+			CharacterMeta meta = enemy.GetComponent<CharacterMeta>();
+			ai.PressButton(GameButton.jump);
+			Run.Until(() => enemy.position.y > 0.5f, 60);
+			Run.Until(() => meta.IsAllowed(MoveType.jump) && meta.IsAllowed(MoveType.fallover), 120);
+			Assert.Equal(0f, enemy.position.y, 2);
+		}
+
+		[Fact]
+		public void Sinestros_crossbow_and_staff_bolts_hurt_the_player()
+		{
+			Fight(1);
+			AIInput enemy = Quiet();
+			CharacterStats player = Stats("Player");
+			foreach (GameButton construct in new[] { GameButton.construct2, GameButton.construct3 })
+			{
+				float health = player.health;
+				enemy.PressButton(construct);
+				Host.Step(30);
+				enemy.PressButton(GameButton.useConstruct);
+				Run.Until(() => player.health < health, 120);
+			}
+		}
+
+		[Fact]
+		public void A_gas_bottle_thrown_at_the_player_explodes()
+		{
+			Fight(2);
+			Run.Until(() => GameObject.Find("Gas Explosion(Clone)") != null, 6000);
 		}
 
 		[Fact]

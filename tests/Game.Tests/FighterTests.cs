@@ -206,8 +206,9 @@ namespace Game.Tests
 		[Fact]
 		public void The_input_debug_bar_lights_the_held_buttons()
 		{
+			System.Environment.SetEnvironmentVariable("GAME_INPUT_BAR", "on");
 			Fight(0);
-			player.GetComponent<InputDebugger>().enabled = true;
+			System.Environment.SetEnvironmentVariable("GAME_INPUT_BAR", null);
 			Input.SetButton("Jump", true);
 			Host.Step(2);
 			Input.SetButton("Jump", false);
