@@ -17,18 +17,10 @@ namespace Game.Tests
 			return GameObject.FindWithTag(tag).GetComponent<CharacterStats>();
 		}
 
-		/// <summary>Boots the stage and runs the match's phases (a key now and then skips the intro's pans
-		/// and the monologue) into the fight: both fighters hold their default construct.</summary>
+		/// <summary>Runs the stage's match into the fight: both fighters hold their default construct.</summary>
 		static void Fight(int stage)
 		{
-			Run.Boot(Example.Scenes.stages[stage]);
-			int frame = 0;
-			Run.Until(() =>
-			{
-				Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
-				return CombatPhase.instance.running;
-			}, 1500);
-			Input.SetKey(KeyCode.Return, false);
+			Run.ToFight(stage);
 			Run.Until(() => Combat("Player").activeConstructSlot != null && Combat("Opponent").activeConstructSlot != null, 120);
 			Host.Step(20);
 		}

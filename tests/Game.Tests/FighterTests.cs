@@ -6,10 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The fighters of a stage: spawning, input, movement, animation, the AI's moves, the input debug
-	/// bar and flying rounds. The match's phases before the fight (intro, monologue, countdown) are
-	/// the match's own; here the fight phase runs from the scene's start, as the countdown's
-	/// completion would start it.
+	/// The fighters of a stage, reached through the match's phases: spawning, input, movement,
+	/// animation, the AI's moves, the input debug bar and flying rounds.
 	/// </summary>
 	public class FighterTests
 	{
@@ -21,9 +19,7 @@ namespace Game.Tests
 			Input.SetAxis("Horizontal", 0);
 			Input.SetAxis("Vertical", 0);
 			Input.SetButton("Jump", false);
-			Run.Boot(Scenes.stages[stage]);
-			foreach (LevelPhase phase in Object.FindObjectsOfType(typeof(LevelPhase)))
-				phase._running = phase is CombatPhase;
+			Run.ToFight(stage);
 			// Until the fighters have their controls and the fight camera, which waits for the level, runs.
 			CameraControl control = GameObject.FindWithTag("CameraSystem").GetComponent<CameraControl>();
 			Run.Until(() => player != null && player.GetComponent<Character>().controlAllowed && control.mainScript.enabled, 1200);
@@ -90,6 +86,8 @@ namespace Game.Tests
 		public void Holding_horizontal_walks_toward_the_opponent_and_back_more_slowly()
 		{
 			Fight(0);
+			// The opponent stands still: its attacks would stop the walk.
+			opponent.GetComponent<AIBrain>().enabled = false;
 			float x0 = player.transform.position.x;
 			Hold("Horizontal", 1, 60);
 			float forward = player.transform.position.x - x0;

@@ -37,6 +37,20 @@ namespace Game.Tests
 			Assert.True(condition(), "condition not met after " + max + " frames:\n" + string.Join("\n", Host.log));
 		}
 
+		/// <summary>Boots the stage and runs the match's phases (a key now and then skips the intro's pans
+		/// and the monologue) until the fight phase runs.</summary>
+		public static void ToFight(int stage)
+		{
+			Boot(Example.Scenes.stages[stage]);
+			int frame = 0;
+			Until(() =>
+			{
+				Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
+				return CombatPhase.instance.running;
+			}, 1500);
+			Input.SetKey(KeyCode.Return, false);
+		}
+
 		public static bool Logged(string text)
 		{
 			return Host.log.Exists(l => l.Contains(text));
