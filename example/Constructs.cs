@@ -53,7 +53,7 @@ namespace Example
 
 			if (player)
 			{
-				// Hal Jordan: the whole arsenal.
+				// The player: the whole arsenal.
 				Slot(fighter, combat, PowerBlastConstruct("powerblast", 8f), GameButton.construct1, 20f, 6f);
 				Slot(fighter, combat, GiantFistConstruct(), GameButton.construct2, 35f, 8f);
 				Slot(fighter, combat, SwordConstruct("sword", 12f, false), GameButton.construct3, 15f, 10f);
