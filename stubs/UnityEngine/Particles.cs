@@ -31,6 +31,10 @@ namespace UnityEngine
 		/// <summary>Set once a particle has been emitted (for ParticleAnimator.autodestruct).</summary>
 		internal bool hasEmitted;
 
+		/// <summary>The emitters' own random numbers: as in the engine, particles draw nothing from UnityEngine.Random.</summary>
+		static readonly System.Random rng = new System.Random(1);
+		static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
+
 		public int particleCount { get { return live.Count; } }
 
 		public Particle[] particles
@@ -39,7 +43,7 @@ namespace UnityEngine
 			set { live = new List<Particle>(value); }
 		}
 
-		public void Emit() { Emit((int)Random.Range(minEmission, maxEmission)); }
+		public void Emit() { Emit((int)Range(minEmission, maxEmission)); }
 
 		public void Emit(int count)
 		{
@@ -48,8 +52,8 @@ namespace UnityEngine
 				Particle p = new Particle();
 				p.position = useWorldSpace ? transform.position : Vector3.zero;
 				p.velocity = worldVelocity;
-				p.energy = p.startEnergy = Random.Range(minEnergy, maxEnergy);
-				p.size = Random.Range(minSize, maxSize);
+				p.energy = p.startEnergy = Range(minEnergy, maxEnergy);
+				p.size = Range(minSize, maxSize);
 				p.color = Color.white;
 				live.Add(p);
 				hasEmitted = true;
@@ -75,7 +79,7 @@ namespace UnityEngine
 			}
 			if (emit)
 			{
-				toEmit += Random.Range(minEmission, maxEmission) * dt;
+				toEmit += Range(minEmission, maxEmission) * dt;
 				int n = (int)toEmit;
 				toEmit -= n;
 				Emit(n);
