@@ -87,9 +87,9 @@ namespace Example
 			}
 			else
 			{
-				// Dr Hammond: throws what lies around, blasts, rages when hurt.
+				// Dr Hammond: throws what lies around, drops rocks from above, rages when hurt.
 				Slot(fighter, combat, SummonAndThrowConstruct(), GameButton.construct1, 20f, 8f);
-				Slot(fighter, combat, PowerBlastConstruct("powerblast", 8f), GameButton.construct2, 20f, 6f);
+				Slot(fighter, combat, RockConstruct(), GameButton.construct2, 20f, 6f);
 				combat.shieldConstruct = ShieldSlot(fighter, PlainShieldConstruct());
 				combat.breakFreezeConstruct = BreakFreeSlot(fighter, HammondBreakFreezeConstruct());
 				// Near the end he hurls only the heaviest things.
@@ -610,6 +610,7 @@ namespace Example
 				p.damageType = DamageType.hold;
 				p.speed = 14f;
 				p.attachedObjectPrefab = chain.gameObject;
+				p.attachedObjectPrefabFlying = ChainWrapPrefab();
 				Trigger(go, 0.3f);
 			});
 			return ConstructPrefab<Chain>("Chain", "chain", (go, c) =>
@@ -635,6 +636,8 @@ namespace Example
 					e.AddComponent<ParticleEmitter>().minEnergy = 0.3f;
 					e.GetComponent<ParticleEmitter>().maxEnergy = 0.3f;
 					e.AddComponent<ParticleEffectCleaner>();
+					e.AddComponent<FadeInLights>();
+					Child(e, "Glow Light").AddComponent<Light>();
 				});
 				c.telekinesisEffect = Host.Prefab("Telekinesis Effect", e => e.AddComponent<ParticleEmitter>().emit = false);
 				c.dischargeEffect = Burst("Discharge", Color.green);

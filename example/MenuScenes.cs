@@ -16,7 +16,7 @@ namespace Example
 			"hammond_summon", "hammond_throw", "hammond_debrisfromroof_1", "hammond_debrisfromroof_2",
 			"hammondobjectimpact0", "hammondobjectimpact1", "hammondobjectimpact2", "hammondobjectimpact3",
 			"hammondobjectimpact4", "hammondobjectimpact5", "hectorbeserktophase2", "flightswoosh", "flightwind",
-			"footstep_1", "footstep_2", "footstep_3",
+			"footstep_1", "footstep_2", "footstep_3", "arena_edge",
 		};
 
 		/// <summary>Per fighter sound ids (CharacterSounds lists and intro voices), for the player and each opponent.</summary>
@@ -188,6 +188,7 @@ namespace Example
 			level.background_sinestro = Blank("background_sinestro");
 			level.background_hammond = Blank("background_hammond");
 			screen.screen = level;
+			ViewportCamera(root);
 			LeaderBoardOn(root);
 		}
 

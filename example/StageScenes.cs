@@ -59,6 +59,7 @@ namespace Example
 			GameObject enemy = EnemyFighter(index);
 			ArmFighter(player, index, true);
 			ArmFighter(enemy, index, false);
+			Parts(stage, index, player, enemy);
 
 			GameObject roundsObject = Child(stage, "RoundSettings");
 			roundsObject.tag = "RoundSettings";
