@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		OSXEditor = 0,
 		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		OSXWebPlayer = 3,
 		OSXDashboardPlayer = 4,
 		WindowsWebPlayer = 5,
@@ -53,14 +52,11 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { Host.RequestLoad(index, false); }
 		public static void LoadLevel(string name) { Host.RequestLoad(Host.SceneIndex(name, true), false); }
 
-		/// Builds the scene into the current one, at the end of the frame.
-		public static void LoadLevelAdditive(int index) { Host.RequestLoad(index, true); }
 		public static void LoadLevelAdditive(string name) { Host.RequestLoad(Host.SceneIndex(name, true), true); }
 
 		/// The player streams the registered scenes in build order from startup, each taking GAME_STREAM_SECONDS of
 		/// real time (unset or 0: everything is there at once); scene i is there at i times that.
 		public static bool CanStreamedLevelBeLoaded(string name) { return GetStreamProgressForLevel(name) >= 1f; }
-		public static bool CanStreamedLevelBeLoaded(int index) { return GetStreamProgressForLevel(index) >= 1f; }
 		public static float GetStreamProgressForLevel(string name) { return GetStreamProgressForLevel(Host.SceneIndex(name, false)); }
 		public static float GetStreamProgressForLevel(int index)
 		{

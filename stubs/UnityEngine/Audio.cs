@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		public float length;
 
-		public AudioClip() { }
-
 		/// <summary>Host: a clip of the given name and length in seconds.</summary>
 		public AudioClip(string name, float length)
 		{

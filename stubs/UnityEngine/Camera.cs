@@ -1,13 +1,12 @@
 // Stand-in for the engine: cameras hold their view and do the projection maths; nothing is rendered.
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
 		public bool orthographic;
 		public float orthographicSize = 5f;
@@ -94,7 +93,6 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public Color color = Color.white;
 		public float intensity = 1f;
 	}
 
@@ -110,7 +108,6 @@ namespace UnityEngine
 		public Font font;
 		public int fontSize;
 		public Vector2 pixelOffset;
-		public TextAnchor anchor;
 		Material _material;
 
 		public Material material

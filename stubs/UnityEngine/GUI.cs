@@ -284,9 +284,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum ScaleMode { StretchToFill }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperCenter = 1, MiddleLeft = 3, MiddleCenter, MiddleRight }
 
 	public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
 }

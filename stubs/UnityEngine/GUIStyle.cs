@@ -130,7 +130,6 @@ namespace UnityEngine
 	{
 		public string text = "";
 		public Texture image;
-		public string tooltip = "";
 
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }

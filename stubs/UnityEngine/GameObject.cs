@@ -15,8 +15,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -26,21 +24,10 @@ namespace UnityEngine
 			Host.objects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -88,13 +75,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			List<Component> found = new List<Component>();
-			CollectInChildren(type, found);
-			return found.ToArray();
-		}
-
 		void CollectInChildren<T>(Type type, List<T> found)
 		{
 			foreach (Component c in components)
@@ -116,7 +96,6 @@ namespace UnityEngine
 		}
 
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		/// Calls the named method on every script of this object and of all objects below it.
@@ -133,16 +112,6 @@ namespace UnityEngine
 			foreach (Transform child in _transform.children.ToArray())
 				if (child) received |= child.gameObject.Broadcast(methodName, parameter);
 			return received;
-		}
-
-		/// Calls the named method on every script of this object and of all objects above it.
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = _transform; t != null; t = t.parent)
-				received |= Messages.SendToObject(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		/// An object by name, or by path of names from a root ("a/b/c").

@@ -30,10 +30,6 @@ namespace UnityEngine
 			return names.Count - 1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Count ? names[layer] : "";
-		}
 
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { LayerMask m = new LayerMask(); m.mask = i; return m; }

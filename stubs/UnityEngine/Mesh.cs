@@ -14,7 +14,6 @@ namespace UnityEngine
 			extents = size * 0.5f;
 		}
 
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 
@@ -182,18 +181,12 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f;
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public bool autodestruct;
 	}
 
 	/// <summary>Immediate drawing: holds the current state, draws nothing.</summary>
 	public static class GL
 	{
-		public const int TRIANGLES = 4;
 		public const int QUADS = 7;
-		public const int LINES = 1;
 
 		static int matrixDepth;
 		static int mode = -1;

@@ -38,11 +38,6 @@ namespace UnityEngine
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		/// Clones a game object tree (or the tree of a component's object, returning the matching component).
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Instantiate(original, null, Quaternion.identity);
-		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
@@ -59,11 +54,6 @@ namespace UnityEngine
 			Host.ScheduleDestroy(obj, Time.time + t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!obj) return;
-			Host.DestroyNow(obj);
-		}
 
 		/// Keeps a root object (with its tree) when another scene is loaded.
 		public static void DontDestroyOnLoad(Object target)

@@ -43,7 +43,6 @@ namespace UnityEngine
 			set { live = new List<Particle>(value); }
 		}
 
-		public void Emit() { Emit((int)Range(minEmission, maxEmission)); }
 
 		public void Emit(int count)
 		{
@@ -60,7 +59,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void ClearParticles() { live.Clear(); }
 
 		/// <summary>Ages the particles, drops the dead, and emits at the emission rate while emit is on.</summary>
 		internal override void EngineFrame(float dt)

@@ -14,15 +14,9 @@ namespace UnityEngine
 		Vector3 _origin;
 		Vector3 _direction;
 
-		public Ray(Vector3 origin, Vector3 direction)
-		{
-			_origin = origin;
-			_direction = direction.normalized;
-		}
 
 		public Vector3 origin { get { return _origin; } set { _origin = value; } }
 		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return _origin + _direction * distance; }
 	}
 
 	public struct RaycastHit
@@ -31,8 +25,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -48,9 +40,6 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	/// <summary>A collider's shape in the world: a core (a point, a box or a segment) grown by a radius.</summary>
@@ -97,20 +86,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The world box around the shape.</summary>
-		public Bounds bounds
-		{
-			get
-			{
-				Shape s = WorldShape();
-				Vector3 r = new Vector3(s.radius, s.radius, s.radius);
-				Bounds b = new Bounds(s.a, Vector3.zero);
-				if (s.kind != Shape.Point)
-					b.Encapsulate(s.b);
-				b.extents += r;
-				return b;
-			}
-		}
 
 		internal virtual Shape WorldShape()
 		{
@@ -274,7 +249,6 @@ namespace UnityEngine
 
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody;
 	}
 
 	public class HingeJoint : Joint

@@ -1,7 +1,6 @@
 // Stand-in for the engine: saved preferences, kept in a text file named by GAME_PREFS_FILE (default in the temp folder).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -9,7 +8,7 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> values;
+		static Dictionary<string, string> values;
 
 		static string FilePath
 		{
@@ -20,7 +19,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Dictionary<string, object> Values
+		static Dictionary<string, string> Values
 		{
 			get
 			{
@@ -29,48 +28,32 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 
-		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
 		public static void SetString(string key, string value) { Values[key] = value; Save(); }
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 
 		/// Forgets what was read, so the next read loads the file (a new run of the player).
 		internal static void Forget() { values = null; }
 
-		/// Writes one line a key: kind (i, f or s), key and value, tab separated and escaped.
+		/// Writes one line a key: key and value, tab separated and escaped.
 		public static void Save()
 		{
 			StringBuilder sb = new StringBuilder();
-			foreach (KeyValuePair<string, object> kv in Values)
-			{
-				string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-				sb.Append(kind).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
-			}
+			foreach (KeyValuePair<string, string> kv in Values)
+				sb.Append(Escape(kv.Key)).Append('\t').Append(Escape(kv.Value)).Append('\n');
 			File.WriteAllText(FilePath, sb.ToString());
 		}
 
 		static void Load()
 		{
-			values = new Dictionary<string, object>();
+			values = new Dictionary<string, string>();
 			if (!File.Exists(FilePath)) return;
 			foreach (string line in File.ReadAllLines(FilePath))
 			{
 				string[] parts = line.Split('\t');
-				if (parts.Length != 3) continue;
-				string key = Unescape(parts[1]), value = Unescape(parts[2]);
-				if (parts[0] == "i") values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-				else if (parts[0] == "f") values[key] = float.Parse(value, CultureInfo.InvariantCulture);
-				else values[key] = value;
+				if (parts.Length == 2)
+					values[Unescape(parts[0])] = Unescape(parts[1]);
 			}
 		}
 

@@ -1,18 +1,15 @@
 // Stand-in for the engine: textures hold their size and pixels; nothing is uploaded or drawn.
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
-	public enum TextureWrapMode { Repeat, Clamp }
-
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Clamp = 1 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public TextureWrapMode wrapMode;
-		public FilterMode filterMode = FilterMode.Bilinear;
 	}
 
 	public class Texture2D : Texture
@@ -42,7 +39,6 @@ namespace UnityEngine
 		}
 
 		public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
 		public void SetPixels(Color[] colors) { System.Array.Copy(colors, Pixels, Mathf.Min(colors.Length, Pixels.Length)); }
 		public void Apply() { }

@@ -30,7 +30,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		/// The world scale, as the product of the scales up the tree.
 		public Vector3 lossyScale
@@ -78,19 +77,9 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform root
-		{
-			get { Transform t = this; while (t._parent != null) t = t._parent; return t; }
-		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray()) c.parent = null;
-		}
 
 		public bool IsChildOf(Transform p)
 		{
@@ -128,9 +117,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
@@ -155,13 +142,6 @@ namespace UnityEngine
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
 
-		/// Turns about a world axis through a world point by angle degrees, moving the position with it.
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 
 		/// The old form: turns about a world axis through the own position by angle radians.
 		public void RotateAround(Vector3 axis, float angle)
@@ -169,8 +149,6 @@ namespace UnityEngine
 			rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
 		}
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)

@@ -24,23 +24,12 @@ namespace UnityEngine
 			task = Task.Run(() => Fetch());
 		}
 
-		public string url { get { return _url; } }
-		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
 		/// Null on success; otherwise what went wrong (missing file, refused connection, HTTP status).
 		public string error { get { return done ? _error : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D tex = new Texture2D(2, 2);
-				tex.LoadImage(bytes);
-				return tex;
-			}
-		}
 
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 
