@@ -12,16 +12,6 @@ namespace Example
 	/// </summary>
 	public static partial class Scenes
 	{
-		/// <summary>Every sound id the constructs and the stage's props play.</summary>
-		public static readonly string[] constructSounds =
-		{
-			"construct_chainsaw", "construct_chainsaw_attack", "construct_gatling_fire", "construct_gatling_spin",
-			"construct_aliengun_shoot", "hammond_summon", "hammond_throw", "hammond_debrisfromroof_1",
-			"hammond_debrisfromroof_2", "hammondobjectimpact0", "hammondobjectimpact1", "hammondobjectimpact2",
-			"hammondobjectimpact3", "hammondobjectimpact4", "hammondobjectimpact5", "hectorbeserktophase2",
-			"GUI_construct_unavailable",
-		};
-
 		/// <summary>
 		/// Gives a fighter prefab its construct slots, shield and break-free constructs, the clips
 		/// that drive them, its hit and fall clips and its damage sensitivity; the stage-3 boss gets
@@ -29,27 +19,15 @@ namespace Example
 		/// </summary>
 		static void ArmFighter(GameObject fighter, int stage, bool player)
 		{
-			CharacterCombatController combat = fighter.GetComponent<CharacterCombatController>();
-			if (combat == null)
-				combat = fighter.AddComponent<CharacterCombatController>();
-			combat.leftSpawnpoint = Bone(fighter, "Bip01 L Hand", new Vector3(-0.5f, 1.35f, 0.2f));
-			combat.rightSpawnpoint = Bone(fighter, "Bip01 R Hand", new Vector3(0.5f, 1.35f, 0.2f));
-			combat.headSpawnpoint = Bone(fighter, "Bip01 Head", new Vector3(0f, 1.8f, 0f));
-			if (fighter.GetComponent<DamageSensitivity>() == null)
-				fighter.AddComponent<DamageSensitivity>();
-			combat.constructSlots.Clear();
+			CharacterCombatController combat = fighter.AddComponent<CharacterCombatController>();
+			combat.leftSpawnpoint = Bone(fighter, "Bip01 L Hand");
+			combat.rightSpawnpoint = Bone(fighter, "Bip01 R Hand");
+			combat.headSpawnpoint = Bone(fighter, "Bip01 Head");
 
 			// The clips live on the model; its events reach the combat controller through a forwarder.
-			Animation anim = fighter.GetComponentInChildren<Animation>();
-			if (anim == null)
-				anim = fighter.AddComponent<Animation>();
-			if (anim.gameObject != fighter && anim.GetComponent<ForwardMessage>() == null)
-				anim.gameObject.AddComponent<ForwardMessage>().forwardTo = fighter;
+			fighter.GetComponentInChildren<Animation>().gameObject.AddComponent<ForwardMessage>().forwardTo = fighter;
 			if (player)
-			{
-				ConstructSoundsObject();
 				combat.playConstructEmptySound = true;
-			}
 
 			if (player)
 			{
@@ -93,10 +71,7 @@ namespace Example
 				combat.shieldConstruct = ShieldSlot(fighter, PlainShieldConstruct());
 				combat.breakFreezeConstruct = BreakFreeSlot(fighter, HammondBreakFreezeConstruct());
 				// Near the end he hurls only the heaviest things.
-				Rage rage = fighter.GetComponent<Rage>();
-				if (rage == null)
-					rage = fighter.AddComponent<Rage>();
-				rage.endStageObjectType = ThrownObject.ThrownObjectType.heavy;
+				fighter.AddComponent<Rage>().endStageObjectType = ThrownObject.ThrownObjectType.heavy;
 				CombatProps();
 			}
 
@@ -109,15 +84,6 @@ namespace Example
 			Clip(fighter, combat.stayDownAnimation, 1f, WrapMode.ClampForever, 3);
 			Clip(fighter, combat.getUpAnimation, 0.7f, WrapMode.Once, 3);
 			Clip(fighter, "cage_stuck", 1f, WrapMode.Loop, 2);
-		}
-
-		/// <summary>The sounds registry of the constructs' sound ids (blank clips, as the art's).</summary>
-		static void ConstructSoundsObject()
-		{
-			List<AudioElement> elements = new List<AudioElement>();
-			foreach (string id in constructSounds)
-				elements.Add(new AudioElement { name = id, clip = new AudioClip("sfx_" + id, 0.5f) });
-			new GameObject("Construct Sounds").AddComponent<ManagedAudio>().audioElements = elements;
 		}
 
 		/// <summary>
@@ -265,8 +231,6 @@ namespace Example
 		static void Clip(GameObject fighter, string name, float length, WrapMode wrap, int layer, params AnimationEvent[] events)
 		{
 			Animation anim = fighter.GetComponentInChildren<Animation>();
-			if (anim == null)
-				anim = fighter.AddComponent<Animation>();
 			if (anim[name] == null)
 			{
 				AnimationClip clip = new AnimationClip(name, length);
@@ -277,8 +241,6 @@ namespace Example
 				anim[name].layer = layer;
 			}
 			CharacterAnimationSets sets = fighter.GetComponentInChildren<CharacterAnimationSets>();
-			if (sets == null)
-				return;
 			foreach (CharacterAnimationSets.AnimationEntry e in sets.animations)
 				if (e.animationName == name)
 					return;
@@ -290,15 +252,13 @@ namespace Example
 			sets.animations = all.ToArray();
 		}
 
-		/// <summary>The fighter's child of that name, made at the local position when missing.</summary>
-		static Transform Bone(GameObject fighter, string name, Vector3 local)
+		/// <summary>The fighter's bone of that name.</summary>
+		static Transform Bone(GameObject fighter, string name)
 		{
 			foreach (Transform t in fighter.GetComponentsInChildren<Transform>())
 				if (t.name == name)
 					return t;
-			GameObject bone = Child(fighter, name);
-			bone.transform.localPosition = local;
-			return bone.transform;
+			return null;
 		}
 
 		// ---------------------------------------------------------------- construct prefabs

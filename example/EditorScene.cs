@@ -37,13 +37,6 @@ namespace Example
 			editor.pivot = Blank("cursor_pivot", 32, 32);
 		}
 
-		static Texture2D Blank(string name, int width, int height)
-		{
-			Texture2D t = new Texture2D(width, height);
-			t.name = name;
-			return t;
-		}
-
 		/// <summary>Moves the mouse to X, Y (from the top left) and holds the button down (0 left, 1 right) until Release.</summary>
 		public static void Press(float x, float y, int button)
 		{

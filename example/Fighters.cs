@@ -245,19 +245,6 @@ namespace Example
 			return new AnimationProperties.ClipFade { clipName = clip, fadeInTime = time };
 		}
 
-		/// <summary>Every sound id the fighters' CharacterSounds name, as one AudioElement each (the clip's
-		/// name gives its channel).</summary>
-		static List<AudioElement> FighterSoundElements(int stage)
-		{
-			List<string> ids = new List<string> { "footstep_1", "footstep_2", "footstep_3" };
-			foreach (string key in new[] { "player", opponents[stage].ToLowerInvariant() })
-				ids.AddRange(new[] { key + "_hurt_1", key + "_hurt_2", key + "_fallover", key + "_attack_1", key + "_attack_2", key + "_jump", key + "_smirk" });
-			List<AudioElement> elements = new List<AudioElement>();
-			foreach (string id in ids)
-				elements.Add(new AudioElement { name = id, clip = new AudioClip("sfx_" + id, id.StartsWith("footstep") ? 0.3f : 0.8f) });
-			return elements;
-		}
-
 		/// <summary>
 		/// One line on a fighter (by tag Player/Opponent or by object name): position, facing,
 		/// grounded, the measured movement, the clips playing with their weights, and the moves

@@ -28,7 +28,7 @@ namespace Example
 			monologue.guiStyle = new GUIStyle { fontSize = 18, wordWrap = true };
 			monologue.guiStyle.normal.textColor = Color.white;
 			monologue.boxGuiStyle = new GUIStyle();
-			monologue.boxGuiStyle.normal.background = MatchTexture("dialogue_frame");
+			monologue.boxGuiStyle.normal.background = Blank("dialogue_frame", 64, 64);
 
 			GameObject countdownObject = Child(match, "Countdown");
 			countdownObject.tag = "CountdownPhase";
@@ -99,7 +99,7 @@ namespace Example
 			hud.scoreText.stretching = GUIVisual.ContentStretch.fitWidthLeftAligned;
 
 			// The digits share one 4x4 sheet: frames 0-9 are the numerals, frame 15 is blank.
-			Texture2D digits = MatchTexture("hud_digits", 256, 256);
+			Texture2D digits = Blank("hud_digits", 256, 256);
 			for (int i = 0; i < 6; i++)
 			{
 				GUIVisual digit = HudIcon(go, layer, layout, "HUD_DIGIT_" + i, digits);
@@ -130,7 +130,7 @@ namespace Example
 		/// <summary>A bar texture whose material cuts it off at _AlphaCut, full at the start.</summary>
 		static Texture2D HudBar(string name)
 		{
-			Texture2D bar = MatchTexture(name, 256, 16);
+			Texture2D bar = Blank(name, 256, 16);
 			GUIVisual.GetMaterial(GUIVisual.BlendType.normal, GUIVisual.Sorting.overlay, bar).SetFloat("_AlphaCut", 1f);
 			return bar;
 		}
@@ -142,16 +142,16 @@ namespace Example
 			Controls controls = go.AddComponent<Controls>();
 			controls.showFromStart = false;
 			controls.useBG = true;
-			controls.titleBG = MatchTexture("pause_title_bg");
+			controls.titleBG = Blank("pause_title_bg", 64, 64);
 			controls.titleStyle = new GUIStyle { fontSize = 24, alignment = TextAnchor.MiddleCenter };
 			controls.titleStyle.normal.textColor = Color.white;
 			controls.bgStyle = new GUIStyle();
-			controls.bgStyle.normal.background = MatchTexture("pause_bg");
+			controls.bgStyle.normal.background = Blank("pause_bg", 64, 64);
 			controls.textStyle = new GUIStyle { fontSize = 14, alignment = TextAnchor.UpperCenter, wordWrap = true };
 			controls.textStyle.normal.textColor = Color.white;
 			string[] ids = { "controls_move", "controls_jump", "controls_block", "controls_sidestep", "controls_construct", "controls_pause" };
 			for (int i = 0; i < ids.Length; i++)
-				controls.controls.Add(new Controls.Control { textID = ids[i], icon = MatchTexture("icon_" + ids[i]), column = i });
+				controls.controls.Add(new Controls.Control { textID = ids[i], icon = Blank("icon_" + ids[i], 64, 64), column = i });
 		}
 
 		/// <summary>The result screen, with the panel that shows a post's outcome.</summary>
@@ -162,25 +162,17 @@ namespace Example
 			result.titleElement = "RESULT_TITLE";
 			result.faceBookButton = "RESULT_FACEBOOK_BUTTON";
 			result.skipButton = "RESULT_SKIP_BUTTON";
-			result.facebookIcon = MatchTexture("facebook_icon");
+			result.facebookIcon = Blank("facebook_icon", 64, 64);
 
 			FeedbackPanel feedback = go.AddComponent<FeedbackPanel>();
 			feedback.element2D_background = "FEEDBACK_BG";
 			feedback.element2D_text = "FEEDBACK_TEXT";
 			feedback.element2D_button = "FEEDBACK_BUTTON";
 			feedback.bgStyle = new GUIStyle();
-			feedback.bgStyle.normal.background = MatchTexture("feedback_bg");
+			feedback.bgStyle.normal.background = Blank("feedback_bg", 64, 64);
 			feedback.defaultTextStyle = new GUIStyle { fontSize = 16, wordWrap = true };
 			// Hidden until a post shows its outcome.
 			feedback.enabled = false;
-		}
-
-		/// <summary>A blank placeholder texture of that name.</summary>
-		static Texture2D MatchTexture(string name, int width = 64, int height = 64)
-		{
-			Texture2D t = new Texture2D(width, height);
-			t.name = name;
-			return t;
 		}
 	}
 }

@@ -252,9 +252,9 @@ namespace Example
 		}
 
 		/// <summary>A blank placeholder image.</summary>
-		static Texture2D Blank(string name)
+		static Texture2D Blank(string name, int width = 4, int height = 4)
 		{
-			return new Texture2D(4, 4) { name = name };
+			return new Texture2D(width, height) { name = name };
 		}
 
 		static GUIStyle TextStyle(int size)

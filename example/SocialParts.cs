@@ -43,7 +43,7 @@ namespace Example
 			Layer layer = go.AddComponent<Layer>();
 			layer.Initialize("Logout", 0);
 			Hashtable layout = (Hashtable)JSON.JsonDecode(Game.Text("gui_layout.txt").text);
-			GUIVisual icon = HudIcon(go, layer, layout, "LOGOUT_BUTTON", new Texture2D(32, 32) { name = "logout_icon" });
+			GUIVisual icon = HudIcon(go, layer, layout, "LOGOUT_BUTTON", Blank("logout_icon", 32, 32));
 			button.hideOnDisable = new MonoBehaviour[] { icon };
 			return button;
 		}

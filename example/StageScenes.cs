@@ -87,9 +87,6 @@ namespace Example
 			shadowSystem.playerShadow.shadow = Shadow(shadows, "Player Shadow");
 			shadowSystem.enemyShadow.shadow = Shadow(shadows, "Opponent Shadow");
 
-			List<AudioElement> sounds = FighterSoundElements(index);
-			Child(stage, "Fighter Sounds").AddComponent<ManagedAudio>().audioElements = sounds;
-
 			Match(stage, index);
 			CameraRig(stage, index);
 		}
