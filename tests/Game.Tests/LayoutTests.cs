@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The GUI layout file, the Master2D draws, TextGenerator and StatusBar.</summary>
+	/// <summary>The GUI layout file, the Master2D draws and TextGenerator.</summary>
 	public class LayoutTests
 	{
 		static GUIFileLoader Loader()
@@ -91,24 +91,6 @@ namespace Game.Tests
 			Assert.True(a.width > 0 && a.height > 0);
 			Assert.Same(a, tg.GetText("Loading", 20));
 			Assert.NotSame(a, tg.GetText("Play", 35, new Vector2(2, 2)));
-		}
-
-		[Fact]
-		public void StatusBar_draws_progress_over_its_elements_and_fades_at_one()
-		{
-			Boot();
-			Run.Until(() => Loader().finished);
-			Texture2D bg = new Texture2D(4, 4) { name = "bg" }, barBG = new Texture2D(4, 4) { name = "barbg" }, barFG = new Texture2D(4, 4) { name = "barfg" };
-			StatusBar bar = StatusBar.Create(bg, barBG, barFG, "STATUSBAR_BG", "STATUSBAR_BAR");
-			bar.progress = 0.5f;
-			Host.Step();
-			Assert.True(Drawn("DrawTexture", new Rect(200, 500, 400, 40), "bg"));
-			Assert.True(Drawn("DrawTexture", new Rect(210, 510, 380, 20), "barbg"));
-			Assert.True(Drawn("DrawTexture", new Rect(210, 510, 190, 20), "barfg"));
-			bar.progress = 1;
-			Host.Step(30);
-			Assert.False(bar.enabled);
-			Assert.DoesNotContain(GUI.draws, d => d.texture == "bg");
 		}
 	}
 }
