@@ -252,6 +252,16 @@ namespace Example
 			sets.animations = all.ToArray();
 		}
 
+		/// <summary>Pieces that scatter at their start, go inert after a second and then fade.</summary>
+		static BreakStuff Debris(GameObject go)
+		{
+			BreakStuff b = go.AddComponent<BreakStuff>();
+			b.inertAfterSeconds = 1f;
+			b.fadeAfterSeconds = 1f;
+			b.fadeTime = 0.5f;
+			return b;
+		}
+
 		/// <summary>The fighter's bone of that name.</summary>
 		static Transform Bone(GameObject fighter, string name)
 		{
@@ -500,11 +510,7 @@ namespace Example
 		{
 			GameObject debris = Host.Prefab("Cage Debris", go =>
 			{
-				BreakStuff b = go.AddComponent<BreakStuff>();
-				b.power = 150f;
-				b.inertAfterSeconds = 1f;
-				b.fadeAfterSeconds = 1f;
-				b.fadeTime = 0.5f;
+				Debris(go).power = 150f;
 				for (int i = 0; i < 4; i++)
 				{
 					GameObject bar = Mesh(go, "Bar " + i, new Vector3(i % 2 == 0 ? -0.5f : 0.5f, 1f, i < 2 ? -0.5f : 0.5f), Color.green);
@@ -544,10 +550,7 @@ namespace Example
 		{
 			GameObject debris = Host.Prefab("Chain Debris", go =>
 			{
-				BreakStuff b = go.AddComponent<BreakStuff>();
-				b.inertAfterSeconds = 1f;
-				b.fadeAfterSeconds = 1f;
-				b.fadeTime = 0.5f;
+				Debris(go);
 				Mesh(go, "Links", Vector3.zero, Color.green).AddComponent<Rigidbody>();
 			});
 			ChainAttachment chain = ConstructPrefab<ChainAttachment>("Chain Attachment", "chain_attachment", (go, a) =>

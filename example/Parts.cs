@@ -66,12 +66,10 @@ namespace Example
 				a.duration = 8f;
 				a.damageType = DamageType.hold;
 				a.stuckAnimations = new[] { "cage_stuck" };
-				BreakStuff b = go.AddComponent<BreakStuff>();
+				BreakStuff b = Debris(go);
 				b.explodeOnStart = false;
-				b.inertAfterSeconds = 1f;
 				// The links fade once the broken chain has let go of the victim (2 s after breaking).
 				b.fadeAfterSeconds = 2f;
-				b.fadeTime = 0.5f;
 				for (int i = 0; i < 3; i++)
 				{
 					GameObject link = Mesh(go, "Link " + i, new Vector3(0f, -0.25f * i, 0.2f), Color.green);
@@ -90,10 +88,7 @@ namespace Example
 		{
 			GameObject broken = Host.Prefab("Broken Rock", go =>
 			{
-				BreakStuff b = go.AddComponent<BreakStuff>();
-				b.inertAfterSeconds = 1f;
-				b.fadeAfterSeconds = 1f;
-				b.fadeTime = 0.5f;
+				Debris(go);
 				for (int i = 0; i < 3; i++)
 					Mesh(go, "Shard " + i, new Vector3(0.3f * (i - 1), 0f, 0f), Color.gray).AddComponent<Rigidbody>();
 				go.AddComponent<PlaySound>().soundIDs = new[] { "hammondobjectimpact0", "hammondobjectimpact1", "hammondobjectimpact2" };
