@@ -230,7 +230,15 @@ namespace Game.Tests
 		public void A_gas_bottle_thrown_at_the_player_explodes()
 		{
 			Fight(2);
-			Run.Until(() => GameObject.Find("Gas Explosion(Clone)") != null, 6000);
+			// Hammond picks what he throws by the distance, the gas bottle among the middling things (4 to 7 away):
+			// the player keeps within 6 of him.
+			Transform player = GameObject.FindWithTag("Player").transform, enemy = GameObject.FindWithTag("Opponent").transform;
+			Run.Until(() =>
+			{
+				Input.SetAxis("Horizontal", Vector3.Distance(player.position, enemy.position) > 6f ? Mathf.Sign(enemy.position.x - player.position.x) : 0f);
+				return GameObject.Find("Gas Explosion(Clone)") != null;
+			}, 3000);
+			Input.SetAxis("Horizontal", 0);
 		}
 
 		[Fact]

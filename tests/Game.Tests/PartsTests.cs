@@ -6,21 +6,16 @@ namespace Game.Tests
 	/// <summary>Parts the stages hold beside the fight: the fighters' voices, the falling rock, the flown round's chain wrap.</summary>
 	public class PartsTests
 	{
-		/// <summary>Boots the stage at the round given (the rounds before counted as played) and skips to the fight.</summary>
+		/// <summary>Runs the stage's match into the round given: the player wins the first round and loses the second.</summary>
 		static void Fight(int stage, int round)
 		{
-			Run.Boot(Example.Scenes.stages[stage]);
+			Run.ToFight(stage);
 			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
-			for (int r = 1; r < round; r++)
-				rounds.NextRound();
-			Host.Step();
-			for (int i = 0; i < 80 && !CombatPhase.inProgress; i++)
+			for (int next = 2; next <= round; next++)
 			{
-				Input.SetKey(KeyCode.Return, i % 2 == 0);
-				Host.Step(10);
+				GameObject.FindWithTag(next == 2 ? "Opponent" : "Player").GetComponent<CharacterCombatController>().DoHarm(100f, DamageType.blunt, 0, true, 1f);
+				Run.Until(() => rounds.roundNumber == next && CombatPhase.inProgress, 3000);
 			}
-			Input.SetKey(KeyCode.Return, false);
-			Run.Until(() => CombatPhase.inProgress, 600);
 		}
 
 		static void Press(string button)
@@ -62,8 +57,15 @@ namespace Game.Tests
 
 			// Stage 2's third round is flown: the chain wraps the opponent's neck instead of dragging a ball.
 			Fight(1, 3);
-			Host.Step(30);
 			GameObject sinestro = GameObject.FindWithTag("Opponent");
+			// He is quiet, so that no shot of his interrupts the throw (his freeze still ends in his own break-free),
+			// and the player flies up to him: from the landing spot, 13 away, the chain's arc passes over his head.
+			sinestro.GetComponent<AIBrain>().enabled = false;
+			sinestro.GetComponent<AIBrain>().StopAllCoroutines();
+			Transform flier = GameObject.FindWithTag("Player").transform;
+			Input.SetAxis("Horizontal", 1f);
+			Run.Until(() => sinestro.transform.position.x - flier.position.x < 6f, 300);
+			Input.SetAxis("Horizontal", 0f);
 			CharacterCombatController combat = sinestro.GetComponent<CharacterCombatController>();
 			Press("Construct5");
 			Press("Use");
