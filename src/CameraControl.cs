@@ -92,9 +92,10 @@ public class CameraControl : MonoBehaviour
 	}
 
 	//------------------------------------------------------------------------
+	/// <summary>A cutscene's crossfade: on the top layer, over the shots of the layers below.</summary>
 	public Coroutine CrossFade(CameraScript script, float duration)
 	{
-		return CrossFade(script, duration, 0, EasingType.easeInOut);
+		return CrossFade(script, duration, layerCount - 1, EasingType.easeInOut);
 	}
 
 	//------------------------------------------------------------------------

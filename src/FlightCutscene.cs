@@ -57,8 +57,7 @@ public class FlightCutscene : MonoBehaviour
 		follow.cameraNode = cameraAnimationBone;
 
 		ctrl = go.GetComponent<CameraControl>();
-		// The cutscene's cameras take the top layer, over the countdown's shots that play beside it.
-		ctrl.CrossFade(follow, 0.5f, CameraControl.layerCount - 1, EasingType.easeInOut);
+		ctrl.CrossFade(follow, 0.5f);
 
 		// Started by name so FlyInImpl can stop it with StopCoroutine("Shake"); a direct
 		// IEnumerator start could not be stopped that way.
@@ -96,7 +95,7 @@ public class FlightCutscene : MonoBehaviour
 		// alone.
 		if (ctrl)
 		{
-			ctrl.CrossFade(fixedSpot, 0.3f, CameraControl.layerCount - 1, EasingType.easeInOut);
+			ctrl.CrossFade(fixedSpot, 0.3f);
 		}
 
 		ManagedAudio.GetClip(flightStart).PlayOnce(transform.position);
