@@ -248,6 +248,10 @@ namespace Game.Tests
 			Assert.True((player.transform.position - landing).magnitude < 0.01f, "at " + player.transform.position + ", spot " + landing);
 			Assert.False(player.transform.Find("Flight Ring").GetComponent<ParticleEmitter>().emit);
 			Assert.False(trail.enabled);
+			// Both fighters hover.
+			foreach (string tag in new[] { "Player", "Opponent" })
+				Assert.True(GameObject.FindWithTag(tag).GetComponent<CharacterMovementController>().flying);
+			Run.Until(() => player.GetComponentInChildren<Animation>().IsPlaying("fly_idle"), 30);
 		}
 	}
 }

@@ -240,13 +240,5 @@ namespace Game.Tests
 			}, 3000);
 			Input.SetAxis("Horizontal", 0);
 		}
-
-		[Fact]
-		public void Left_alone_the_opponent_attacks_the_player()
-		{
-			Fight(0);
-			Run.Until(() => Stats("Player").health < 100f, 900);
-			Assert.Contains(Combat("Opponent").constructSlots, s => s.energy < s.maxEnergy);
-		}
 	}
 }

@@ -180,6 +180,7 @@ namespace Game.Tests
 		public void A_layout_that_fails_to_load_opens_on_a_default_layer_and_exports()
 		{
 			Open("{ \"screen\": ");
+			Assert.True(Run.Logged("while parsing"));
 			EditorElement e = Create();
 			GUIFileLoader loader = Load(Export());
 			Assert.Equal("default", loader.elements[e.elementName].layer.layerName);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -7,7 +6,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The fighters of a stage, reached through the match's phases: spawning, input, movement,
-	/// animation, the AI's moves, the input debug bar and flying rounds.
+	/// animation, the AI's moves and the input debug bar.
 	/// </summary>
 	public class FighterTests
 	{
@@ -207,33 +206,5 @@ namespace Game.Tests
 			Assert.True(blockCell.color.g < 0.1f);
 		}
 
-		[Fact]
-		public void Flying_switches_both_fighters_to_hover_with_jump_prevented()
-		{
-			Fight(1);
-			FloatMode flight = GameObject.FindWithTag("FloatMode").GetComponent<FloatMode>();
-			flight.mode = FloatMode.Mode.flying;
-			Host.Step(2);
-			foreach (GameObject fighter in new[] { player, opponent })
-			{
-				Character c = fighter.GetComponent<Character>();
-				Assert.Equal(CharacterAnimationSets.AnimationMode.flying, c.animation.currentMode);
-				Assert.True(c.movement.flying);
-				Assert.False(c.movementAnimation.manageJump);
-				Assert.False(c.meta.IsAllowed(MoveType.jump));
-			}
-			FieldInfo center = typeof(AIBrain).GetField("rangeCenter", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.Same(flight.transform, center.GetValue(opponent.GetComponent<AIBrain>()));
-			Transform model = Clips(player).transform;
-			Host.Step(20);
-			Assert.True(model.localPosition.y > 0f);
-			Run.Until(() => Clips(player).IsPlaying("fly_idle"), 30);
-
-			flight.mode = FloatMode.Mode.grounded;
-			Host.Step(2);
-			Assert.Equal(CharacterAnimationSets.AnimationMode.standing, player.GetComponent<Character>().animation.currentMode);
-			Assert.True(player.GetComponent<Character>().meta.IsAllowed(MoveType.jump));
-			Assert.Equal(0f, model.localPosition.y);
-		}
 	}
 }

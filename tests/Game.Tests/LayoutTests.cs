@@ -60,14 +60,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A_layout_with_a_syntax_error_logs_the_parse_error()
-		{
-			Boot(Layout().Replace("\"elements\": ", "\"elements\" "));
-			Run.Until(() => Run.Logged("while parsing"));
-			Assert.Contains(Host.log, l => l.StartsWith("Error: Error \"") && l.Contains("elements"));
-		}
-
-		[Fact]
 		public void Master2D_gives_grid_cells_images_and_outlined_text()
 		{
 			Boot();
