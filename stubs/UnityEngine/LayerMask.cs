@@ -30,7 +30,6 @@ namespace UnityEngine
 			return names.Count - 1;
 		}
 
-
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { LayerMask m = new LayerMask(); m.mask = i; return m; }
 	}

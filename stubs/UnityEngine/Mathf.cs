@@ -34,7 +34,6 @@ namespace UnityEngine
 			return value;
 		}
 
-
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }

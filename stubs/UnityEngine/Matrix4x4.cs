@@ -48,7 +48,6 @@ namespace UnityEngine
 			return m;
 		}
 
-
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
 			Matrix4x4 m = new Matrix4x4();

@@ -38,7 +38,6 @@ namespace UnityEngine
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Cloner.Instantiate(original, position, rotation);
@@ -53,7 +52,6 @@ namespace UnityEngine
 			if (!obj) return;
 			Host.ScheduleDestroy(obj, Time.time + t);
 		}
-
 
 		/// Keeps a root object (with its tree) when another scene is loaded.
 		public static void DontDestroyOnLoad(Object target)

@@ -43,7 +43,6 @@ namespace UnityEngine
 			set { live = new List<Particle>(value); }
 		}
 
-
 		public void Emit(int count)
 		{
 			for (int i = 0; i < count; i++)
@@ -58,7 +57,6 @@ namespace UnityEngine
 				hasEmitted = true;
 			}
 		}
-
 
 		/// <summary>Ages the particles, drops the dead, and emits at the emission rate while emit is on.</summary>
 		internal override void EngineFrame(float dt)

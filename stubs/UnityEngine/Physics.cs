@@ -14,7 +14,6 @@ namespace UnityEngine
 		Vector3 _origin;
 		Vector3 _direction;
 
-
 		public Vector3 origin { get { return _origin; } set { _origin = value; } }
 		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
 	}
@@ -85,7 +84,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
 
 		internal virtual Shape WorldShape()
 		{

@@ -77,9 +77,7 @@ namespace UnityEngine
 			}
 		}
 
-
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-
 
 		public bool IsChildOf(Transform p)
 		{
@@ -118,7 +116,6 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
@@ -141,7 +138,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-
 
 		/// The old form: turns about a world axis through the own position by angle radians.
 		public void RotateAround(Vector3 axis, float angle)

@@ -30,7 +30,6 @@ namespace UnityEngine
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
-
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 
 		/// A coroutine that yields the download waits for it within the frame, so frames stay deterministic.
