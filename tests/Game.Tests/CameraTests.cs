@@ -208,21 +208,8 @@ namespace Game.Tests
 		{
 			// Sinestro's third round is flown: one round won, one lost, through the phases.
 			BootStage(1);
-			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
 			SkipToFight();
-			foreach (string loser in new[] { "Opponent", "Player" })
-			{
-				GameObject down = GameObject.FindWithTag(loser);
-				while (down.GetComponent<CharacterStats>().alive)
-				{
-					down.GetComponent<CharacterCombatController>().DoHarm(20f, DamageType.blunt, 0, true, 1f);
-					Host.Step(8);
-				}
-				int next = rounds.roundNumber + 1;
-				Run.Until(() => rounds.roundNumber == next && Phase<CountdownPhase>().running, 900);
-				if (next == 2)
-					Run.Until(() => CombatPhase.inProgress, 1200);
-			}
+			Run.ToRound(3);
 			GameObject player = Player;
 			TrailRenderer trail = player.transform.Find("Trail Left").GetComponent<TrailRenderer>();
 			Assert.False(trail.enabled);

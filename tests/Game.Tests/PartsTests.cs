@@ -6,16 +6,12 @@ namespace Game.Tests
 	/// <summary>Parts the stages hold beside the fight: the fighters' voices, the falling rock, the flown round's chain wrap.</summary>
 	public class PartsTests
 	{
-		/// <summary>Runs the stage's match into the round given: the player wins the first round and loses the second.</summary>
+		/// <summary>Runs the stage's match into the fight of the round given.</summary>
 		static void Fight(int stage, int round)
 		{
 			Run.ToFight(stage);
-			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
-			for (int next = 2; next <= round; next++)
-			{
-				GameObject.FindWithTag(next == 2 ? "Opponent" : "Player").GetComponent<CharacterCombatController>().DoHarm(100f, DamageType.blunt, 0, true, 1f);
-				Run.Until(() => rounds.roundNumber == next && CombatPhase.inProgress, 3000);
-			}
+			Run.ToRound(round);
+			Run.Until(() => CombatPhase.inProgress, 3000);
 		}
 
 		static void Press(string button)

@@ -51,6 +51,19 @@ namespace Game.Tests
 			Input.SetKey(KeyCode.Return, false);
 		}
 
+		/// <summary>From the fight, runs the match's rounds until the one given: the opponent loses the
+		/// first, the player each later one.</summary>
+		public static void ToRound(int round)
+		{
+			RoundSettings rounds = GameObject.FindWithTag("RoundSettings").GetComponent<RoundSettings>();
+			for (int next = 2; next <= round; next++)
+			{
+				Until(() => CombatPhase.inProgress, 3000);
+				GameObject.FindWithTag(next == 2 ? "Opponent" : "Player").GetComponent<CharacterCombatController>().DoHarm(100f, DamageType.blunt, 0, true, 1f);
+				Until(() => rounds.roundNumber == next, 3000);
+			}
+		}
+
 		public static bool Logged(string text)
 		{
 			return Host.log.Exists(l => l.Contains(text));
