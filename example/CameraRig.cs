@@ -153,8 +153,9 @@ namespace Example
 			system.AddComponent<CameraFollowAnimation>();
 			GameObject landing = Child(stage, "Flight Landing Player");
 			landing.tag = "FlightCutSceneTargetPlayer";
-			landing.transform.position = playerStart + new Vector3(0, 2, 0);
-			landing.transform.LookAt(opponentStart + new Vector3(0, 2, 0));
+			// on the opponent's level: flying adds no gravity and moves along the fighting axis only
+			landing.transform.position = playerStart;
+			landing.transform.LookAt(opponentStart);
 
 			FlightCutscene flight = player.AddComponent<FlightCutscene>();
 			GameObject bone = Child(player, "Camera Bone");
@@ -183,7 +184,7 @@ namespace Example
 			}
 
 			// The round's countdown opens on the take-off, seen through the cutscene's cameras: the
-			// player climbs for four seconds, flies in onto its spot and lands before the countdown's
+			// player takes off for four seconds, flies in onto its spot and lands before the countdown's
 			// texts; the shot can't be skipped, so the landing comes before the fight.
 			CameraPanManager manager = pans.GetComponent<CameraPanManager>();
 			CameraPanSequence takeoff = CamSequence(pans, "Countdown Round " + round + " Flight");

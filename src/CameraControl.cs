@@ -51,7 +51,7 @@ public class CameraControl : MonoBehaviour
 	//------------------------------------------------------------------------
 	void Start()
 	{
-		// The additive scripts beside it (a shaker, say) offset the camera from the start.
+		// The additive scripts on this object or under it (a shaker, say) offset the camera from the start.
 		foreach( AdditiveCameraScript additive in GetComponentsInChildren<AdditiveCameraScript>() )
 			AddAdditiveCamera(additive);
 
@@ -61,7 +61,7 @@ public class CameraControl : MonoBehaviour
 	}
 
 	//------------------------------------------------------------------------
-	/// <summary>Adds script's offset to the camera's, once (Start adds those beside this one).</summary>
+	/// <summary>Adds script's offset to the camera's, once (Start adds those on this object or under it).</summary>
 	public void AddAdditiveCamera(AdditiveCameraScript script)
 	{
 		if( !additives.Contains(script) )
@@ -69,9 +69,10 @@ public class CameraControl : MonoBehaviour
 	}
 
 	//------------------------------------------------------------------------
+	/// <summary>A cutscene's hard cut: on the top layer, like its crossfade.</summary>
 	public void HardCut(CameraScript script)
 	{
-		HardCut(script, 0);
+		HardCut(script, layerCount - 1);
 	}
 
 	//------------------------------------------------------------------------

@@ -255,7 +255,7 @@ public class FlightCutscene : MonoBehaviour
 
 		if (ctrl)
 		{
-			ctrl.HardCut(null, CameraControl.layerCount - 1);
+			ctrl.HardCut(null);
 		}
 
 		// Fades out the landing clip's weight so other animations take over.

@@ -211,6 +211,7 @@ namespace Game.Tests
 			SkipToFight();
 			Run.ToRound(3);
 			GameObject player = Player;
+			Vector3 start = player.transform.position;
 			TrailRenderer trail = player.transform.Find("Trail Left").GetComponent<TrailRenderer>();
 			Assert.False(trail.enabled);
 
@@ -221,7 +222,8 @@ namespace Game.Tests
 			Assert.True((Cam.position - bone.position).magnitude < 0.01f, "camera " + Cam.position + " bone " + bone.position);
 			Assert.True(trail.enabled);
 			Host.Step(120);
-			Assert.True(player.transform.position.y > 0.3f, "rising: " + player.transform.position);
+			// The climb heads for (spot + landing) * 0.75, on the landing's level.
+			Assert.True((player.transform.position - start).magnitude > 0.3f, "taking off: " + player.transform.position);
 			Assert.True(Run.Logged("crossfade to Flight Chase Spot over 0.3s"));
 			Assert.True(player.transform.Find("Flight Speed Lines").GetComponent<ParticleEmitter>().enabled);
 			float shaken = 0;
@@ -229,16 +231,31 @@ namespace Game.Tests
 				shaken = Mathf.Max(shaken, AdditiveOffset().magnitude);
 			Assert.True(shaken > 0, "the wind shakes the camera");
 
-			// It has flown in, landed on its spot and put its effects away when the fight starts.
+			// It has flown in, landed on its spot at Sinestro's height and put its effects away when the fight starts;
+			// the landing hands the screen back to the fight camera.
+			int chase = Host.log.FindIndex(l => l.Contains("crossfade to Flight Chase Spot"));
 			Run.Until(() => CombatPhase.inProgress, 900);
+			Transform enemy = GameObject.FindWithTag("Opponent").transform;
 			Vector3 landing = GameObject.FindWithTag("FlightCutSceneTargetPlayer").transform.position;
 			Assert.True((player.transform.position - landing).magnitude < 0.01f, "at " + player.transform.position + ", spot " + landing);
+			Assert.Equal(enemy.position.y, player.transform.position.y, 2);
 			Assert.False(player.transform.Find("Flight Ring").GetComponent<ParticleEmitter>().emit);
 			Assert.False(trail.enabled);
+			Run.Until(() => Host.log.FindIndex(chase, l => l.Contains("crossfade to CameraSystem over 1s")) > chase, 60);
 			// Both fighters hover.
 			foreach (string tag in new[] { "Player", "Opponent" })
 				Assert.True(GameObject.FindWithTag(tag).GetComponent<CharacterMovementController>().flying);
 			Run.Until(() => player.GetComponentInChildren<Animation>().IsPlaying("fly_idle"), 30);
+
+			// Held right, the player stops at Sinestro, as in the grounded rounds.
+			AIBrain brain = enemy.GetComponent<AIBrain>();
+			brain.enabled = false;
+			brain.StopAllCoroutines();
+			Input.SetAxis("Horizontal", 1);
+			for (int i = 0; i < 600; i++, Host.Step())
+				Assert.True(player.transform.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.transform.position);
+			Input.SetAxis("Horizontal", 0);
+			Assert.True(player.transform.position.x > enemy.position.x - 0.9f);
 		}
 	}
 }

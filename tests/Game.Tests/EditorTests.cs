@@ -157,6 +157,12 @@ namespace Game.Tests
 			Assert.Equal(new Rect(400, 300, 100, 100), loader.elements[a.elementName].rect);
 			Assert.Equal(new Rect(200, 100, 150, 150), loader.elements[b.elementName].rect);
 			Assert.Equal("Default", loader.elements[b.elementName].layer.layerName);
+
+			// Undoing b's creation, past its resize and move, hides it and closes its panel.
+			for (int i = 0; i < 3; i++)
+				Keys(KeyCode.LeftControl, KeyCode.Z);
+			Assert.False(b.enabled);
+			Assert.DoesNotContain(GUI.draws, d => d.kind == "TextField" && d.text == b.elementName);
 		}
 
 		[Fact]

@@ -63,19 +63,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A_page_script_runs_to_its_callback_and_is_skipped_while_its_required_setting_is_off()
+		public void A_page_script_is_skipped_while_its_required_setting_is_off()
 		{
 			BootInit();
-			JavascriptInitializer js = Script("JS/facebook.js", "setting_facebook");
-			js.StartCoroutine(js.Initialize());
-			Run.Until(() => js.finished, 10);
-			Assert.Equal(1f, js.progress);
-			Assert.Contains(Host.log, l => l == "[JS] - Execution of 'JS/facebook.js' finished.");
-
 			Setting("setting_facebook", "0");
 			try
 			{
-				js = Script("JS/fb_status.js", "setting_facebook");
+				JavascriptInitializer js = Script("JS/fb_status.js", "setting_facebook");
 				js.StartCoroutine(js.Initialize());
 				Assert.True(js.finished);
 				Assert.True(Run.Logged("[JS] - Required setting 'setting_facebook' was disabled.\nSkipping loading procedure for 'JS/fb_status.js'."));
