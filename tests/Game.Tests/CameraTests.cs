@@ -248,13 +248,8 @@ namespace Game.Tests
 			Run.Until(() => player.GetComponentInChildren<Animation>().IsPlaying("fly_idle"), 30);
 
 			// Held right, the player stops at Sinestro, as in the grounded rounds.
-			AIBrain brain = enemy.GetComponent<AIBrain>();
-			brain.enabled = false;
-			brain.StopAllCoroutines();
-			Input.SetAxis("Horizontal", 1);
-			for (int i = 0; i < 600; i++, Host.Step())
-				Assert.True(player.transform.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.transform.position);
-			Input.SetAxis("Horizontal", 0);
+			Run.Quiet();
+			Run.Walk(1f, 600, () => Assert.True(player.transform.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.transform.position));
 			Assert.True(player.transform.position.x > enemy.position.x - 0.9f);
 		}
 	}

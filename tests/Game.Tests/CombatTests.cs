@@ -25,15 +25,6 @@ namespace Game.Tests
 			Host.Step(20);
 		}
 
-		/// <summary>Stops the opponent's own decisions (attacks, evasions), leaving its input to the test.</summary>
-		static AIInput Quiet()
-		{
-			AIBrain brain = GameObject.FindWithTag("Opponent").GetComponent<AIBrain>();
-			brain.enabled = false;
-			brain.StopAllCoroutines();
-			return GameObject.FindWithTag("Opponent").GetComponent<AIInput>();
-		}
-
 		static void Press(string button, int frames)
 		{
 			Input.SetButton(button, true);
@@ -74,7 +65,7 @@ namespace Game.Tests
 		public void Projectile_and_hit_scan_attacks_spend_energy_and_lower_the_opponents_health()
 		{
 			Fight(0);
-			Quiet();
+			Run.Quiet();
 			CharacterCombatController player = Combat("Player");
 			CharacterStats enemy = Stats("Opponent");
 
@@ -96,7 +87,7 @@ namespace Game.Tests
 		public void A_blocked_attack_leaves_health_as_it_was_and_scores_a_block()
 		{
 			Fight(0);
-			AIInput enemy = Quiet();
+			AIInput enemy = Run.Quiet();
 			CharacterStats player = Stats("Player");
 
 			Input.SetButton("Block", true);
@@ -117,7 +108,7 @@ namespace Game.Tests
 		public void A_toppling_hit_fells_the_opponent_who_gets_up_and_a_lethal_hit_ends_the_round()
 		{
 			Fight(0);
-			Quiet();
+			Run.Quiet();
 			CharacterMeta player = GameObject.FindWithTag("Player").GetComponent<CharacterMeta>();
 			Animation enemyAnim = GameObject.FindWithTag("Opponent").GetComponentInChildren<Animation>();
 
@@ -140,7 +131,7 @@ namespace Game.Tests
 		public void A_cage_freezes_the_player_until_use_hacks_it_apart()
 		{
 			Fight(0);
-			AIInput enemy = Quiet();
+			AIInput enemy = Run.Quiet();
 			CharacterCombatController player = Combat("Player");
 
 			enemy.PressButton(GameButton.construct3);
@@ -161,7 +152,7 @@ namespace Game.Tests
 		public void The_boss_rages_between_half_and_a_third_of_its_health_and_throws_heavy_below_a_fifth()
 		{
 			Fight(2);
-			Quiet();
+			Run.Quiet();
 			GameObject boss = GameObject.FindWithTag("Opponent");
 			Rage rage = boss.GetComponent<Rage>();
 			AIBrain brain = boss.GetComponent<AIBrain>();
@@ -180,27 +171,15 @@ namespace Game.Tests
 			Assert.Equal(ThrownObject.ThrownObjectType.heavy, rage.objectType);
 		}
 
-		/// <summary>Holds the axis for the frames, checking each frame.</summary>
-		static void Walk(float axis, int frames, System.Action check)
-		{
-			Input.SetAxis("Horizontal", axis);
-			for (int i = 0; i < frames; i++)
-			{
-				Host.Step();
-				check();
-			}
-			Input.SetAxis("Horizontal", 0);
-		}
-
 		[Fact]
 		public void Fighters_stop_at_the_walls_and_at_each_other_long_into_the_fight_and_a_jump_of_the_opponent_lands()
 		{
 			Fight(1);
-			AIInput ai = Quiet();
+			AIInput ai = Run.Quiet();
 			Transform player = GameObject.FindWithTag("Player").transform, enemy = GameObject.FindWithTag("Opponent").transform;
 			// Gravity keeps adding up while grounded; by the second walk the fall of a frame is longer than the fighter.
-			Walk(-1f, 600, () => Assert.True(player.position.x > -19.7f, "through the wall at " + player.position));
-			Walk(1f, 700, () => Assert.True(player.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.position));
+			Run.Walk(-1f, 600, () => Assert.True(player.position.x > -19.7f, "through the wall at " + player.position));
+			Run.Walk(1f, 700, () => Assert.True(player.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.position));
 			Assert.True(player.position.x > enemy.position.x - 0.9f);
 
 			CharacterMeta meta = enemy.GetComponent<CharacterMeta>();
@@ -214,7 +193,7 @@ namespace Game.Tests
 		public void Sinestros_crossbow_and_staff_bolts_hurt_the_player()
 		{
 			Fight(1);
-			AIInput enemy = Quiet();
+			AIInput enemy = Run.Quiet();
 			CharacterStats player = Stats("Player");
 			foreach (GameButton construct in new[] { GameButton.construct2, GameButton.construct3 })
 			{

@@ -27,8 +27,7 @@ namespace Game.Tests
 		{
 			Fight(2, 1);
 			GameObject player = GameObject.FindWithTag("Player"), hammond = GameObject.FindWithTag("Opponent");
-			hammond.GetComponent<AIBrain>().enabled = false;
-			hammond.GetComponent<AIBrain>().StopAllCoroutines();
+			Run.Quiet();
 			// The camera's swing into the fight hands the controls back at its end.
 			Host.Step(90);
 			hammond.GetComponent<AIInput>().PressButton(GameButton.construct1);
@@ -56,8 +55,7 @@ namespace Game.Tests
 			GameObject sinestro = GameObject.FindWithTag("Opponent");
 			// He is quiet, so that no shot of his interrupts the throw (his freeze still ends in his own break-free),
 			// and the player flies up to him: from the landing spot, 13 away, the chain's arc passes over his head.
-			sinestro.GetComponent<AIBrain>().enabled = false;
-			sinestro.GetComponent<AIBrain>().StopAllCoroutines();
+			Run.Quiet();
 			Transform flier = GameObject.FindWithTag("Player").transform;
 			Input.SetAxis("Horizontal", 1f);
 			Run.Until(() => sinestro.transform.position.x - flier.position.x < 6f, 300);

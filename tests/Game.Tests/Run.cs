@@ -64,6 +64,27 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Stops the opponent's own decisions (attacks, evasions), leaving its input to the test.</summary>
+		public static AIInput Quiet()
+		{
+			AIBrain brain = GameObject.FindWithTag("Opponent").GetComponent<AIBrain>();
+			brain.enabled = false;
+			brain.StopAllCoroutines();
+			return GameObject.FindWithTag("Opponent").GetComponent<AIInput>();
+		}
+
+		/// <summary>Holds the axis for the frames, checking each frame.</summary>
+		public static void Walk(float axis, int frames, System.Action check)
+		{
+			Input.SetAxis("Horizontal", axis);
+			for (int i = 0; i < frames; i++)
+			{
+				Host.Step();
+				check();
+			}
+			Input.SetAxis("Horizontal", 0);
+		}
+
 		public static bool Logged(string text)
 		{
 			return Host.log.Exists(l => l.Contains(text));
