@@ -36,11 +36,12 @@ public class ExternalJavascript : Initializer
 
 	public override IEnumerator Initialize()
 	{
-		// The flag is static, so a second instance just waits for the running load instead of
-		// fetching again.
+		// The flag is static, so a second instance waits for the running load, then loads its own
+		// list.
 		if (isLoading)
 		{
 			yield return WaitUntilReady();
+			yield return StartCoroutine(Initialize());
 		}
 		else
 		{

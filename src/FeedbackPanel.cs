@@ -126,11 +126,11 @@ public class FeedbackPanel : MonoBehaviour {
 		
 		// Button
 		if (MenuButton.RenderButton(manager, element2D_button, new GUIContent(button))) {
-			// enabled = false runs after the callback, which triggers OnDisable and unsubscribes
-			// the buttons.
-			if (callback != null) { callback.Invoke(); }
-			
+			// enabled = false runs before the callback, which triggers OnDisable and unsubscribes
+			// the buttons; a Show that the callback calls then enables the panel again.
 			enabled = false;
+			
+			if (callback != null) { callback.Invoke(); }
 		}
 	}
 

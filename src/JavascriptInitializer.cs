@@ -35,8 +35,9 @@ public class JavascriptInitializer : Initializer
 
 	public override float progress
 	{
-		// Download only fills half; the rest waits for the page callback.
-		get { return finished ? 1 : request.progress * 0.5f; }
+		// Download only fills half; the rest waits for the page callback. A script cached by an
+		// earlier instance is not downloaded again, so it counts as downloaded.
+		get { return finished ? 1 : (request != null ? request.progress : (loaded.ContainsKey(path) ? 1 : 0)) * 0.5f; }
 	}
 
 	public override IEnumerator Initialize()

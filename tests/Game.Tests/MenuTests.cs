@@ -185,6 +185,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void A_feedback_panel_closed_into_a_follow_up_message_shows_it()
+		{
+			Run.Boot(Example.Scenes.stages[0]);
+			Run.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType(typeof(Initializer)), i => ((Initializer)i).finished));
+			Rect button = Master2D.Rectangle("FEEDBACK_BUTTON");
+			FeedbackPanel panel = GameObject.FindWithTag("ResultScreen").GetComponent<FeedbackPanel>();
+			panel.Show("First", "Next", panel.defaultTextStyle, () => panel.Show("Second", "Close"));
+			Run.Until(() => Label("First"), 60);
+			Example.Game.Click(button.center.x, button.center.y, 0);
+			Host.Step();
+			Assert.True(panel.enabled);
+			Assert.True(Label("Second"));
+		}
+
+		[Fact]
 		public void The_audio_buttons_mode_survives_a_restart()
 		{
 			string prefs = Path.Combine(Path.GetTempPath(), "menu_tests_" + Guid.NewGuid().ToString("N") + ".prefs");

@@ -108,6 +108,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void A_second_script_list_started_during_a_load_is_loaded_too()
+		{
+			BootInit();
+			ExternalJavascript first = new GameObject("TestScriptsA").AddComponent<ExternalJavascript>();
+			first.scriptsToLoad.Add(new ExternalJavascript.Script { identifier = "test_login", path = "JS/fb_login.js" });
+			ExternalJavascript second = new GameObject("TestScriptsB").AddComponent<ExternalJavascript>();
+			second.scriptsToLoad.Add(new ExternalJavascript.Script { identifier = "test_post", path = "JS/fb_post.js" });
+			first.StartCoroutine(first.Initialize());
+			second.StartCoroutine(second.Initialize());
+			Run.Until(() => ExternalJavascript.GetScript("test_post") != null, 30);
+			Assert.Contains("FB_Post(/*callback*/", ExternalJavascript.GetScript("test_post"));
+		}
+
+		[Fact]
+		public void A_page_script_cached_by_an_earlier_boot_reports_half_progress_until_it_runs()
+		{
+			BootInit();
+			Run.Boot("_Init");
+			JavascriptInitializer js = GameObject.Find("FacebookJS").GetComponent<JavascriptInitializer>();
+			Assert.Equal(0.5f, js.progress);
+			Coroutine ready = LevelInitialization.WaitUntilReady();
+			Run.Until(() => js.finished);
+			Assert.Equal(1f, js.progress);
+		}
+
+		[Fact]
 		public void External_images_come_from_the_web_root()
 		{
 			BootInit();
