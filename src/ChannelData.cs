@@ -74,7 +74,10 @@ public class ChannelData : Channel
 		
 		if(aus)
 		{
-			src = aus.volume;
+			// The source's volume holds the global, channel and clip volumes; the fade's factor is
+			// relative to them.
+			float whole = Channels.globalVolume * masterVolume * mas.desiredVolume;
+			src = whole > 0 ? aus.volume / whole : 0;
 		}
 		else
 		{

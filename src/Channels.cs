@@ -60,22 +60,23 @@ public class Channels
 		return null;
 	}
 	/// <summary>
-	/// Clips with a null AudioClip get no channel, so later channel lookups on them would hit a
-	/// null channel.
+	/// Clips with a null AudioClip or a name of no channel get no channel, so later channel lookups
+	/// on them would hit a null channel.
 	/// </summary>
 	public static void Register(ManagedAudioSet mc)
 	{
 		if(mc.clip != null)
 		{
 			Channel chan = GetChannelFromClipName(mc.clip.name);
-			chan.Add(mc);
+			if(chan != null)
+				chan.Add(mc);
 			mc.channel = chan;
 		}
 	}
 	
 	public static void Unregister(ManagedAudioSet mc)
 	{
-		if(mc.clip != null)
+		if(mc.channel != null)
 		{
 			mc.channel.Remove(mc);
 		}
@@ -133,6 +134,7 @@ public class Channels
 			SetVolumeForChannel(c, Mathf.Lerp(src, toVolume, t.progress));
 			yield return null;
 		}
+		SetVolumeForChannel(c, toVolume);
 	}
 	
 	public static void Update(ManagedAudioSet mas)

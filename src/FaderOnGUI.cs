@@ -45,10 +45,11 @@ public class FaderOnGUI : MonoBehaviour {
   
   /// <summary>
   /// Runs on disable, not destroy, so every Clear or completed fade-in drops the static instance
-  /// and a new GameObject is created next time.
+  /// and destroys its GameObject; a new one is created next time.
   /// </summary>
   private void OnDisable() {
     _instance = null;
+    Destroy(gameObject);
     _fading = false;
     fadeColor.a = 0.0f;
     // No GUILayout calls are made in OnGUI, so the layout pass is skipped.

@@ -90,13 +90,13 @@ public class LoadingScreen : MonoBehaviour {
 			timer = new Timer(3.0f);
 
 
+		if (menuToLoad == null)
+			menuToLoad = defaultMenuToLoad;
+
 		// CheckLoading starts before the component is disabled. Coroutines keep running on a
 		// disabled component, so it still watches progress or proceed.
 		StartCoroutine("CheckLoading");
 		background.alpha = 0f;
-
-		if (menuToLoad == null)
-			menuToLoad = defaultMenuToLoad;
 
 		// Keeps OnGUI from drawing until FadeIn re-enables it after waitBeforeFade. FadeAndLoad
 		// also checks this flag.

@@ -297,9 +297,9 @@ public class ManagedClip : EnableCallbacks, ManagedAudioSet
 	
 	System.Collections.IEnumerator CleanupAfterPlay(AudioSource src)
 	{
-		// The wait continues while the source reads as destroyed, as well as while it is still
-		// playing.
-		while(!src || src.isPlaying)
+		// The wait ends once the source is destroyed (e.g. with its object on a scene load) or has
+		// stopped playing.
+		while(src && src.isPlaying)
 		{
 			yield return null;
 		}
@@ -308,7 +308,7 @@ public class ManagedClip : EnableCallbacks, ManagedAudioSet
 	
 	System.Collections.IEnumerator CleanupObjectAfterPlay(AudioSource src)
 	{
-		while(!src || src.isPlaying)
+		while(src && src.isPlaying)
 		{
 			yield return null;
 		}

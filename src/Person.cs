@@ -103,6 +103,7 @@ public class Person {
 		if (!supportedImages.Contains(extension)) { yield break; };
 		WWW www = new WWW(_pictureUrl);
 		yield return www;
+		if (!string.IsNullOrEmpty(www.error)) { yield break; }
 		// Loads into the existing texture, so callers that hold picture see the update.
 		www.LoadImageIntoTexture(_picture);
 		_picLoaded = true;

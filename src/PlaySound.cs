@@ -15,6 +15,7 @@ public class PlaySound : MonoBehaviour
 		if (soundIDs == null || soundIDs.Length == 0)
 		{
 			Debug.Log("No sounds", this);
+			return;
 		}
 
 		// Plays one randomly chosen sound, once, at start.
