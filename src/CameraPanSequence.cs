@@ -70,8 +70,9 @@ public class CameraPanSequence : MonoBehaviour {
 				}
 			}
 			
-			// This clears any target just set, so the shot only frames its start direction.
+			// A shot that doesn't keep following looks at where the target is now, then no longer tracks it.
 			if (!currentShot.keepFollowingTarget) {
+				if (currentShot.cameraScript.target) currentShot.cameraScript.targetPosition = currentShot.cameraScript.target.position;
 				currentShot.cameraScript.target = null;
 			}
 			
@@ -108,9 +109,8 @@ public class CameraPanSequence : MonoBehaviour {
 				yield return null;
 			}
 			
-			// Reads the key state again, so a key pressed on the last frame also ends the whole
-			// sequence.
-			if (canSkip && Input.anyKeyDown) {
+			// A skip ends the whole sequence.
+			if (skip) {
 				break;
 			}
 		}
@@ -125,8 +125,7 @@ public class CameraPanSequence : MonoBehaviour {
 	IEnumerator SendMessage(CameraShot.MessageTrigger mt) {
 		yield return new WaitForSeconds(mt.triggerTime);
 		mt.GetTarget ();
-		// RequireReceiver logs an error when no component handles the message, and target is null
-		// for any tag other than "Player" or "Opponent".
+		// RequireReceiver logs an error when no component handles the message.
 		mt.target.SendMessage(mt.messageName, SendMessageOptions.RequireReceiver);
 	}
 

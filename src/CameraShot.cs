@@ -13,8 +13,7 @@ public class CameraShot {
 		public float 			triggerTime;
 		public string			messageName;
 		/// <summary>
-		/// Only the "Opponent" and "Player" tags are looked up; any other tag leaves the target
-		/// null.
+		/// The tag of the object that gets the message.
 		/// </summary>
 		public string 			targetTag = string.Empty;
 		private GameObject 		_target;
@@ -22,7 +21,7 @@ public class CameraShot {
 		public GameObject target { get { return _target; } }
 		
 		public void GetTarget() {
-			if (targetTag == "Opponent" || targetTag == "Player") {
+			if (targetTag != string.Empty) {
 				_target = GameObject.FindWithTag(targetTag);
 			}
 		}

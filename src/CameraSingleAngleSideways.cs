@@ -49,9 +49,8 @@ public class CameraSingleAngleSideways : CameraSingleAngle {
 		//we need to determine where behind we're at (this is so the camera stays still longer, and lets us look at something for more time):
 
 		int lookBehindFactor = 0;
-		// TransformDirection is applied to a vector already in world space, so this is the world
-		// forward turned once more by the player's rotation.
-		float forwardvectorz = player.TransformDirection(player.forward).z;
+		// The player's forward is already in world space.
+		float forwardvectorz = player.forward.z;
 
 		// Inside the ±0.2 band the factor stays 0, so the look offset does not flicker near
 		// side-on.

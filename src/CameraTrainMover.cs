@@ -95,8 +95,6 @@ public class CameraTrainMover : AdditiveCameraScript {
 	//------------------------------------------------------------------------
 	public override void GetPositionOffset(ref Vector3 offset, Vector3 fwd, Vector3 up)
 	{
-		// Example: at 60 fps the factor is 1; at 30 fps it is 0.5, so the visible shake shrinks at
-		// lower frame rates.
-		offset = offset + moveOffset * Time.deltaTime * 60;
+		offset = offset + moveOffset;
 	}
 }

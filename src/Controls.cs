@@ -206,7 +206,7 @@ public class Controls : MonoBehaviour
 	{
 		bool to = !enabled;
 		
-		if(dimScreen)
+		if(mof != null && dimScreen)
 		{
 			if(to)
 			{	

@@ -138,9 +138,9 @@ public class FlightCutscene : MonoBehaviour
 	IEnumerator MoveUp()
 	{
 		Vector3 from = transform.position;
-		// Scales the sum of both points, not their midpoint: from (0,0,0) and target (0,40,0)
+		// Three quarters of the way from the start to the target: from (0,0,0) and target (0,40,0)
 		// gives (0,30,0).
-		Vector3 to = (from + target.position) * 0.75f;
+		Vector3 to = Vector3.Lerp(from, target.position, 0.75f);
 
 		Timer t = new Timer(upDuration);
 

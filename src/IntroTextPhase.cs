@@ -91,12 +91,13 @@ public class IntroTextPhase : LevelPhase {
 		
 		Rect box = Master2D.Rectangle("INTROTEXT");
 		float textHeight = guiStyle.CalcHeight(new GUIContent(introText), box.width);
-		// Page count is the full text height over the box height, rounded up.
+		// Page count is the full text height over the box height, rounded up; pages go on while text
+		// is left, as a page holds whole lines and can take less than its height.
 		int pages = (int) Mathf.Ceil(textHeight / box.height);
 		
 		int charNum = 0;
 		
-		for(int i=0; i<pages; i++) {
+		for(int i=0; i<pages || charNum<introText.Length; i++) {
 			
 			StringBuilder sb = new StringBuilder(string.Empty, introText.Length);
 			

@@ -131,11 +131,14 @@ public class ObjectFading : MonoBehaviour
 
 	IEnumerator Exit(Renderer r, float to, float duration)
 	{
+		Material faded = r.material;
+
 		//fade out
 		yield return StartCoroutine(FadeTo(r, to, duration));
 
-		//set to original material
-		r.sharedMaterial = materials[r];
+		//set to original material, unless the object came back into view and got a new faded copy
+		if (r.sharedMaterial == faded) r.sharedMaterial = materials[r];
+		Destroy(faded);
 	}
 
 	IEnumerator FadeTo(Renderer r, float t, float duration)

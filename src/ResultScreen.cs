@@ -76,7 +76,7 @@ public class ResultScreen : MonoBehaviour {
 		StartCoroutine("FadeInBlur", be);
 		enabled = true;
 		
-		hud.Hide();
+		if (hud) hud.Hide();
 		enemy = e.GetComponent<Character>();
 		// Freezes gameplay behind the result screen. Skip sets it back to 1 before leaving the
 		// scene.

@@ -53,7 +53,7 @@ public class RoundSettings : MonoBehaviour {
 
 	void OnDrawGizmos()
 	{
-		if (currentRound < 0 || currentRoundSettings == null)
+		if (currentRound < 0 || currentRound >= settingsPerRound.Count || currentRoundSettings == null)
 			return;
 		
 		Gizmos.color = Color.red;

@@ -204,6 +204,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void A_pillar_that_leaves_the_view_and_comes_back_at_once_stays_faded()
+		{
+			BootStage(0);
+			SkipToFight();
+			Host.Step(90);
+			Transform pillar = GameObject.Find("Pillar").transform;
+			Renderer look = pillar.GetComponent<Renderer>();
+			Vector3 away = pillar.position, between = Vector3.Lerp(Cam.position, Player.transform.position + Vector3.up, 0.5f);
+			pillar.position = between;
+			Run.Until(() => look.sharedMaterial.color.a <= 0.2f, 30);
+			pillar.position = away;
+			Host.Step();
+			pillar.position = between;
+			Host.Step(30);
+			Assert.StartsWith("Camera Occluder Faded", look.sharedMaterial.name);
+			Assert.True(look.sharedMaterial.color.a <= 0.2f, "alpha " + look.sharedMaterial.color.a);
+		}
+
+		class Listener : MonoBehaviour
+		{
+			public int heard;
+			void Heard() { heard++; }
+		}
+
+		[Fact]
+		public void A_shots_event_reaches_the_object_of_any_tag_it_names()
+		{
+			BootStage(0);
+			Listener music = GameObject.FindWithTag("Music").AddComponent<Listener>();
+			GameObject.FindWithTag("CameraPans").GetComponent<CameraPanManager>().GetPanSequenceFor(LevelPhaseType.intro).shots[0].events.Add(new CameraShot.MessageTrigger { messageName = "Heard", targetTag = "Music" });
+			WhenLogged("cut to Intro - Fly-over", 300);
+			Host.Step(2);
+			Assert.Equal(1, music.heard);
+		}
+
+		[Fact]
 		public void The_flight_round_takes_off_through_the_cutscenes_cameras_and_lands_the_player_on_its_spot_before_the_fight()
 		{
 			// Sinestro's third round is flown: one round won, one lost, through the phases.
@@ -222,8 +258,9 @@ namespace Game.Tests
 			Assert.True((Cam.position - bone.position).magnitude < 0.01f, "camera " + Cam.position + " bone " + bone.position);
 			Assert.True(trail.enabled);
 			Host.Step(120);
-			// The climb heads for (spot + landing) * 0.75, on the landing's level.
-			Assert.True((player.transform.position - start).magnitude > 0.3f, "taking off: " + player.transform.position);
+			// The climb heads three quarters of the way to the landing spot, so it stays between the two.
+			Vector3 spot = GameObject.FindWithTag("FlightCutSceneTargetPlayer").transform.position;
+			Assert.True((player.transform.position - start).magnitude + (player.transform.position - spot).magnitude < (spot - start).magnitude + 0.01f, "taking off: " + player.transform.position);
 			Assert.True(Run.Logged("crossfade to Flight Chase Spot over 0.3s"));
 			Assert.True(player.transform.Find("Flight Speed Lines").GetComponent<ParticleEmitter>().enabled);
 			float shaken = 0;

@@ -97,7 +97,7 @@ namespace Game.Tests
 			Host.Step(30);
 			Assert.InRange(Fader.color.a, 0.3f, 0.8f);
 			Run.Until(() => Run.Logged("[Audio] play music_match_inprogress"), 300);
-			// Each press cuts the pan's current shot short.
+			// A press ends the pans.
 			int presses = 0;
 			while (!Phase<IntroTextPhase>().running && presses++ < 12)
 			{
@@ -117,6 +117,42 @@ namespace Game.Tests
 			Run.Until(() => Phase<CountdownPhase>().running, 30);
 			Assert.Equal(start, player.position);
 			Input.SetAxis("Horizontal", 0);
+		}
+
+		[Fact]
+		public void A_long_monologue_types_out_to_its_last_word()
+		{
+			BootStage();
+			Translator t = Localization.GetTranslator("localization");
+			Run.Until(() => t.Translate("kilowog_introtext") != "kilowog_introtext", 120);
+			// Eleven lines: more pages than its height over the box's, as a page holds five whole lines.
+			typeof(Translator).GetMethod("Set", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(t, new object[] { "kilowog_introtext", string.Join(" ", new string[65]).Replace(" ", "rookie ") + "done." });
+			int frame = 0;
+			Run.Until(() =>
+			{
+				Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
+				return Drawn("done.") || Phase<CountdownPhase>().running;
+			}, 1500);
+			Input.SetKey(KeyCode.Return, false);
+			Assert.True(Drawn("done."));
+		}
+
+		[Fact]
+		public void A_stage_without_a_HUD_opens_the_result_screen_when_the_match_is_won()
+		{
+			Run.Boot("_MenuBackground");
+			Host.Step();
+			LoadingScreen.menuToLoad = Example.Scenes.stages[0];
+			Application.LoadLevelAdditive(Example.Scenes.stages[0]);
+			Run.Until(() => GameObject.FindWithTag("HUD") != null, 5);
+			UnityEngine.Object.Destroy(GameObject.FindWithTag("HUD"));
+			ToCombat();
+			WinRound();
+			Run.Until(() => CombatPhase.inProgress && Opponent.GetComponent<CharacterStats>().healthFrac == 1f, 1500);
+			WinRound();
+			Run.Until(() => Time.timeScale == 0f, 900);
+			Assert.True(Drawn(Localization.GetTranslator("localization").Translate("kilowog_result_title_won")));
 		}
 
 		[Fact]
