@@ -123,7 +123,7 @@ public class ObjectFading : MonoBehaviour
 			foreach (Renderer r in c.GetComponentsInChildren<Renderer>())
 			{
 				// Fades back to alpha 1 over 0.2 s, then Exit puts back the cached shared
-				// material.
+				// material, unless the object came back into view meanwhile.
 				StartCoroutine(Exit(r, 1, 0.2f));
 			}
 		}
