@@ -244,10 +244,10 @@ public class EditorElement : Element
                 r.yMax = Mathf.Max(rect.yMin, rect.yMax + pos.y - lastDrag.y);
             }
 
-            if (scalingBehaviour.keepAspect)
+            if (scalingBehaviour.keepAspect && rect.width > 0 && rect.height > 0)
             {
-                // Aspect comes from the rect before this frame's change. A zero height makes it
-                // infinite or NaN.
+                // Aspect comes from the rect before this frame's change; a rect without width or
+                // height has none, so it scales freely until it has both again.
                 float aspect = rect.width / rect.height;
 
                 // A horizontal edge derives height from the new width; at a corner the vertical

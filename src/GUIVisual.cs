@@ -280,8 +280,7 @@ public class GUIVisual : MonoBehaviour
 		
 		public bool isAbnormal
 		{
-			// A cutoff other than the full 0..1 rectangle needs UV recalculation on every
-			// reposition.
+			// A cutoff other than the full 0..1 rectangle.
 			get{return !(left == 0 && right == 1 && bottom == 0 && top == 1);}
 		}
 	}
@@ -445,8 +444,8 @@ public class GUIVisual : MonoBehaviour
 		Camera cam = element.layer.layerCamera;
 		// The y is flipped because rect y counts from the top while screen coordinates count from
 		// the bottom; depth 1 places the quad 0.1 past the near plane, depth 0 at 1.1.
-		Vector3 min = cam.ScreenToWorldPoint(new Vector3(r.x+       r.width*cutoffSettings.left,  Screen.height - (Screen.height*cutoffSettings.bottom + r.y), cam.nearClipPlane+1.1f-depth));
-		Vector3 max = cam.ScreenToWorldPoint(new Vector3(r.x+r.width*cutoffSettings.right,       Screen.height - (Screen.height*cutoffSettings.bottom + r.y + r.height*cutoffSettings.top), cam.nearClipPlane+1.1f-depth));
+		Vector3 min = cam.ScreenToWorldPoint(new Vector3(r.x+       r.width*cutoffSettings.left,  Screen.height - (r.height*cutoffSettings.bottom + r.y), cam.nearClipPlane+1.1f-depth));
+		Vector3 max = cam.ScreenToWorldPoint(new Vector3(r.x+r.width*cutoffSettings.right,       Screen.height - (r.height*cutoffSettings.bottom + r.y + r.height*cutoffSettings.top), cam.nearClipPlane+1.1f-depth));
 		Vector3 dist = max - min;
 		
 		Transform camTrans = cam.transform;	
@@ -457,7 +456,8 @@ public class GUIVisual : MonoBehaviour
 		RotateScaleMesh(Vector3.Project(dist, camTrans.right).magnitude * 0.5f * scale,
 		                Vector3.Project(dist, camTrans.up).magnitude * 0.5f * scale);
 		
-		if(cutoffSettings.isAbnormal) SetUV(cutoffSettings, currentFrame);
+		// The UVs follow the cutoff each time, so one set back to the full rectangle shows it all again.
+		SetUV(cutoffSettings, currentFrame);
 	}
 	
 	float MirrorX(float x)

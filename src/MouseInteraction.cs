@@ -114,9 +114,9 @@ public class MouseInteraction : MonoBehaviour {
 
     void Send(string s, Vector2 pos)
     {
-        // Drag messages go to whichever rectangle took the press and never retarget or fire
-        // click-outside, so a drag that leaves the rectangle keeps moving it.
-        if (s != "OnLeftButtonDrag" && s != "OnRightButtonDrag")
+        // Drag and release messages go to whichever rectangle took the press and never retarget
+        // or fire click-outside, so a drag that leaves the rectangle keeps moving it and ends on it.
+        if (s == "OnLeftButtonDown" || s == "OnRightButtonDown")
         {
             // A press makes the hovered rectangle active; every other enabled rectangle is told
             // the click fell outside it.

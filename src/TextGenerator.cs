@@ -36,7 +36,7 @@ public class TextGenerator : MonoBehaviour {
 		cam.cullingMask = textRenderLayer;
 		gameObject.AddComponent<GUILayer>();
 
-		RenderTexture rt = new RenderTexture(1024, 128, 16);
+		RenderTexture rt = new RenderTexture(textureWidth, textureHeight, 16);
 		cam.targetTexture = rt;
 
 		foreground = gameObject.AddComponent<GUIText>();
@@ -78,12 +78,14 @@ public class TextGenerator : MonoBehaviour {
 	}
 
 	public Texture2D GetText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
-		// The cache is keyed by text alone: a later call with the same string but a different
-		// size, font, colour or offsets returns the first texture.
-		if (!textures.ContainsKey(text)) {
-			textures.Add(text, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
+		// The cache is keyed by the text and every setting it is drawn with, so a later call with
+		// the same string but a different size, font, colour or offsets makes its own texture.
+		string key = text + "\0" + (font != null ? font.GetInstanceID() : 0) + "\0" + fontSize + "\0" + foregroundColor + "\0" + backgroundColor;
+		foreach (Vector2 o in offsets) key += "\0" + o.x + "," + o.y;
+		if (!textures.ContainsKey(key)) {
+			textures.Add(key, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
 		}
-		return textures[text];
+		return textures[key];
 	}
 
 	Texture2D CreateText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
@@ -111,7 +113,7 @@ public class TextGenerator : MonoBehaviour {
 		Rect r = foreground.GetScreenRect(cam);
 		// Grows the rectangle to cover the used shadows, so the texture fits the text plus its
 		// shadow spread.
-		for (int i = 0; i < offsets.Length; i++) {
+		for (int i = 0; i < offsets.Length && i < dropshadows.Length; i++) {
 			r = Utils.Merge(r, dropshadows[i].GetScreenRect(cam));
 		}
 		
@@ -130,12 +132,11 @@ public class TextGenerator : MonoBehaviour {
 			r.y = RenderTexture.active.height - r.height;
 		}
 		else {
-			// Off OSX the read area is replaced by the whole render texture, so the copy starts at
-			// the origin and is cropped to the texture size.
-			r = new Rect(0,0,RenderTexture.active.width,RenderTexture.active.height);
+			// Off OSX the copy starts at the origin, the top there, and takes the text's size.
+			r = new Rect(0,0,r.width,r.height);
 		}
-		// Adds one pixel of width to the read rectangle.
-		r.width+=1;
+		// The read rectangle is as wide as the texture it is read into.
+		r.width = bg.width;
 		bg.ReadPixels( r, 0, 0, false);
 		bg.Apply(false);
 

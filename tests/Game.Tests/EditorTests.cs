@@ -166,6 +166,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void A_kept_aspect_edge_dragged_past_the_other_edge_and_on_leaves_a_usable_rect()
+		{
+			Open();
+			EditorElement e = Create();
+			Example.Game.Mouse(450, 298);
+			Host.Step(2);
+			Scenes.Press(450, 298, 0);
+			Host.Step();
+			foreach (float y in new float[] { 420, 430, 250 })
+			{
+				Example.Game.Mouse(450, y);
+				Host.Step();
+			}
+			Scenes.Release(0);
+			Host.Step();
+			Assert.Equal(new Rect(400, 220, 0, 180), e.rect);
+		}
+
+		[Fact]
+		public void A_drag_released_over_another_element_ends_on_the_dragged_one_and_undoes()
+		{
+			Open();
+			EditorElement a = Create();
+			EditorElement b = Create();
+			Drag(450, 350, 150, 150, 0);
+			Assert.Equal(new Rect(100, 100, 100, 100), b.rect);
+			// a is dropped onto b, which is nearer and so hovered at the release.
+			Drag(450, 350, 160, 160, 0);
+			Assert.Equal(new Rect(110, 110, 100, 100), a.rect);
+			Keys(KeyCode.LeftControl, KeyCode.Z);
+			Assert.Equal(new Rect(400, 300, 100, 100), a.rect);
+			Assert.Equal(new Rect(100, 100, 100, 100), b.rect);
+		}
+
+		[Fact]
 		public void A_loaded_layout_comes_in_as_editor_elements_and_exports_with_new_ones_named_apart()
 		{
 			// The loaded element has the name the next new element would get.

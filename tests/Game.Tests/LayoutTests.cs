@@ -81,8 +81,25 @@ namespace Game.Tests
 			TextGenerator tg = new GameObject("TextGenerator").AddComponent<TextGenerator>();
 			Texture2D a = tg.GetText("Loading", 35, new Vector2(2, 2));
 			Assert.True(a.width > 0 && a.height > 0);
-			Assert.Same(a, tg.GetText("Loading", 20));
+			Assert.Same(a, tg.GetText("Loading", 35, new Vector2(2, 2)));
 			Assert.NotSame(a, tg.GetText("Play", 35, new Vector2(2, 2)));
+			// The same text at another size is a texture of its own, of that size.
+			Assert.True(tg.GetText("Loading", 20).height < a.height);
+		}
+
+		[Fact]
+		public void A_visual_cut_off_at_the_bottom_stays_in_its_rect_and_shows_all_once_uncut()
+		{
+			Run.Boot(Example.Scenes.stages[0]);
+			GUIVisual bar = null;
+			Run.Until(() => (bar = GameObject.Find("HUD_PLAYER_HEALTH")?.GetComponent<GUIVisual>()) != null);
+			Vector2[] full = bar.GetComponent<MeshFilter>().mesh.uv;
+			Camera cam = bar.element.layer.layerCamera;
+			bar.cutoffSettings.bottom = 0.25f;
+			float y = Screen.height - cam.WorldToViewportPoint(bar.transform.position).y * Screen.height;
+			Assert.InRange(y, bar.rect.y, bar.rect.yMax);
+			bar.cutoffSettings.bottom = 0;
+			Assert.Equal(full, bar.GetComponent<MeshFilter>().mesh.uv);
 		}
 	}
 }
