@@ -111,8 +111,8 @@ public class GUIVisual : MonoBehaviour
 	}
 	
 	// SHADER
-	static Dictionary<BlendType, Dictionary<Texture2D, Material>> matSet 
-		= new Dictionary<BlendType, Dictionary<Texture2D, Material>>();
+	static Dictionary<KeyValuePair<BlendType, Sorting>, Dictionary<Texture2D, Material>> matSet 
+		= new Dictionary<KeyValuePair<BlendType, Sorting>, Dictionary<Texture2D, Material>>();
 	
 	public enum BlendType
 	{
@@ -319,14 +319,14 @@ public class GUIVisual : MonoBehaviour
 	public bool visible { get { return texture != null && alpha > 0; } }
 		
 	/// <summary>
-	/// Materials are cached per blend type and texture only; the first sorting used for a pair is
-	/// reused for later requests with another sorting.
+	/// Materials are cached per blend type, sorting and texture.
 	/// </summary>
 	public static Material GetMaterial(BlendType type, Sorting sorting, Texture2D tex)
 	{
-		if(!matSet.ContainsKey(type))
-			matSet.Add(type, new Dictionary<Texture2D, Material>());
-		Dictionary<Texture2D, Material> sMats = matSet[type];
+		KeyValuePair<BlendType, Sorting> key = new KeyValuePair<BlendType, Sorting>(type, sorting);
+		if(!matSet.ContainsKey(key))
+			matSet.Add(key, new Dictionary<Texture2D, Material>());
+		Dictionary<Texture2D, Material> sMats = matSet[key];
 		
 		if(!sMats.ContainsKey(tex))
 		{
