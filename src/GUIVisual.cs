@@ -111,8 +111,8 @@ public class GUIVisual : MonoBehaviour
 	}
 	
 	// SHADER
-	static Dictionary<BlendType, Dictionary<Texture2D, Material>> matSet 
-		= new Dictionary<BlendType, Dictionary<Texture2D, Material>>();
+	static Dictionary<KeyValuePair<BlendType, Sorting>, Dictionary<Texture2D, Material>> matSet 
+		= new Dictionary<KeyValuePair<BlendType, Sorting>, Dictionary<Texture2D, Material>>();
 	
 	public enum BlendType
 	{
@@ -280,8 +280,7 @@ public class GUIVisual : MonoBehaviour
 		
 		public bool isAbnormal
 		{
-			// A cutoff other than the full 0..1 rectangle needs UV recalculation on every
-			// reposition.
+			// A cutoff other than the full 0..1 rectangle.
 			get{return !(left == 0 && right == 1 && bottom == 0 && top == 1);}
 		}
 	}
@@ -320,14 +319,14 @@ public class GUIVisual : MonoBehaviour
 	public bool visible { get { return texture != null && alpha > 0; } }
 		
 	/// <summary>
-	/// Materials are cached per blend type and texture only; the first sorting used for a pair is
-	/// reused for later requests with another sorting.
+	/// Materials are cached per blend type, sorting and texture.
 	/// </summary>
 	public static Material GetMaterial(BlendType type, Sorting sorting, Texture2D tex)
 	{
-		if(!matSet.ContainsKey(type))
-			matSet.Add(type, new Dictionary<Texture2D, Material>());
-		Dictionary<Texture2D, Material> sMats = matSet[type];
+		KeyValuePair<BlendType, Sorting> key = new KeyValuePair<BlendType, Sorting>(type, sorting);
+		if(!matSet.ContainsKey(key))
+			matSet.Add(key, new Dictionary<Texture2D, Material>());
+		Dictionary<Texture2D, Material> sMats = matSet[key];
 		
 		if(!sMats.ContainsKey(tex))
 		{
@@ -445,8 +444,8 @@ public class GUIVisual : MonoBehaviour
 		Camera cam = element.layer.layerCamera;
 		// The y is flipped because rect y counts from the top while screen coordinates count from
 		// the bottom; depth 1 places the quad 0.1 past the near plane, depth 0 at 1.1.
-		Vector3 min = cam.ScreenToWorldPoint(new Vector3(r.x+       r.width*cutoffSettings.left,  Screen.height - (Screen.height*cutoffSettings.bottom + r.y), cam.nearClipPlane+1.1f-depth));
-		Vector3 max = cam.ScreenToWorldPoint(new Vector3(r.x+r.width*cutoffSettings.right,       Screen.height - (Screen.height*cutoffSettings.bottom + r.y + r.height*cutoffSettings.top), cam.nearClipPlane+1.1f-depth));
+		Vector3 min = cam.ScreenToWorldPoint(new Vector3(r.x+       r.width*cutoffSettings.left,  Screen.height - (r.height*cutoffSettings.bottom + r.y), cam.nearClipPlane+1.1f-depth));
+		Vector3 max = cam.ScreenToWorldPoint(new Vector3(r.x+r.width*cutoffSettings.right,       Screen.height - (r.height*cutoffSettings.bottom + r.y + r.height*cutoffSettings.top), cam.nearClipPlane+1.1f-depth));
 		Vector3 dist = max - min;
 		
 		Transform camTrans = cam.transform;	
@@ -457,7 +456,8 @@ public class GUIVisual : MonoBehaviour
 		RotateScaleMesh(Vector3.Project(dist, camTrans.right).magnitude * 0.5f * scale,
 		                Vector3.Project(dist, camTrans.up).magnitude * 0.5f * scale);
 		
-		if(cutoffSettings.isAbnormal) SetUV(cutoffSettings, currentFrame);
+		// The UVs follow the cutoff each time, so one set back to the full rectangle shows it all again.
+		SetUV(cutoffSettings, currentFrame);
 	}
 	
 	float MirrorX(float x)
