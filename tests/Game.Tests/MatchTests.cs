@@ -126,14 +126,20 @@ namespace Game.Tests
 			Translator t = Localization.GetTranslator("localization");
 			Run.Until(() => t.Translate("kilowog_introtext") != "kilowog_introtext", 120);
 			// Eleven lines: more pages than its height over the box's, as a page holds five whole lines.
-			typeof(Translator).GetMethod("Set", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-				.Invoke(t, new object[] { "kilowog_introtext", string.Join(" ", new string[65]).Replace(" ", "rookie ") + "done." });
+			// The table is kept across boots, so the line is put back for the other tests.
+			System.Reflection.MethodInfo set = typeof(Translator).GetMethod("Set", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			string line = t.Translate("kilowog_introtext");
+			set.Invoke(t, new object[] { "kilowog_introtext", string.Join(" ", new string[65]).Replace(" ", "rookie ") + "done." });
 			int frame = 0;
-			Run.Until(() =>
+			try
 			{
-				Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
-				return Drawn("done.") || Phase<CountdownPhase>().running;
-			}, 1500);
+				Run.Until(() =>
+				{
+					Input.SetKey(KeyCode.Return, frame++ % 20 == 0);
+					return Drawn("done.") || Phase<CountdownPhase>().running;
+				}, 1500);
+			}
+			finally { set.Invoke(t, new object[] { "kilowog_introtext", line }); }
 			Input.SetKey(KeyCode.Return, false);
 			Assert.True(Drawn("done."));
 		}
