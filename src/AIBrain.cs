@@ -51,6 +51,7 @@ public class AIBrain : MonoBehaviour
 	}
 	protected bool cornered;
 	protected bool wasResponding;
+	protected bool evadeRolled;					// whether the present threats have had their evade roll
 	protected GameButton lastResponse;
 	protected Vector3 desiredPosition;
 	protected Vector3 rangeLimit;
@@ -265,8 +266,10 @@ public class AIBrain : MonoBehaviour
 				}
 				//if constructs are now detected for the first time and we haven't hit
 				//the limit of evasions that we're supposed to do, decide on evasion
-				else
+				else if (!evadeRolled)
 				{
+					// One roll for the threats; while they stay in range a failed roll stands.
+					evadeRolled = true;
 					//check if we're going to evade
                     bool responding = false;
                     int counter = 0;
@@ -290,21 +293,22 @@ public class AIBrain : MonoBehaviour
 						float distSqr = Utils.FlattenY(toPlayer).sqrMagnitude;
 						const float counterDist = 8f;
 						// At 4 units the chance is 16/64 = 0.25 to sidestep, otherwise jump. At 8
-						// units or more it always sidesteps.
+						// units or more, or when it can't jump, it always sidesteps.
 						float counterChance = distSqr / (counterDist * counterDist);
-						GameButton response = Random.value < counterChance ? Utils.PickRandom(sidestepButtons) : GameButton.jump;
+						GameButton response = !canJump || Random.value < counterChance ? Utils.PickRandom(sidestepButtons) : GameButton.jump;
 						PressButton(response);
 						lastResponse = response;
 						wasResponding = true;
 					}
 				}
 			}
-			else if (wasResponding)
+			else if (evadeRolled)
 			{
 				//wait default period before susbsequent constructs can be dealt with
 				yield return new WaitForSeconds(0.3f);
 				// After 0.3 s without threats, the next threat gets a fresh evade roll.
 				wasResponding = false;
+				evadeRolled = false;
 			}
 
 			yield return null;

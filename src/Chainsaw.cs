@@ -98,6 +98,7 @@ public class Chainsaw : Construct {
 		SetNonLethal();
 		startAttackClip.PlayOnce();
 		StartCoroutine("HackHoldMode");
+		StopCoroutine("Attack");
 		StartCoroutine("Attack");
 		yield break;
 	}
@@ -138,8 +139,8 @@ public class Chainsaw : Construct {
 		
 		foreach(ConstructAttachment cat in cats){
 			DestructableObject dest = Utils.GetComponentInParents<DestructableObject>(cat.transform);
-			// This loop never exits, so only the first attachment in the list is ever attacked.
-			while(true){
+			// Hacks at each attachment until it is gone, then at the next.
+			while(dest){
 				bool hit = false;
 				if(isLethal){
 					if(dest){

@@ -955,9 +955,10 @@ public class CharacterCombatController : CharacterSubSystem
     // entries at 'now', deltaTime 0, fall.
     for(int i = 0; i < toppleHits; i++)
     {
-      // don't store more hits than needed
-      if(hitMoments.Count < hitsBeforeFall)
-        hitMoments.Add(now);
+      // don't store more hits than needed: the oldest makes room for the new one
+      if(hitMoments.Count >= hitsBeforeFall)
+        hitMoments.RemoveAt(0);
+      hitMoments.Add(now);
     }
 
     // if not enough hits so far, just return
@@ -987,18 +988,18 @@ public class CharacterCombatController : CharacterSubSystem
   {
     coroutines.Add("GetHitImpl");
 
+    if(hitAnimations == null || hitAnimations.Length == 0) {
+      Debug.LogWarning(gameObject.name + " has no hit animations!");
+      coroutines.Remove("GetHitImpl");
+      yield break;
+    }
+
     character.meta.Prevent(MoveType.useConstruct);
     character.meta.Prevent(MoveType.move);
     character.meta.Prevent(MoveType.jump);
     character.meta.Prevent(MoveType.crouch);
     character.meta.Prevent(MoveType.block);
     character.meta.Prevent(MoveType.sideStep);
-
-    if(hitAnimations == null || hitAnimations.Length == 0) {
-      Debug.LogWarning(gameObject.name + " has no hit animations!");
-      coroutines.Remove("GetHitImpl");
-      yield break;
-    }
 
     string anim = (string)Utils.PickRandom(hitAnimations);
 

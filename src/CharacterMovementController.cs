@@ -114,8 +114,11 @@ public class CharacterMovementController : CharacterSubSystem
 		bool doGravity = character.meta.IsAllowed(MoveType.gravity);
 		
 		if (!flying) {
-			// Vertical speed keeps accumulating even while grounded; Jump overwrites it with
-			// jumpSpeed.
+			// A fall stops on the ground, so a later fall starts from rest; Jump overwrites it
+			// with jumpSpeed.
+			if (grounded && upwardSpeed < 0) {
+				upwardSpeed = 0;
+			}
 			upwardSpeed += Physics.gravity.y * gravityMultiplier * Time.deltaTime;		
 		}
 		

@@ -111,6 +111,9 @@ public class Rage:CharacterSubSystem{
 			if(hp<=rageStartHealthFrac && hp>rageEndHealthFrac && !inRage){
 				EnterRage();
 			}
+			if(hp<=rageEndHealthFrac && inRage){
+				ExitRage();
+			}
 
 			if(hp<=endStageHealthFrac && !inEndStage){
 				EnterEndStage();

@@ -251,6 +251,7 @@ public class SummonAndThrow : PowerBlast {
 		}
 		
 		ObjectSpawner piet = GetSpawnerInView(availableSpawners);
+		if (piet == null) return null;
 		GameObject obj = piet.SpawnObject(rangeType);
 		return obj.GetComponentInChildren<ThrownObject>();
 	}
@@ -383,6 +384,7 @@ public class SummonAndThrow : PowerBlast {
 		// Restores the saved speed, not the rage-scaled one, when there is nothing to hold.
 		if (currentObject == null) {
 			currentUsageAnimation.speed = origAnimationSpeed;
+			loop = false;
 			yield break;
 		}
 		

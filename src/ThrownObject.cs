@@ -63,6 +63,7 @@ public class ThrownObject:ConstructProjectile{
 		pitchRanges.Add(ThrownObjectType.light, new Vector2(1.5f, 2f));
 		pitchRanges.Add(ThrownObjectType.medium, new Vector2(0.9f, 1.3f));
 		pitchRanges.Add(ThrownObjectType.heavy, new Vector2(0.7f, 1f));
+		pitchRanges.Add(ThrownObjectType.rangeDependent, new Vector2(0.9f, 1.3f));
 
 		if(impactSounds.Length==0){
 			impactSounds=crashSounds;
@@ -290,8 +291,7 @@ public class ThrownObject:ConstructProjectile{
 
 	protected virtual void OnImpact(DamageResult result){	
 		AudioSource aud=ManagedAudio.GetClip((string)Utils.PickRandom(impactSounds)).PlayOnce(gameObject);
-		// objectType must be light, medium or heavy; rangeDependent has no pitch entry and the
-		// lookup throws.
+		// rangeDependent sounds as medium.
 		Vector2 pitchRange=pitchRanges[objectType];
 		aud.pitch=Random.Range(pitchRange.x, pitchRange.y);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -166,9 +167,122 @@ namespace Game.Tests
 			Assert.True(Combat("Opponent").constructSlots[0].preferredRange < range);
 			Assert.Equal(ThrownObject.ThrownObjectType.rangeDependent, rage.objectType);
 
+			stats.health = stats.maxHealth * 0.25f;
+			Run.Until(() => rage.rage == 1f, 60);
+			Assert.Equal(interval, brain.attackInterval);
+			Assert.Equal(range, Combat("Opponent").constructSlots[0].preferredRange);
+
 			stats.health = stats.maxHealth * 0.15f;
 			Host.Step(2);
 			Assert.Equal(ThrownObject.ThrownObjectType.heavy, rage.objectType);
+		}
+
+		[Fact]
+		public void Three_quick_hits_fell_the_opponent_after_spaced_out_ones()
+		{
+			Fight(0);
+			Run.Quiet();
+			CharacterCombatController enemy = Combat("Opponent");
+			Animation clips = enemy.GetComponentInChildren<Animation>();
+			for (int i = 0; i < 6; i++)
+			{
+				Assert.False(clips.IsPlaying("fallover"));
+				enemy.DoHarm(1f, DamageType.blunt, 1, true, 1f);
+				Host.Step(i < 3 ? 240 : 10);
+			}
+			Run.Until(() => clips.IsPlaying("fallover"), 60);
+		}
+
+		[Fact]
+		public void A_fighter_without_hit_clips_moves_again_after_a_hit()
+		{
+			Fight(0);
+			Run.Quiet();
+			CharacterCombatController enemy = Combat("Opponent");
+			enemy.hitAnimations = new string[0];
+			enemy.DoHarm(5f, DamageType.blunt, 0, true, 1f);
+			Host.Step(60);
+			CharacterMeta meta = enemy.GetComponent<CharacterMeta>();
+			Assert.True(meta.IsAllowed(MoveType.move) && meta.IsAllowed(MoveType.useConstruct));
+		}
+
+		[Fact]
+		public void A_failed_evade_roll_stands_while_the_threat_stays_near()
+		{
+			Fight(0);
+			AIBrain brain = GameObject.FindWithTag("Opponent").GetComponent<AIBrain>();
+			// No attacks or walks of its own; its watch for threats runs on.
+			brain.enabled = false;
+			brain.evadeProbabilities = new[] { 0.02f, 0.02f, 0.02f };
+			AIInput ai = brain.GetComponent<AIInput>();
+			Transform player = GameObject.FindWithTag("Player").transform, enemy = brain.transform;
+			// Two uses far off: from the second on the opponent evades with the odds above.
+			Press("Construct7", 3);
+			Host.Step(30);
+			Press("Use", 3);
+			Host.Step(90);
+			Press("Use", 3);
+			Host.Step(90);
+			Run.Until(() => { Input.SetAxis("Horizontal", 1); return enemy.position.x - player.position.x < 2.6f; }, 600);
+			Input.SetAxis("Horizontal", 0);
+			Input.SetButton("Use", true);
+			bool evaded = false;
+			for (int i = 0; i < 300; i++)
+			{
+				Host.Step();
+				evaded |= ai.GetButton(GameButton.jump) || ai.GetButton(GameButton.up) || ai.GetButton(GameButton.down);
+			}
+			Input.SetButton("Use", false);
+			Assert.False(evaded);
+		}
+
+		/// <summary>Lets the boss, quieted, finish what he does and take up the throw again.</summary>
+		static AIInput Reselect()
+		{
+			AIInput boss = Run.Quiet();
+			CharacterMeta meta = boss.GetComponent<CharacterMeta>();
+			foreach (GameButton b in new[] { GameButton.construct2, GameButton.construct1 })
+			{
+				Run.Until(() => meta.IsAllowed(MoveType.selectConstruct) && meta.IsAllowed(MoveType.useConstruct), 600);
+				boss.PressButton(b);
+				Host.Step(30);
+			}
+			return boss;
+		}
+
+		/// <summary>Has the boss throw and returns what he threw (none thrown before).</summary>
+		static ThrownObject Throw(AIInput boss)
+		{
+			System.Func<List<ThrownObject>> thrown = () => new List<Object>(Object.FindObjectsOfType(typeof(ThrownObject))).ConvertAll(o => (ThrownObject)o).FindAll(t => !t.isAvailable);
+			List<ThrownObject> before = thrown();
+			Run.Until(() => !Combat("Opponent").attacking, 300);
+			boss.PressButton(GameButton.useConstruct);
+			Run.Until(() => thrown().Exists(t => !before.Contains(t)), 300);
+			return thrown().Find(t => !before.Contains(t));
+		}
+
+		[Fact]
+		public void Without_object_spawners_the_boss_throws_what_lies_around()
+		{
+			Fight(2);
+			Object.Destroy(GameObject.FindWithTag("ObjectSpawner"));
+			AIInput boss = Reselect();
+			// Two throws: his opening throws may have taken the other two of the four things lying about.
+			Throw(boss);
+			Throw(boss);
+		}
+
+		[Fact]
+		public void A_thrown_object_of_the_range_dependent_type_fades_out_after_its_hit()
+		{
+			Fight(2);
+			AIInput boss = Reselect();
+			foreach (Object o in Object.FindObjectsOfType(typeof(ThrownObject)))
+				((ThrownObject)o).objectType = ThrownObject.ThrownObjectType.rangeDependent;
+			foreach (GameObject prefab in GameObject.FindWithTag("ObjectSpawner").GetComponent<ObjectSpawner>().objectsToSpawn)
+				prefab.GetComponent<ThrownObject>().objectType = ThrownObject.ThrownObjectType.rangeDependent;
+			ThrownObject thrown = Throw(boss);
+			Run.Until(() => thrown == null, 600);
 		}
 
 		[Fact]
@@ -177,7 +291,6 @@ namespace Game.Tests
 			Fight(1);
 			AIInput ai = Run.Quiet();
 			Transform player = GameObject.FindWithTag("Player").transform, enemy = GameObject.FindWithTag("Opponent").transform;
-			// Gravity keeps adding up while grounded; by the second walk the fall of a frame is longer than the fighter.
 			Run.Walk(-1f, 600, () => Assert.True(player.position.x > -19.7f, "through the wall at " + player.position));
 			Run.Walk(1f, 700, () => Assert.True(player.position.x < enemy.position.x - 0.7f, "through the opponent at " + player.position));
 			Assert.True(player.position.x > enemy.position.x - 0.9f);

@@ -135,6 +135,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void After_standing_a_while_a_fighter_off_the_ground_falls_from_rest()
+		{
+			Fight(0);
+			opponent.GetComponent<AIBrain>().enabled = false;
+			Host.Step(300);
+			// As off a ledge.
+			player.transform.position += Vector3.up * 3f;
+			Host.Step(10);
+			Assert.True(player.transform.position.y > 2.5f, Scenes.FighterState("Player"));
+			Run.Until(() => player.transform.position.y < 0.01f, 120);
+		}
+
+		[Fact]
 		public void Vertical_sidesteps_along_the_depth_axis()
 		{
 			Fight(0);
