@@ -312,9 +312,9 @@ public abstract class Construct : MonoBehaviour {
 			m.SetColor(to);
 		}
 		else {
-			// The first interrupted fade clears the flag, so other fades still running that frame
-			// may keep going.
-			fadeInterrupted = false;
+			// The last interrupted fade clears the flag, so every fade running that frame stops.
+			if(_fading == 1)
+				fadeInterrupted = false;
 		}
 		_fading--;
 	}

@@ -53,8 +53,7 @@ public class GiantFistProjectile:ConstructProjectile{
 		// 3.5 units.
 		Vector3 controlPoint1=origin+trans.forward*length*0.35f;
 		Vector3 controlPoint2=destination-mirrored*length*0.35f;
-		// The literal 75 is passed instead of pathPrecision.
-		return new Bezier(origin, controlPoint1, controlPoint2, destination, 75f);
+		return new Bezier(origin, controlPoint1, controlPoint2, destination, pathPrecision);
 	}
 
 	IEnumerator Operate(){
