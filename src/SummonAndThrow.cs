@@ -103,11 +103,11 @@ public class SummonAndThrow : PowerBlast {
 		range2Projectile.Add(ThrownObjectType.light,	lightProjectiles);
 		range2Projectile.Add(ThrownObjectType.medium,	mediumProjectiles);
 		range2Projectile.Add(ThrownObjectType.heavy,	heavyProjectiles);
+		range2Projectile.Add(ThrownObjectType.rangeDependent,	mediumProjectiles);
 		
 		var projs = GameObject.FindGameObjectsWithTag("Throwable");
 		foreach (GameObject go in projs) {
-			// Every "Throwable" must carry a ThrownObject with a light, medium or heavy type, or
-			// the dictionary lookup fails.
+			// Every "Throwable" must carry a ThrownObject; a rangeDependent one counts as medium.
 			ThrownObject to = go.GetComponentInChildren<ThrownObject>();
 			var li = range2Projectile[to.objectType];
 			li.Add(to);

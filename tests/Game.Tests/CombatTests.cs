@@ -276,12 +276,11 @@ namespace Game.Tests
 		public void A_thrown_object_of_the_range_dependent_type_fades_out_after_its_hit()
 		{
 			Fight(2);
-			AIInput boss = Reselect();
+			// Only the things lying about, all of that type, are thrown.
+			Object.Destroy(GameObject.FindWithTag("ObjectSpawner"));
 			foreach (Object o in Object.FindObjectsOfType(typeof(ThrownObject)))
 				((ThrownObject)o).objectType = ThrownObject.ThrownObjectType.rangeDependent;
-			foreach (GameObject prefab in GameObject.FindWithTag("ObjectSpawner").GetComponent<ObjectSpawner>().objectsToSpawn)
-				prefab.GetComponent<ThrownObject>().objectType = ThrownObject.ThrownObjectType.rangeDependent;
-			ThrownObject thrown = Throw(boss);
+			ThrownObject thrown = Throw(Reselect());
 			Run.Until(() => thrown == null, 600);
 		}
 
