@@ -11,7 +11,7 @@ namespace Game.Tests
 			Run.Boot();
 			Run.Until(() => Application.loadedLevelName == "_MainMenu");
 			Assert.True(Run.Logged("LOAD LEVEL 2"));
-			Run.Until(() => System.Array.TrueForAll(Object.FindObjectsOfType(typeof(Initializer)), i => ((Initializer)i).finished));
+			Run.UntilInitialized();
 			Assert.True(ExternalSettings.GetSetting("setting_voiceover"));
 			Assert.False(ExternalSettings.GetSetting("setting_unknown"));
 			Host.Step(60);

@@ -188,7 +188,7 @@ namespace Game.Tests
 		public void A_feedback_panel_closed_into_a_follow_up_message_shows_it()
 		{
 			Run.Boot(Example.Scenes.stages[0]);
-			Run.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType(typeof(Initializer)), i => ((Initializer)i).finished));
+			Run.UntilInitialized();
 			Rect button = Master2D.Rectangle("FEEDBACK_BUTTON");
 			FeedbackPanel panel = GameObject.FindWithTag("ResultScreen").GetComponent<FeedbackPanel>();
 			panel.Show("First", "Next", panel.defaultTextStyle, () => panel.Show("Second", "Close"));

@@ -85,6 +85,12 @@ namespace Game.Tests
 			Input.SetAxis("Horizontal", 0);
 		}
 
+		/// <summary>Runs until every initializer in the scene has finished.</summary>
+		public static void UntilInitialized()
+		{
+			Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType(typeof(Initializer)), i => ((Initializer)i).finished));
+		}
+
 		public static bool Logged(string text)
 		{
 			return Host.log.Exists(l => l.Contains(text));
