@@ -139,10 +139,10 @@ public class ExternalJavascript : Initializer
 
 	public static Coroutine WaitForScript(string identifier)
 	{
-		return Coroutines.Run(WaitImage(identifier));
+		return Coroutines.Run(WaitScript(identifier));
 	}
 
-	static IEnumerator WaitImage(string id)
+	static IEnumerator WaitScript(string id)
 	{
 		while (!scripts.ContainsKey(id))
 		{

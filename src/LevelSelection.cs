@@ -190,20 +190,20 @@ public class LevelSelection : MonoBehaviour {
 			GUI.color = new Color(enableTextAlpha, enableTextAlpha, enableTextAlpha, alpha * l.alpha);
 			bool isSelected = manager.IsSelected(l.buttonElement);
 
-			Rect croleta = Master2D.Rectangle(l.buttonElement);
+			Rect buttonRect = Master2D.Rectangle(l.buttonElement);
 			Rect lockRect = Master2D.Rectangle(l.lockElement);
-			Rect subTextElement = Master2D.Rectangle(l.subTextElement);
-			croleta.x += l.offset.x;
-			croleta.y += l.offset.y;
+			Rect subTextRect = Master2D.Rectangle(l.subTextElement);
+			buttonRect.x += l.offset.x;
+			buttonRect.y += l.offset.y;
 			lockRect.x += l.offset.x;
 			lockRect.y += l.offset.y;
-			subTextElement.x += l.offset.x;
-			subTextElement.y += l.offset.y;
+			subTextRect.x += l.offset.x;
+			subTextRect.y += l.offset.y;
 
-			GUI.DrawTexture(subTextElement, Master2D.Content(l.subTextElement).image);
+			GUI.DrawTexture(subTextRect, Master2D.Content(l.subTextElement).image);
 
-			GUI.DrawTexture(croleta, isSelected ? highlight : select);
-			GUI.DrawTexture(croleta, l.icon);
+			GUI.DrawTexture(buttonRect, isSelected ? highlight : select);
+			GUI.DrawTexture(buttonRect, l.icon);
 
 			// The loading flag stops a second click from starting another scene load during the
 			// fade.
@@ -215,7 +215,7 @@ public class LevelSelection : MonoBehaviour {
 			}
 
 			GUI.contentColor = isSelected ? Color.white : Color.gray;
-			GUI.Label(subTextElement, l.subtext, subtextStyle);
+			GUI.Label(subTextRect, l.subtext, subtextStyle);
 			GUI.contentColor = Color.white;
 
 			if (lockCondition)

@@ -27,7 +27,7 @@ public class ManagedClip : EnableCallbacks, ManagedAudioSet
 	/// </summary>
 	private List<bool> continuous;
 	private AudioClip _clip;
-	private Channel _id;
+	private Channel _channel;
 	private int _limit = -1;
 	private float volume = 1;
 	private float pitch = 1;
@@ -65,8 +65,8 @@ public class ManagedClip : EnableCallbacks, ManagedAudioSet
 			if(_enabler == null)
 			{
 				// Created lazily the first time any clip is constructed.
-				GameObject eblr = new GameObject("Enabler");
-				_enabler = eblr.AddComponent<Enabler>();
+				GameObject enablerObject = new GameObject("Enabler");
+				_enabler = enablerObject.AddComponent<Enabler>();
 			}
 			return _enabler;
 		}
@@ -92,9 +92,9 @@ public class ManagedClip : EnableCallbacks, ManagedAudioSet
 	public Channel channel {
 		get
 		{ 
-			return _id;
+			return _channel;
 		}
-		set {_id = value;}
+		set {_channel = value;}
 	}
 	
 	public AudioClip clip {

@@ -31,10 +31,10 @@ public class MenuButton : MonoBehaviour
 	public static bool RenderButton(ButtonManager manager, string element2D, GUIContent content)
 	{
 		bool isSelected = manager.IsSelected(element2D);
-		bool wasClicked = manager.IsBeingClicked(element2D);
+		bool isBeingClicked = manager.IsBeingClicked(element2D);
 		Rect r = Master2D.Rectangle(element2D);
 		// Pressed state wins over hover, hover over normal.
-		GUI.DrawTexture(r, wasClicked ? instance.click : isSelected ? instance.hover : instance.normal);
+		GUI.DrawTexture(r, isBeingClicked ? instance.click : isSelected ? instance.hover : instance.normal);
 		GUI.Label(r, content, instance.textStyle);
 		// Returns true only on the frame the manager reports a click.
 		return manager.WasClicked(element2D);
