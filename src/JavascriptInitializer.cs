@@ -23,8 +23,7 @@ public class JavascriptInitializer : Initializer
 	{
 		get
 		{
-			string s = "GetUnity().SendMessage('" + gameObject.name + "', 'OnScriptExecuted', '" + path + "');";
-			return s;
+			return "GetUnity().SendMessage('" + gameObject.name + "', 'OnScriptExecuted', '" + path + "');";
 		}
 	}
 

@@ -19,7 +19,7 @@ public class PlaySound : MonoBehaviour
 		}
 
 		// Plays one randomly chosen sound, once, at start.
-		ManagedAudio.GetClip((string)Utils.PickRandom(soundIDs)).PlayOnce(source);
+		ManagedAudio.GetClip(Utils.PickRandom(soundIDs)).PlayOnce(source);
 	}
 
 
