@@ -10,7 +10,7 @@ public class CharacterMeta : MonoBehaviour {
 	/// </summary>
 	protected Dictionary<MoveType, int> moves = new Dictionary<MoveType, int>();
 	protected List<MoveType> allMoveTypes = new List<MoveType>();
-	public string[] dalvoLio = new string[0];
+	public string[] states = new string[0];
 	
 	void Awake() {
 		foreach (int val in Enum.GetValues(typeof(MoveType))) {
@@ -87,7 +87,7 @@ public class CharacterMeta : MonoBehaviour {
 	void OnDrawGizmosSelected() {
 		// Refreshes the inspector-visible state strings while the object is selected in the
 		// editor.
-		dalvoLio = GetStates();
+		states = GetStates();
 	}
 	
 	public bool IsAllowed(MoveType type) {

@@ -11,13 +11,13 @@ public abstract class GroundedChecker : MonoBehaviour
 	protected bool _isGrounded = true;
 	public float keepGroundedFor = 0.1f;
 
-	public bool opDeGrond;
+	public bool reportedGrounded;
 
 	public bool isGrounded
 	{
 		get 
 		{ 
-			opDeGrond = _isGrounded;
+			reportedGrounded = _isGrounded;
 			return _isGrounded; 
 		}
 	}
