@@ -34,7 +34,7 @@ public class CharacterMovementController : CharacterSubSystem
 	protected Transform _opponentTransform;
 	public bool flying = false;
 	
-	protected Vector3 toOpponentfightingAxis {
+	protected Vector3 toOpponent {
 		get { return opponentTransform.position - cachedTransform.position; }
 	}
 
@@ -122,11 +122,10 @@ public class CharacterMovementController : CharacterSubSystem
 			upwardSpeed += Physics.gravity.y * gravityMultiplier * Time.deltaTime;		
 		}
 		
-		Vector3 move1 = fightingAxis.xAxis * inputVector.x * currMoveSpeed * Time.deltaTime;
-		Vector3 move2 = move1;
+		Vector3 move = fightingAxis.xAxis * inputVector.x * currMoveSpeed * Time.deltaTime;
 		// When flying, vertical motion comes only from the Float coroutine.
 		Vector3 jump = Vector3.up * upwardSpeed * Time.deltaTime * ((flying)?0:1);
-		character.controller.Move((doMove	? move2 : Vector3.zero) + 
+		character.controller.Move((doMove	? move : Vector3.zero) + 
 							 	  (doGravity? jump : Vector3.zero));
 
 		if (doRotate) {
