@@ -385,7 +385,7 @@ public class CharacterCombatController : CharacterSubSystem
       locationToSpawn = slot.spawnLocation;
       StartCoroutine(PlaySwitchAnimation(slot.prefab));
       if(slot.prefab.idleAnimations.Length > 0) {
-        newIdleAnimation = (string)Utils.PickRandom(slot.prefab.idleAnimations);
+        newIdleAnimation = Utils.PickRandom(slot.prefab.idleAnimations);
         character.animation.CrossFade(newIdleAnimation);
       }
     }
@@ -414,7 +414,7 @@ public class CharacterCombatController : CharacterSubSystem
     // With a selection animation, nothing is spawned here and SpawnConstruct is expected to be
     // called from outside, which it can be because it is public. Without one it spawns at once.
     if(c.selectionAnimations.Length > 0) {
-      string anim = (string)Utils.PickRandom(c.selectionAnimations);
+      string anim = Utils.PickRandom(c.selectionAnimations);
       AnimationState state = character.animation[anim];
       state.normalizedTime = 0.0f;
 
@@ -701,7 +701,7 @@ public class CharacterCombatController : CharacterSubSystem
     // Uses activeConstructSlot and not slot, so for shield or break-freeze use the opponent is
     // told the name of whichever slot is active at that moment.
     character.enemy.BroadcastMessage("OpponentAttacks", activeConstructSlot.prefab.name, SendMessageOptions.DontRequireReceiver);
-    string anim = (string)Utils.PickRandom(slot.prefab.usageAnimations);
+    string anim = Utils.PickRandom(slot.prefab.usageAnimations);
 
     StartCoroutine("PlayUseAnimation", anim);
 
@@ -1001,7 +1001,7 @@ public class CharacterCombatController : CharacterSubSystem
     character.meta.Prevent(MoveType.block);
     character.meta.Prevent(MoveType.sideStep);
 
-    string anim = (string)Utils.PickRandom(hitAnimations);
+    string anim = Utils.PickRandom(hitAnimations);
 
     AnimationState state = character.animation[anim];
 

@@ -46,12 +46,12 @@ public class CharacterSounds : MonoBehaviour {
 	}
 		
 	public void PlayFootstepSoundLeft () {
-		string clip = (string)Utils.PickRandom(footstepSoundClips);
+		string clip = Utils.PickRandom(footstepSoundClips);
 		ManagedAudio.GetClip(clip).PlayOnce(leftFoot);
 	}
 		
 	public void PlayFootstepSoundRight () {
-		string clip = (string)Utils.PickRandom(footstepSoundClips);
+		string clip = Utils.PickRandom(footstepSoundClips);
 		ManagedAudio.GetClip(clip).PlayOnce(rightFoot);
 	}
 	
