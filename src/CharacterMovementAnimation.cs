@@ -14,7 +14,7 @@ public class CharacterMovementAnimation : MonoBehaviour
 	protected MovementType currentType = MovementType.none;
 	protected HorizontalDirection currentDirectionH = HorizontalDirection.none;
 	protected VerticalDirection currentDirectionV = VerticalDirection.none;
-	// These objects as cached. Every Componen®t is actually stored in an array. Unity will have to do a look-up in that array every time you call transform or GetComponent, or Every time the C# script is written to use GetComponent<SpeificType>() or, transform will also be fetched from a C# object wrapper.
+	// These objects as cached. Every Component is actually stored in an array. Unity will have to do a look-up in that array every time you call transform or GetComponent, or Every time the C# script is written to use GetComponent<SpeificType>() or, transform will also be fetched from a C# object wrapper.
 	protected Character character;
 	protected Transform cachedTransform;
 	protected AudioSource sndsrc_move;
