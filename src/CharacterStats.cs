@@ -28,8 +28,8 @@ public class CharacterStats : MonoBehaviour {
 		
 		// Example: factors 1 and 2 at xpFraction 0.5 give 1.5, so 100 health becomes 150 and that
 		// becomes the max.
-		float damageFactor = Mathf.Lerp(minXPHealthFactor, maxXPHealthFactor, PlayerSaveData.xpFraction);
-		health *= damageFactor;
+		float healthFactor = Mathf.Lerp(minXPHealthFactor, maxXPHealthFactor, PlayerSaveData.xpFraction);
+		health *= healthFactor;
 		_maxHealth = health;
 
 		ResetAll();
