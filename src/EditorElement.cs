@@ -206,8 +206,7 @@ public class EditorElement : Element
 		// records an unchanged rect as a command.
 		if (dragMode == DragMode.translate || dragMode == DragMode.scale)
         {
-            ModifyRectangularCommand com = new ModifyRectangularCommand(this, startPos, rect);
-            commands.Execute(com);
+            commands.Execute(new ModifyRectangularCommand(this, startPos, rect));
         }
     }
 

@@ -28,7 +28,6 @@ public class Element : RectangularBehaviour
 		GameObject go = new GameObject("GUI Element - *loading*");
 		// Kept with the loader on _Init, so every later scene draws through the loaded layout.
 		DontDestroyOnLoad(go);
-		Element e = go.AddComponent<Element>();
-		return e;
+		return go.AddComponent<Element>();
 	}
 }

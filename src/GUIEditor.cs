@@ -74,8 +74,7 @@ public class GUIEditor : RectangularBehaviour {
         case "new element":
             // New elements are created at the centre of the editor's rect, which covers the whole
             // screen at startup.
-            var c = new CreateElementCommand(center, commands, currentLayer, this);
-            commands.Execute(c);
+            commands.Execute(new CreateElementCommand(center, commands, currentLayer, this));
             break;
         }
     }

@@ -217,8 +217,7 @@ public class GUIFileFormat {
             var height = (string) JSONReader.SearchValueForKey(screen, "h");
             // int.Parse rejects fractional text such as "800.5"; any parse failure propagates to
             // the caller.
-            var rctx = new Rect(0, 0, int.Parse(width), int.Parse(height));
-            return rctx;
+            return new Rect(0, 0, int.Parse(width), int.Parse(height));
         } else {
             throw new System.Exception("error when trying to parse meta data\n");
         }
@@ -235,8 +234,7 @@ public class GUIFileFormat {
 
     public static Dictionary<string, Layer> CreateLayersFromJSON(object json) {
         Dictionary<string, Layer> list = new Dictionary<string, Layer>();
-        var layer_list = ParseLayers(json);
-        foreach(var l in layer_list) {
+        foreach(var l in ParseLayers(json)) {
             var layer = CreateLayerFromJSON(l);
             // Dictionary.Add throws on a duplicate layer name, aborting the whole layer load.
             list.Add(layer.layerName, layer);
@@ -265,8 +263,7 @@ public class GUIFileFormat {
 
     public static Dictionary<string, Element> CreateElementsFromJSON(object json, CommandStack comm) {
         Dictionary<string, Element> list = new Dictionary<string, Element>();
-        var e_list = ParseElements(json);
-        foreach(var e in e_list) {
+        foreach(var e in ParseElements(json)) {
             var elem = comm == null ? CreateElementFromJSON(e) : CreateEditorElementFromJSON(e, comm);
             // Duplicate element names throw here as well, so names must be unique in the file.
             list.Add(elem.elementName, elem);

@@ -426,8 +426,8 @@ public class GUIVisual : MonoBehaviour
 		{
 			// Fit modes keep the texture's aspect ratio using the rect height: a 64x32 texture in
 			// a 100-high rect becomes 200 wide.
-			float yscale = r.height / ((Texture)texture).height;
-			float xsize = ((Texture)texture).width * yscale;
+			float yscale = r.height / texture.height;
+			float xsize = texture.width * yscale;
 			
 			if(stretching == ContentStretch.fitWidthRightAligned)
 			{

@@ -238,8 +238,7 @@ public class MouseInteraction : MonoBehaviour {
         get
         {
             var g = GameObject.FindWithTag("MouseInteraction");
-            var i = g.GetComponent<MouseInteraction>();
-            return i;
+            return g.GetComponent<MouseInteraction>();
         }
     }
 

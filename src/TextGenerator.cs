@@ -36,8 +36,7 @@ public class TextGenerator : MonoBehaviour {
 		cam.cullingMask = textRenderLayer;
 		gameObject.AddComponent<GUILayer>();
 
-		RenderTexture rt = new RenderTexture(textureWidth, textureHeight, 16);
-		cam.targetTexture = rt;
+		cam.targetTexture = new RenderTexture(textureWidth, textureHeight, 16);
 
 		foreground = gameObject.AddComponent<GUIText>();
 		// dropShadowCount is read here once, so changing it after Awake has no effect.
