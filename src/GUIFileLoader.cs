@@ -9,7 +9,7 @@ public class GUIFileLoader : Initializer {
     public Dictionary<string, Element> elements = new Dictionary<string, Element>();
     public Dictionary<string, Layer> layers = new Dictionary<string, Layer>();
     private float _progress;
-    private CommandStack command;
+    private CommandStack commands;
 
     public override bool finished {
         get { return progress >= 1; }
@@ -19,7 +19,7 @@ public class GUIFileLoader : Initializer {
     }
 
     public void SetEditorMode(CommandStack comm) {
-        this.command = comm;
+        this.commands = comm;
     }
 
     private IEnumerator InitializeElements() {
@@ -56,7 +56,7 @@ public class GUIFileLoader : Initializer {
         yield return null;
         _progress += 0.1f;
         try {
-            elements = GUIFileFormat.CreateElementsFromJSON(json, command);
+            elements = GUIFileFormat.CreateElementsFromJSON(json, commands);
         } catch (System.Exception e) {
             Debug.LogError("Error \"" + e + "\" while parsing:\n" + defaultGUIFile.text);
         }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ModifyRectangularCommand : Command
 {
-    Rectangular rect;
+    Rectangular target;
     
     Rect startPos;
     Rect endPos;
@@ -15,16 +15,16 @@ public class ModifyRectangularCommand : Command
     {
         startPos = from;
         endPos = to;
-        rect = r;
+        target = r;
     }
 
     public override void Execute()
     {
-        rect.rect = endPos;
+        target.rect = endPos;
     }
 
     public override void Undo()
     {
-        rect.rect = startPos;
+        target.rect = startPos;
     }
 }
