@@ -76,18 +76,18 @@ public class TextGenerator : MonoBehaviour {
 		return GetText(text, font, fontSize, foreground, dropshadowColor, offsets);
 	}
 
-	public Texture2D GetText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
+	public Texture2D GetText(string text, Font font, int fontSize, Color foregroundColor, Color shadowColor, params Vector2[] offsets) {
 		// The cache is keyed by the text and every setting it is drawn with, so a later call with
 		// the same string but a different size, font, colour or offsets makes its own texture.
-		string key = text + "\0" + (font != null ? font.GetInstanceID() : 0) + "\0" + fontSize + "\0" + foregroundColor + "\0" + backgroundColor;
+		string key = text + "\0" + (font != null ? font.GetInstanceID() : 0) + "\0" + fontSize + "\0" + foregroundColor + "\0" + shadowColor;
 		foreach (Vector2 o in offsets) key += "\0" + o.x + "," + o.y;
 		if (!textures.ContainsKey(key)) {
-			textures.Add(key, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
+			textures.Add(key, CreateText(text, font, fontSize, foregroundColor, shadowColor, offsets));
 		}
 		return textures[key];
 	}
 
-	Texture2D CreateText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
+	Texture2D CreateText(string text, Font font, int fontSize, Color foregroundColor, Color shadowColor, params Vector2[] offsets) {
 		SetFont(font, ref foreground);
 		foreground.material.color = foregroundColor;
 		foreground.fontSize = fontSize;
@@ -102,7 +102,7 @@ public class TextGenerator : MonoBehaviour {
 			// hidden, and they keep their earlier pixelOffset.
 			if(i < offsets.Length) {
 				g.pixelOffset = offsets[i];
-				g.material.color = backgroundColor;
+				g.material.color = shadowColor;
 			}
 			else {
 				g.material.color = Color.clear;
