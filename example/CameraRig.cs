@@ -23,8 +23,7 @@ namespace Example
 			camObj.tag = "MainCamera";
 			camObj.transform.position = new Vector3(0, 4, -14);
 			camObj.transform.LookAt(Vector3.zero);
-			Camera cam = camObj.AddComponent<Camera>();
-			cam.fieldOfView = 50;
+			camObj.AddComponent<Camera>().fieldOfView = 50;
 			camObj.AddComponent<AudioListener>();
 			camObj.AddComponent<MonochromeEffect>().shader = Shader.Find("Hidden/Monochrome");
 

@@ -48,8 +48,7 @@ namespace Example
 			{
 				root.tag = "Player";
 				Fighter(root, "player");
-				Character c = root.GetComponent<Character>();
-				c.nameID = "player_name";
+				root.GetComponent<Character>().nameID = "player_name";
 
 				PlayerInputController keys = root.AddComponent<PlayerInputController>();
 				CharacterGameController input = root.AddComponent<CharacterGameController>();
@@ -92,8 +91,7 @@ namespace Example
 				c.imageElement2D = who.ToUpperInvariant() + "_RESULT_IMAGE";
 				c.xpOnVictory = 10 * (stage + 1);
 
-				CharacterStats stats = root.GetComponent<CharacterStats>();
-				stats.maxXPHealthFactor = 1.5f;
+				root.GetComponent<CharacterStats>().maxXPHealthFactor = 1.5f;
 
 				AIInput ai = root.AddComponent<AIInput>();
 				CharacterGameController input = root.AddComponent<CharacterGameController>();

@@ -54,8 +54,7 @@ namespace Example
 				combat.unlocks.Add(roundResult);
 			}
 
-			GameObject scoring = Child(stage, "Scoring");
-			scoring.AddComponent<Scoring>();
+			Child(stage, "Scoring").AddComponent<Scoring>();
 
 			if (GameObject.FindWithTag("TextGenerator") == null)
 				MatchTextGenerator(Child(stage, "TextGenerator"));

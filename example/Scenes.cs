@@ -49,8 +49,7 @@ namespace Example
 			GameObject cam = Child(init, "Init Camera");
 			cam.AddComponent<Camera>();
 
-			ExternalSettings settings = Child(init, "ExternalSettings").AddComponent<ExternalSettings>();
-			settings.translatorSubject = "localization";
+			Child(init, "ExternalSettings").AddComponent<ExternalSettings>().translatorSubject = "localization";
 
 			GameObject gui = Child(init, "GUIFileLoader");
 			gui.tag = "GUIFileLoader";
