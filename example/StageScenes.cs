@@ -69,7 +69,7 @@ namespace Example
 			{
 				RoundSettings.Round r = new RoundSettings.Round();
 				// Sinestro takes the last round to the air.
-				r.floatMode = index == 1 && round == 3 ? FloatMode.Mode.flying : FloatMode.Mode.grounded;
+				r.floatMode = index == 1 && round == rounds.maxRounds ? FloatMode.Mode.flying : FloatMode.Mode.grounded;
 				r.playFlyScenematic = r.floatMode == FloatMode.Mode.flying;
 				r.playerPosition = Spot(roundsObject, "Player Start " + round, playerStart, opponentStart);
 				r.opponentPosition = Spot(roundsObject, "Opponent Start " + round, opponentStart, playerStart);
