@@ -35,7 +35,7 @@ namespace Game.Tests
 				Run.Boot("_Init");
 				if (!Host.resources.ContainsKey("default_user_pic")) Host.resources["default_user_pic"] = new Texture2D(32, 32) { name = "default_user_pic" };
 				if (before != null) before();
-				Coroutine ready = LevelInitialization.WaitUntilReady();
+				LevelInitialization.WaitUntilReady();
 				Run.Until(() => Run.Logged("[JS] - Execution of 'JS/facebook.js' finished.") || Run.Logged("[JS] - script 'JS/facebook.js' already executed."));
 				Run.Until(() => UnityEngine.Object.FindObjectOfType(typeof(LogoutButton)) != null);
 				Host.Step(10);

@@ -13,7 +13,7 @@ namespace Game.Tests
 		internal static void BootInit()
 		{
 			Run.Boot("_Init");
-			Coroutine ready = LevelInitialization.WaitUntilReady();
+			LevelInitialization.WaitUntilReady();
 			Run.Until(() => Run.Logged("[JS] - Execution of 'JS/facebook.js' finished.") || Run.Logged("[JS] - script 'JS/facebook.js' already executed."));
 			Run.Until(() => ExternalJavascript.GetScript("fb_post") != null);
 		}
@@ -50,7 +50,7 @@ namespace Game.Tests
 				if (answered != null) UnityEngine.Object.Destroy(answered);
 				Host.Step();
 				ParameterGetter getter = ParameterGetter.Create();
-				Coroutine wait = getter.WaitForParameters();
+				getter.WaitForParameters();
 				Run.Until(() => getter.parameters.Count == 2, 5);
 				Assert.Equal("fr", getter.parameters["lang"]);
 				Assert.Equal("Test Player", getter.parameters["player"]);
@@ -128,7 +128,7 @@ namespace Game.Tests
 			Run.Boot("_Init");
 			JavascriptInitializer js = GameObject.Find("FacebookJS").GetComponent<JavascriptInitializer>();
 			Assert.Equal(0.5f, js.progress);
-			Coroutine ready = LevelInitialization.WaitUntilReady();
+			LevelInitialization.WaitUntilReady();
 			Run.Until(() => js.finished);
 			Assert.Equal(1f, js.progress);
 		}
