@@ -28,8 +28,8 @@ public class BreakStuff : MonoBehaviour
 	Collider[] colliders;
 	Renderer[] renderers;
 	
-	public Transform ramanaEffectLocation;
-	public GameObject ramanaEffectSlot;
+	public Transform breakEffectLocation;
+	public GameObject breakEffect;
 	
 	void Start()
 	{
@@ -47,8 +47,8 @@ public class BreakStuff : MonoBehaviour
 		broken = true;
 		if(breakSounds.Length > 0)
 			ManagedAudio.GetClip((string)Utils.PickRandom(breakSounds)).PlayOnce(transform.position);
-		if(ramanaEffectSlot != null)
-			Instantiate(ramanaEffectSlot, ramanaEffectLocation.position, ramanaEffectLocation.rotation);
+		if(breakEffect != null)
+			Instantiate(breakEffect, breakEffectLocation.position, breakEffectLocation.rotation);
 		
 		renderers = GetComponentsInChildren<MeshRenderer>();
 		bodies = GetComponentsInChildren<Rigidbody>();

@@ -63,11 +63,11 @@ public class ChainProjectile : PowerBlastProjectile {
 	
 	IEnumerator Align(){		
 		while(true){
-			Vector3 foo = rb.velocity.normalized;
+			Vector3 velocityDir = rb.velocity.normalized;
 			// Keeps the last facing when velocity is zero, since a zero forward vector has no
 			// direction.
-			if(foo.magnitude > 0.0f){
-				trans.forward = foo;
+			if(velocityDir.magnitude > 0.0f){
+				trans.forward = velocityDir;
 			}
 			yield return null;
 		}

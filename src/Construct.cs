@@ -516,9 +516,9 @@ public abstract class Construct : MonoBehaviour {
 	}
 	
 	public void DestroyParticleEmitters() {
-		ParticleAnimator[] emitters2 = GetComponentsInChildren<ParticleAnimator>();
-		foreach(ParticleAnimator pe in emitters2) {
-			pe.autodestruct = true;
+		ParticleAnimator[] animators = GetComponentsInChildren<ParticleAnimator>();
+		foreach(ParticleAnimator pa in animators) {
+			pa.autodestruct = true;
 		}
 		ParticleEmitter[] emitters = GetComponentsInChildren<ParticleEmitter>();
 		foreach(ParticleEmitter pe in emitters) {

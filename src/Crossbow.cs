@@ -79,16 +79,16 @@ public class Crossbow : Construct {
 			float horizOffset = horizSpreadMin + (horizStep * i);
 			float vertOffset = vertSpreadMax - (vertStep * i);
 
-			GameObject prefab = (GameObject)Instantiate(boltPrefab, muzzle.position, Quaternion.identity);
+			GameObject bolt = (GameObject)Instantiate(boltPrefab, muzzle.position, Quaternion.identity);
 			// Up is set first so forward sets a level roll before the spread rotations.
-			prefab.transform.up = Vector3.up;
-			prefab.transform.forward = direct;
+			bolt.transform.up = Vector3.up;
+			bolt.transform.forward = direct;
 
 			// RotateAround takes radians here, hence the degree conversion.
-			prefab.transform.RotateAround(prefab.transform.up, Mathf.Deg2Rad * horizOffset);
-			prefab.transform.RotateAround(prefab.transform.right, Mathf.Deg2Rad * vertOffset);
+			bolt.transform.RotateAround(bolt.transform.up, Mathf.Deg2Rad * horizOffset);
+			bolt.transform.RotateAround(bolt.transform.right, Mathf.Deg2Rad * vertOffset);
 			
-			CrossbowArrow arrow = prefab.GetComponent<CrossbowArrow>();
+			CrossbowArrow arrow = bolt.GetComponent<CrossbowArrow>();
 			// The muzzle is passed as the spawn point for every bolt.
 			arrow.Select(owner, ignoredColliders, muzzle);
 		}

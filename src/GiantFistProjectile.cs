@@ -139,9 +139,9 @@ public class GiantFistProjectile:ConstructProjectile{
 		GameObject trg=other.gameObject;
 		if(trg.tag=="Player" || trg.tag=="Opponent"){
 			if(trg.tag!=owner.tag){
-				CharacterCombatController fuck=trg.GetComponent<CharacterCombatController>();
-				if(fuck!=null){
-					Harm(fuck);
+				CharacterCombatController ccc=trg.GetComponent<CharacterCombatController>();
+				if(ccc!=null){
+					Harm(ccc);
 				}
 			}
 		}

@@ -76,15 +76,15 @@ public class SummonAndThrow : PowerBlast {
 		// grab all ObjectSpawners in scene
 		GameObject[] gos = GameObject.FindGameObjectsWithTag("ObjectSpawner");
 		foreach (GameObject go in gos) {
-			var piet = go.GetComponent<ObjectSpawner>();
-			spawners.Add(piet);
+			var spawner = go.GetComponent<ObjectSpawner>();
+			spawners.Add(spawner);
 			
 			// A spawner that lists several types lands in several lists.
-			foreach (ThrownObjectType type in piet.objectTypes) {
+			foreach (ThrownObjectType type in spawner.objectTypes) {
 				switch (type) {
-				case ThrownObjectType.light:	lightSpawners.Add(piet);	break;
-				case ThrownObjectType.medium:	mediumSpawners.Add(piet);	break;
-				case ThrownObjectType.heavy:	heavySpawners.Add(piet);	break;
+				case ThrownObjectType.light:	lightSpawners.Add(spawner);	break;
+				case ThrownObjectType.medium:	mediumSpawners.Add(spawner);	break;
+				case ThrownObjectType.heavy:	heavySpawners.Add(spawner);	break;
 				}
 			}
 		}
@@ -168,10 +168,10 @@ public class SummonAndThrow : PowerBlast {
 			src.pitch = pitch;
 		}
 		
-		GameObject teleki = (GameObject) Instantiate(telekinesisEffect, currentObject.transform.position, currentObject.transform.rotation);
-		teleki.AddComponent<EffectOffset>();
-		teleki.transform.parent = currentObject.transform;
-		teleki.AddComponent<ParticleEffectCleaner>();
+		GameObject telekinesis = (GameObject) Instantiate(telekinesisEffect, currentObject.transform.position, currentObject.transform.rotation);
+		telekinesis.AddComponent<EffectOffset>();
+		telekinesis.transform.parent = currentObject.transform;
+		telekinesis.AddComponent<ParticleEffectCleaner>();
 
 		// Clears any earlier summon effect so only one follows the owner.
 		RemoveSummon();
@@ -250,9 +250,9 @@ public class SummonAndThrow : PowerBlast {
 			availableSpawners = spawners;
 		}
 		
-		ObjectSpawner piet = GetSpawnerInView(availableSpawners);
-		if (piet == null) return null;
-		GameObject obj = piet.SpawnObject(rangeType);
+		ObjectSpawner spawner = GetSpawnerInView(availableSpawners);
+		if (spawner == null) return null;
+		GameObject obj = spawner.SpawnObject(rangeType);
 		return obj.GetComponentInChildren<ThrownObject>();
 	}
 	
@@ -267,9 +267,9 @@ public class SummonAndThrow : PowerBlast {
 		
 		ObjectSpawner closest = null;
 		float minDist = Mathf.Infinity;
-		foreach (ObjectSpawner piet in spawners) {
+		foreach (ObjectSpawner spawner in spawners) {
 			// viewport position relative to the screen center
-			Vector3 v = cam.WorldToViewportPoint(piet.transform.position) 
+			Vector3 v = cam.WorldToViewportPoint(spawner.transform.position) 
 				+ new Vector3(-0.5f, -0.5f, 0f);
 			
 			float dist = 0f;
@@ -280,7 +280,7 @@ public class SummonAndThrow : PowerBlast {
 			// Half-width 0.5 covers the whole viewport horizontally; 0.7 vertically also admits
 			// spawners a little above and below the screen.
 			if (distX < 0.5f && distY < 0.7f) {
-				inView.Add(piet);
+				inView.Add(spawner);
 			}
 			
 			dist += distX;
@@ -288,7 +288,7 @@ public class SummonAndThrow : PowerBlast {
 			
 			if (dist < minDist) {
 				minDist = dist;
-				closest = piet;
+				closest = spawner;
 			}
 		}
 		

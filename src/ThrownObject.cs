@@ -210,9 +210,9 @@ public class ThrownObject:ConstructProjectile{
 
 	IEnumerator MoveToTarget(){
 		float sqrDist=Vector3.SqrMagnitude(opponentTrans.position-trans.position);
-		float kut=1000;
+		float stopHomingRange=1000;
 		// The comparison is on squared distances, so this means 1000 units.
-		float stopHomingDist=kut*kut;
+		float stopHomingDist=stopHomingRange*stopHomingRange;
 		Vector3 direction=toOpponent;
 		while(!_hasHarmed && !interrupted){
 			sqrDist=Vector3.SqrMagnitude(opponentTrans.position-trans.position);
@@ -236,19 +236,19 @@ public class ThrownObject:ConstructProjectile{
 
 		yield return new WaitForSeconds(2f);
 
-		Material mattie=ren.material;
-		Color from=Utils.GetColor(mattie);
+		Material mat=ren.material;
+		Color from=Utils.GetColor(mat);
 		Color to=from;
 		to.a=0f;
 
 		Timer t=new Timer(fadeOutTime);
 		while(t){
 			Color newColor=Color.Lerp(from, to, t.progress);
-			Utils.SetColor(mattie, newColor);
+			Utils.SetColor(mat, newColor);
 			yield return null;
 		}
 
-		Utils.SetColor(mattie, to);
+		Utils.SetColor(mat, to);
 		Deselect();
 	}
 
