@@ -67,7 +67,7 @@ public class AlienGun : Construct {
 	}
 
 	private IEnumerator ShootImpl(){
-		string sound = (string)Utils.PickRandom(shootSounds);
+		string sound = Utils.PickRandom(shootSounds);
 		ManagedAudio.GetClip(sound).PlayOnce(transform.position);
 		
 		// get direction
@@ -154,7 +154,7 @@ public class AlienGun : Construct {
 
 			Instantiate(effectToSpawn, whatWeHit.point, Quaternion.identity);
 			if(impactSounds.Length > 0){
-				ManagedAudio.GetClip((string)Utils.PickRandom(impactSounds)).PlayOnce(whatWeHit.point);
+				ManagedAudio.GetClip(Utils.PickRandom(impactSounds)).PlayOnce(whatWeHit.point);
 			}
 		}
 	}

@@ -46,7 +46,7 @@ public class BreakStuff : MonoBehaviour
 			return;
 		broken = true;
 		if(breakSounds.Length > 0)
-			ManagedAudio.GetClip((string)Utils.PickRandom(breakSounds)).PlayOnce(transform.position);
+			ManagedAudio.GetClip(Utils.PickRandom(breakSounds)).PlayOnce(transform.position);
 		if(breakEffect != null)
 			Instantiate(breakEffect, breakEffectLocation.position, breakEffectLocation.rotation);
 		

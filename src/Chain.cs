@@ -36,7 +36,7 @@ public class Chain : PowerBlast {
 
 	void PlaySwoosh(){
 		if(swooshSounds != null){
-			ManagedAudio.GetClip((string)Utils.PickRandom(swooshSounds)).PlayOnce(transform.position);
+			ManagedAudio.GetClip(Utils.PickRandom(swooshSounds)).PlayOnce(transform.position);
 		}
 	}
 }

@@ -188,7 +188,7 @@ public abstract class Construct : MonoBehaviour {
 		_spawnBone = spawnTransform;
 		
 		if(selectionSounds.Length > 0) {
-			ManagedAudio.GetClip((string)Utils.PickRandom(selectionSounds)).PlayOnce(gameObject, true);
+			ManagedAudio.GetClip(Utils.PickRandom(selectionSounds)).PlayOnce(gameObject, true);
 		}
 		// Enabling here triggers OnEnable, which needs the colliders stored just above.
 		enabled = true;
@@ -462,7 +462,7 @@ public abstract class Construct : MonoBehaviour {
 					Debug.LogWarning("No GameObject found!");
 				}
 				else {
-					string sound = (string) Utils.PickRandom(sounds);
+					string sound = Utils.PickRandom(sounds);
 					ManagedClip clip = ManagedAudio.GetClip(sound);
 					if(clip != null) {
 						clip.PlayOnce(ccc.gameObject);

@@ -43,11 +43,11 @@ public class ConstructAttachment : Construct {
 		}
 
 		if(attachingAnimations.Length > 0) {
-			TriggerAnimation((string)Utils.PickRandom(attachingAnimations));
+			TriggerAnimation(Utils.PickRandom(attachingAnimations));
 		}
 		
 		if(stuckAnimations.Length > 0) {
-			TriggerAnimation((string)Utils.PickRandom(stuckAnimations));
+			TriggerAnimation(Utils.PickRandom(stuckAnimations));
 		}
 		
 		// Started by name so it can be stopped by name; duration counts down in place, so a second

@@ -40,7 +40,7 @@ public class ConstructShield : Construct {
 	
 	public void OnShieldHit() {
 		if((deflectionSounds.Length > 0) && trans) {
-			ManagedAudio.GetClip((string)Utils.PickRandom(deflectionSounds)).PlayOnce(trans.position);
+			ManagedAudio.GetClip(Utils.PickRandom(deflectionSounds)).PlayOnce(trans.position);
 		}
 		// Restarting cancels a running flare, so every hit starts again from the current colour.
 		StopCoroutine("FlareUp");

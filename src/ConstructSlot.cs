@@ -91,8 +91,7 @@ public class ConstructSlot {
 		_preferredRange = prefab.preferredRange;
 		// Higher XP makes the factor move between min and max; a factor of 2 halves recharge and
 		// doubles cost.
-		float e = PlayerSaveData.xpFraction;
-		float posEnergyFactor = Mathf.Lerp(minXPEnergyFactor, maxXPEnergyFactor, e);
+		float posEnergyFactor = Mathf.Lerp(minXPEnergyFactor, maxXPEnergyFactor, PlayerSaveData.xpFraction);
 		rechargeRate /= posEnergyFactor;
 		cost *= posEnergyFactor;
 		// Runs for the life of the game, since the loop never ends.

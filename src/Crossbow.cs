@@ -46,7 +46,7 @@ public class Crossbow : Construct {
 	
 	private void ShootSound(){
 		if(shootSounds != null && shootSounds.Length > 0){
-			ManagedAudio.GetClip((string)Utils.PickRandom(shootSounds)).PlayOnce(transform.position);
+			ManagedAudio.GetClip(Utils.PickRandom(shootSounds)).PlayOnce(transform.position);
 		}
 	}
 	

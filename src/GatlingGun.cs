@@ -163,7 +163,7 @@ public class GatlingGun : Construct {
 			
 			// Play impact sounds
 			if (impactSounds.Length > 0) {
-				ManagedAudio.GetClip((string)Utils.PickRandom(impactSounds)).PlayOnce(hitInfo.point);
+				ManagedAudio.GetClip(Utils.PickRandom(impactSounds)).PlayOnce(hitInfo.point);
 			}
 		}
 		else {

@@ -56,7 +56,7 @@ public class ObjectSpawner : MonoBehaviour {
 
 		// The sound plays midway between the spawner and the main camera.
 		Vector3 soundPos = Utils.GetAverage(transform.position, Camera.main.transform.position);
-		ManagedAudio.GetClip((string)Utils.PickRandom(spawnSounds)).PlayOnce(soundPos);
+		ManagedAudio.GetClip(Utils.PickRandom(spawnSounds)).PlayOnce(soundPos);
 
 		return instance;
 	}

@@ -43,7 +43,7 @@ public class PowerBlast : Construct {
 	
 	protected override IEnumerator OnStartUsing() {
 		if (useSounds.Length > 0) {
-			string sound = (string) Utils.PickRandom(useSounds);
+			string sound = Utils.PickRandom(useSounds);
 			ManagedAudio.GetClip(sound).PlayOnce();
 		}
 		yield break;

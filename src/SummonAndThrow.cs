@@ -109,8 +109,7 @@ public class SummonAndThrow : PowerBlast {
 		foreach (GameObject go in projs) {
 			// Every "Throwable" must carry a ThrownObject; a rangeDependent one counts as medium.
 			ThrownObject to = go.GetComponentInChildren<ThrownObject>();
-			var li = range2Projectile[to.objectType];
-			li.Add(to);
+			range2Projectile[to.objectType].Add(to);
 			allProjectiles.Add(to);
 		}
 		
@@ -164,8 +163,7 @@ public class SummonAndThrow : PowerBlast {
 		ManagedClip summonClip = ManagedAudio.GetClip(summonSoundID);
 		if (summonClip != null) {
 			AudioSource src = summonClip.PlayOnce(gameObject);
-			float pitch = summonClip.clip.length / desiredLength;
-			src.pitch = pitch;
+			src.pitch = summonClip.clip.length / desiredLength;
 		}
 		
 		GameObject telekinesis = (GameObject) Instantiate(telekinesisEffect, currentObject.transform.position, currentObject.transform.rotation);

@@ -69,7 +69,7 @@ public class Sword : Construct {
 	
 	void PlaySwoosh () {
 		if (swooshSounds != null) {
-			ManagedAudio.GetClip((string) Utils.PickRandom(swooshSounds)).PlayOnce(transform.position);
+			ManagedAudio.GetClip(Utils.PickRandom(swooshSounds)).PlayOnce(transform.position);
 		}
 	}
 	

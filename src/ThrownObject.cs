@@ -69,8 +69,7 @@ public class ThrownObject:ConstructProjectile{
 			impactSounds=crashSounds;
 		}
 
-		int projectileLayer=LayerMask.NameToLayer(moveToLayer);
-		gameObject.layer=projectileLayer;
+		gameObject.layer=LayerMask.NameToLayer(moveToLayer);
 
 		ren=GetComponentInChildren<Renderer>();
 
@@ -290,7 +289,7 @@ public class ThrownObject:ConstructProjectile{
 	}
 
 	protected virtual void OnImpact(DamageResult result){	
-		AudioSource aud=ManagedAudio.GetClip((string)Utils.PickRandom(impactSounds)).PlayOnce(gameObject);
+		AudioSource aud=ManagedAudio.GetClip(Utils.PickRandom(impactSounds)).PlayOnce(gameObject);
 		// rangeDependent sounds as medium.
 		Vector2 pitchRange=pitchRanges[objectType];
 		aud.pitch=Random.Range(pitchRange.x, pitchRange.y);
