@@ -51,7 +51,7 @@ public class Controls : MonoBehaviour
 	
 	bool loading;
 	
-	MonochromeEffect mof;
+	MonochromeEffect monochrome;
 	
 	HUD hud;
 	HelpButton help;
@@ -89,7 +89,7 @@ public class Controls : MonoBehaviour
 		GameObject cam = GameObject.FindWithTag("CameraSystem");
 		if(cam)
 		{
-			mof = cam.GetComponentInChildren<MonochromeEffect>();
+			monochrome = cam.GetComponentInChildren<MonochromeEffect>();
 		}
 		
 		
@@ -162,15 +162,15 @@ public class Controls : MonoBehaviour
 
 	public void SetPause(bool to, bool dimScreen)
 	{
-		if(mof != null && dimScreen)
+		if(monochrome != null && dimScreen)
 		{
 			if(to)
 			{	
-				mof.SwitchOn();
+				monochrome.SwitchOn();
 			}
 			else
 			{
-				mof.SwitchOff();
+				monochrome.SwitchOff();
 			}
 		}
 
@@ -206,15 +206,15 @@ public class Controls : MonoBehaviour
 	{
 		bool to = !enabled;
 		
-		if(mof != null && dimScreen)
+		if(monochrome != null && dimScreen)
 		{
 			if(to)
 			{	
-				mof.SwitchOn();
+				monochrome.SwitchOn();
 			}
 			else
 			{
-				mof.SwitchOff();
+				monochrome.SwitchOff();
 			}
 		}
 	
