@@ -156,9 +156,9 @@ public class FlightCutscene : MonoBehaviour
 	/// Fades alpha to zero, then disables the trail and restores the original colour so a later
 	/// fade-in starts from full opacity.
 	/// </summary>
-	IEnumerator FadeOutTrail(TrailRenderer piet)
+	IEnumerator FadeOutTrail(TrailRenderer trail)
 	{
-		Color from = piet.material.GetColor();
+		Color from = trail.material.GetColor();
 		Color to = from;
 		to.a = 0;
 
@@ -166,22 +166,22 @@ public class FlightCutscene : MonoBehaviour
 
 		while (t)
 		{
-			piet.material.SetColor(Color.Lerp(from, to, t.progress));
+			trail.material.SetColor(Color.Lerp(from, to, t.progress));
 			yield return null;
 		}
 
-		piet.enabled = false;
-		piet.material.SetColor(from);
+		trail.enabled = false;
+		trail.material.SetColor(from);
 	}
 
 	/// <summary>
 	/// Enables the trail first so the fade from zero alpha is visible.
 	/// </summary>
-	IEnumerator FadeInTrail(TrailRenderer piet)
+	IEnumerator FadeInTrail(TrailRenderer trail)
 	{
-		piet.enabled = true;
+		trail.enabled = true;
 
-		Color to = piet.material.GetColor();
+		Color to = trail.material.GetColor();
 		Color from = to;
 		from.a = 0;
 
@@ -189,11 +189,11 @@ public class FlightCutscene : MonoBehaviour
 
 		while (t)
 		{
-			piet.material.SetColor(Color.Lerp(from, to, t.progress));
+			trail.material.SetColor(Color.Lerp(from, to, t.progress));
 			yield return null;
 		}
 
-		piet.material.SetColor(to);
+		trail.material.SetColor(to);
 	}
 
 	void FlyIn()
