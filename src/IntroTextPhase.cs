@@ -136,8 +136,8 @@ public class IntroTextPhase : LevelPhase {
 		
 		yield return null;
 		
-		Timer tme = new Timer(4f);
-		while(tme && !Input.anyKeyDown)
+		Timer timer = new Timer(4f);
+		while(timer && !Input.anyKeyDown)
 			yield return null;
 		
 		if(playVoice && voice != null) {
