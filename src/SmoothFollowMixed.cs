@@ -85,11 +85,11 @@ public class SmoothFollowMixed : MonoBehaviour, Shakable
 	//get the position for the world up position
 	Vector3 GetPositionWorldUp(Vector3 velo)
 	{
-		//calculate their yawn in the xz plane from the velocity
-		float yawnFromVelo = Quaternion.LookRotation(velo).eulerAngles.y;
+		//calculate their yaw in the xz plane from the velocity
+		float yawFromVelo = Quaternion.LookRotation(velo).eulerAngles.y;
 		
 		//dampen this from their positions in the xz plane
-		float wantedRotationAngle = Mathf.LerpAngle(trans.eulerAngles.y, yawnFromVelo, rotationDamping * Time.deltaTime);
+		float wantedRotationAngle = Mathf.LerpAngle(trans.eulerAngles.y, yawFromVelo, rotationDamping * Time.deltaTime);
 		// Keeps only yaw so the world-up camera stays level.
 		Quaternion current = Quaternion.Euler(0, wantedRotationAngle, 0);
 		
